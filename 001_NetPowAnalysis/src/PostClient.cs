@@ -1,0 +1,193 @@
+/*
+ * Turns a dictionary of event data into a JSON-like string by hand, gzips it as UTF-8 and posts it
+ * as the single part of a multipart form to a fixed endpoint. The response body comes back as
+ * text. SendEventToWM is the entry point. ToJson recurses through DictionaryToJson and ListToJson,
+ * then HttpPostMultipartFormData wraps the compressed bytes and sends them. One boundary string,
+ * built from the clock when the class is first touched, is shared by every request. Any failure in
+ * SendEventToWM comes back as the exception's text instead of being thrown.
+ */
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace NetPowAnalysis
+{
+    class PostClient
+    {
+        private const string WMAPI = "https://warehouse.camoryapps.com/api/log/gzip/receive";
+        /// <summary>
+        /// Built once per process, so all requests share it. The ticks are written in hex, e.g.
+        /// ticks 255 give "----CustomBoundaryff".
+        /// </summary>
+        private static string boundary = "----CustomBoundary" + DateTime.Now.Ticks.ToString("x");
+        private static PostClient instance;
+
+        /// <summary>
+        /// Created lazily on first get, with no locking. The static send methods do not go through
+        /// it.
+        /// </summary>
+        public static PostClient Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = new PostClient();
+                }
+                return instance;
+            }
+        }
+
+        /// <summary>
+        /// Callers get either the server's response text or ex.ToString(), both as strings.
+        /// TrackManager calls this without awaiting, so there both are discarded.
+        /// </summary>
+        public static async Task<string> SendEventToWM(Dictionary<string, object> data)
+        {
+            try
+            {
+                string jsonStr = ToJson(data);
+
+                return await HttpPostMultipartFormData(WMAPI, jsonStr, "body");
+            }
+            catch (Exception ex)
+            {
+                return ex.ToString();
+            }
+        }
+        /// <summary>
+        /// fileName serves as both the form field name and the file name of the one part.
+        /// </summary>
+        public static async Task<string> HttpPostMultipartFormData(string url, string json, string fileName)
+        {
+            var jsonResult = "";
+            try
+            {
+                using (var content = new MultipartFormDataContent($"{boundary}"))
+                {
+                    // An empty json gives null from GZipCompressString, which ByteArrayContent
+                    // rejects with an exception. SendEventToWM turns that exception into its
+                    // returned text.
+                    var gzipFileContent = new ByteArrayContent(GZipCompressString(json));
+                    content.Add(gzipFileContent, fileName, $"{fileName}");
+
+                    HttpClientHandler httpClientHandler = new HttpClientHandler();
+                    HttpRequestMessage client = new HttpRequestMessage(HttpMethod.Post, url);
+                    // Without this, the client would send an Expect: 100-continue header and wait
+                    // for an interim reply before sending the body.
+                    client.Headers.ExpectContinue = false;
+                    client.Content = content;
+                    HttpClient httpClientRes = new HttpClient(httpClientHandler);
+                    var taskWhoReturn = httpClientRes.SendAsync(client);
+                    HttpResponseMessage wasReturn = await taskWhoReturn;
+                    // The body is read whatever the status code, so an error response is returned
+                    // like any other text.
+                    string asToRes = await wasReturn.Content.ReadAsStringAsync();
+
+                    jsonResult = asToRes;
+                }
+            }
+            catch (WebException)
+            {
+                throw;
+            }
+            return jsonResult;
+        }
+
+        /// <summary>
+        /// Strings are put between quotes as they are, with nothing escaped. Null becomes an empty
+        /// string and anything else uses ToString(). For example, true becomes True and 3 becomes
+        /// 3.
+        /// </summary>
+        private static string ToJson(object obj)
+        {
+
+            string result = "";
+
+            if (obj is string)
+            {
+                result = string.Format("\"{0}\"", obj);
+                return result;
+            }
+
+            // Only Dictionary<string, object> and List<object> (or types derived from them)
+            // recurse. Any other collection falls through to ToString().
+            if (obj is Dictionary<string, object>)
+            {
+                result = DictionaryToJson((Dictionary<string, object>)obj);
+                return result;
+            }
+
+            if (obj is List<object>)
+            {
+                result = ListToJson((List<object>)obj);
+                return result;
+            }
+
+            if (obj == null)
+            {
+                result = "";
+                return result;
+            }
+
+            result = obj.ToString();
+
+            return result;
+        }
+
+        private static string DictionaryToJson(Dictionary<string, object> dict)
+        {
+            // Each pair becomes "key": value with the key unescaped. Joining a one-element array
+            // yields just ToJson(d.Value), so {a: 1} gives {"a": 1}.
+            var jsonDict = from d in dict
+                           select string.Format("\"{0}\": {1}", d.Key, string.Join(",", new string[] { ToJson(d.Value) }));
+
+            return "{" + string.Join(",", jsonDict) + "}";
+        }
+
+        private static string ListToJson(List<object> list)
+        {
+            // For example, a list holding "x" and 2 gives ["x",2].
+            var jsonList = from d in list
+                           select (ToJson(d));
+
+            return "[" + string.Join(",", jsonList) + "]";
+        }
+
+        public static byte[] GZipCompressString(string rawString)
+        {
+            // Null or empty input returns null, not an empty gzip stream.
+            if (string.IsNullOrEmpty(rawString) || rawString.Length == 0)
+            {
+                return null;
+            }
+            return Compress(Encoding.UTF8.GetBytes(rawString.ToString()));
+        }
+        public static byte[] Compress(byte[] rawData)
+        {
+            MemoryStream memoryStream = new MemoryStream();
+            // leaveOpen true keeps memoryStream readable after Close. Close writes the gzip
+            // footer, so ToArray must come after it or the output would be cut short.
+            GZipStream zip = new GZipStream(memoryStream, CompressionMode.Compress, true);
+            zip.Write(rawData, 0, rawData.Length);
+            zip.Close();
+
+            return memoryStream.ToArray();
+        }
+
+        /// <summary>
+        /// Gives callers outside this class the same hand-built serializer.
+        /// </summary>
+        public static string OutPartTransferToJson(Dictionary<string, object> dic)
+        {
+            return ToJson(dic);
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Text;
+
+namespace EasyPay.Utils
+{
+    public class HttpHelp
+    {
+        public static string GetHtmlContent(string url)
+        {
+            string result = string.Empty;
+            try
+            {
+                if (!string.IsNullOrEmpty(url))
+                {
+                    WebRequest request = WebRequest.Create(url);
+                    request.Timeout = 10 * 1000;
+                    WebResponse response = request.GetResponse();
+                    Stream stream = response.GetResponseStream();
+                    Encoding utf8 = Encoding.UTF8;
+                    StreamReader reader = new StreamReader(stream, utf8);
+                    result = reader.ReadToEnd();
+                    reader.Close();
+                    stream.Close();
+                    response.Close();
+
+                }
+            }
+            catch (Exception)
+            {
+            }
+            return result;
+
+
+        }
+    }
+}

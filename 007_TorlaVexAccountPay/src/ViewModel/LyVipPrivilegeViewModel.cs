@@ -1,0 +1,57 @@
+/*
+ * Purchase view model that requests three item ids and applies no fixed prices of its own, since
+ * its repricing hook returns null for every privilege regardless of category.
+ */
+using HandyControl.Controls;
+using HandyControl.Tools.Extension;
+using TorlaVex.AccountPay.Model;
+using TorlaVex.AccountPay.View;
+using TorlaVex.Account;
+using TorlaVex.AnalysisReport;
+using TorlaVex.AnalysisReport.AnalysisDataModel;
+using TorlaVex.AnalysisReport.DAU;
+using TorlaVex.AnalysisReport.PurchaseReport;
+using TorlaVex.AnalysisReport.Repor;
+using TorlaVex.Common;
+using TorlaVex.Common.Enums;
+using TorlaVex.Common.Interfaces;
+using TorlaVex.Config;
+using TorlaVex.Payment.Model;
+using TorlaVex.Payment.Model.LianYunPay;
+using TorlaVex.Payment.Enum;
+using System.Windows;
+using Path = System.IO.Path;
+
+namespace TorlaVex.AccountPay.ViewModel
+{
+    internal class LyVipPrivilegeViewModel : VipViewModelBase
+    {
+        /// <summary>
+        /// 是否要显示关联号 - 存在官方账号要显示
+        /// </summary>
+        public bool isShowOfficialAccounts { get; set; } = false;
+
+        /// <summary>
+        /// Same three ids as VipPrivilegeViewModel, but without its countdown timer or its
+        /// retention step on close.
+        /// </summary>
+        protected override string[] GetItemPriceById()
+        {
+            return new string[]
+            {
+                "0610",
+                "0611",
+                "0612"
+            };
+        }
+        public LyVipPrivilegeViewModel()
+        {
+
+        }
+
+        protected override PurchaseItem RepricingVIPProduct(PrivilegeItem privilegeItem)
+        {
+            return null;
+        }
+    }
+}
