@@ -1,6 +1,6 @@
 /*
  * Turns a dictionary of event data into a JSON-like string by hand, gzips it as UTF-8 and posts it
- * as the single part of a multipart form to a fixed endpoint. The response body comes back as
+ * as the single part of a multipart form to WMAPI. The response body comes back as
  * text. SendEventToWM is the entry point. ToJson recurses through DictionaryToJson and ListToJson,
  * then HttpPostMultipartFormData wraps the compressed bytes and sends them. One boundary string,
  * built from the clock when the class is first touched, is shared by every request. Any failure in
@@ -19,9 +19,12 @@ using System.Threading.Tasks;
 
 namespace NetPowAnalysis
 {
-    class PostClient
+    public class PostClient
     {
-        private const string WMAPI = "https://warehouse.camoryapps.com/api/log/gzip/receive";
+        /// <summary>
+        /// Upload address of every event; the host may point it elsewhere before the first report.
+        /// </summary>
+        public static string WMAPI = "https://warehouse.camoryapps.com/api/log/gzip/receive";
         /// <summary>
         /// Built once per process, so all requests share it. The ticks are written in hex, e.g.
         /// ticks 255 give "----CustomBoundaryff".

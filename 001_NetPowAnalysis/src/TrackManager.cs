@@ -79,7 +79,7 @@ namespace NetPowAnalysis
                     { "last_update_time",AnalysisData._lastUpdate},
                     { "SerialNo",amount },
                     { "totalCount",amount },
-                    { "Purchase_Content",amount },
+                    { "Purchase_Content",purchaseContent },
                 };
                 // Not awaited, so the returned text, including any error text, is discarded.
                 PostClient.SendEventToWM(AnalysisData.GetAnalysisData("Notification", paramsData));

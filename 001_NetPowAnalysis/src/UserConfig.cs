@@ -113,8 +113,9 @@ namespace NetPowAnalysis
             {
                 Settings settings = NetPowAnalysis.Properties.Settings.Default;
 
+                // The setting has no default, so an unsaved one reads as DateTime.MinValue.
                 object setValue = settings["FirstInstallTime"];
-                if (!(setValue is DateTime))
+                if (!(setValue is DateTime) || (DateTime)setValue == DateTime.MinValue)
                 {
                     settings["FirstInstallTime"] = DateTime.Now;
 

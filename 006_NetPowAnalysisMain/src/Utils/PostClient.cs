@@ -34,9 +34,10 @@ namespace NetPowAnalysisMain.Utils
         public const string currentReports = "ReportLocation.json";
         public const string currentReportsFoderName = "ReportLocation";
         /// <summary>
-        /// Base address for every upload in Send; api is appended as the request resource.
+        /// Base address for every upload in Send; api is appended as the request resource. The host
+        /// may point it elsewhere.
         /// </summary>
-        private const string url = "https://warehouse.example";
+        public static string url = "https://warehouse.example";
         private const string url1 = "http://203.0.113.37";
         private const string api = "/api/log/gzip/receive";
 
@@ -166,7 +167,7 @@ namespace NetPowAnalysisMain.Utils
                     {
                         lock (lockObj)
                         {
-                            var unSendModel = JsonConvert.DeserializeObject<MsgModels.NetPowAnalysisParamModel>(item);
+                            var unSendModel = JsonConvert.DeserializeObject<MsgModels.NetPowAnalysisParamModel>(item, new MsgModels.StoredEventParamConverter());
                             objMsg.Enqueue(new Tuple<MsgKind, MsgModels.NetPowAnalysisParamModel>(MsgKind.ReSend, unSendModel));
                         }
                     }
