@@ -34,7 +34,7 @@ namespace NetPowAnalysis.Analysis
         /// </summary>
         private static int TotalEvnetCount = 0;
         /// <summary>
-        /// Null until the first event, then kept for the life of the process.
+        /// Null until the first event that builds it whole, then kept for the life of the process.
         /// </summary>
         private static Dictionary<string, object> StanderData;
 
@@ -182,15 +182,17 @@ namespace NetPowAnalysis.Analysis
         {
             if (StanderData == null)
             {
-                StanderData = new Dictionary<string, object>();
-                StanderData.Add("u", GetUserInfoData());
-                StanderData.Add("a", GetAppInfoData());
-                StanderData.Add("d", GetDeviceInfoData());
+                // Kept only once every part is built, so an event before Init caches nothing.
+                var standerData = new Dictionary<string, object>();
+                standerData.Add("u", GetUserInfoData());
+                standerData.Add("a", GetAppInfoData());
+                standerData.Add("d", GetDeviceInfoData());
                 // Each char is cast to byte, keeping only its low 8 bits, then the bytes are
                 // Base64-encoded. For example, "AB" gives bytes 65 and 66, which encode as "QUI=".
-                StanderData.Add("id", Convert.ToBase64String((LocalInfoReader.Instance.MACAddress + _packageName).Select(v => (byte)v).ToArray()));
-                StanderData.Add("c", _packageChannel);
-                StanderData.Add("g", GetGeoInfoData());
+                standerData.Add("id", Convert.ToBase64String((LocalInfoReader.Instance.MACAddress + _packageName).Select(v => (byte)v).ToArray()));
+                standerData.Add("c", _packageChannel);
+                standerData.Add("g", GetGeoInfoData());
+                StanderData = standerData;
             }
 
             return StanderData;

@@ -1,0 +1,181 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using CommonLibrary.Enums;
+using NetPowAnalysis;
+using NetPowAnalysisMain;
+using NetPowAnalysisMain.TorlaVexAnsay;
+using NetPowAnalysisMain.Utils;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using static NetPowAnalysisMain.MsgModels.PurchaseEventParamModel;
+
+namespace Tests
+{
+    /// <summary>001 NetPowAnalysis and 006 NetPowAnalysisMain against the stub analytics receiver.</summary>
+    public class AnalyticsTests
+    {
+        public AnalyticsTests()
+        {
+            NetPowAnalysis.PostClient.WMAPI = Stub.Url + "/api/log/gzip/receive";
+            NetPowAnalysisMain.Utils.PostClient.url = Stub.Url;
+            Stub.Server.AnalyticsRefuse = false;
+        }
+
+        /// <summary>Waits for a received event whose text contains marker.</summary>
+        private static string WaitText(string marker)
+        {
+            for (int i = 0; i < 150; i++)
+            {
+                var hit = Stub.Server.AnalyticsSnapshot().FirstOrDefault(e => e.Contains(marker));
+                if (hit != null) return hit;
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException("no event with " + marker);
+        }
+
+        /// <summary>Waits for a received 006 (strict JSON) event that matches.</summary>
+        private static JObject Wait006(Func<JObject, bool> match)
+        {
+            for (int i = 0; i < 150; i++)
+            {
+                foreach (var e in Stub.Server.AnalyticsSnapshot())
+                {
+                    JObject o;
+                    try { o = JObject.Parse(e); } catch (Exception) { continue; }
+                    if (match(o)) return o;
+                }
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException("no matching 006 event");
+        }
+
+        private static void WaitUntil(Func<bool> done, string what)
+        {
+            for (int i = 0; i < 150 && !done(); i++) Thread.Sleep(100);
+            Assert.True(done(), what);
+        }
+
+        // Job 1: Init, then a purchase report reaches the receiver as "Notification" with its envelope.
+        [Fact]
+        public void VipPurchaseReport_SendsNotificationWithEnvelope()
+        {
+            TrackManager.Instance.Init("test.app", DataServicesPlatform.OB, new Version(1, 2, 3));
+            var order = "order-" + Guid.NewGuid().ToString("N");
+            TrackManager.Instance.VipPurchaseReport("one_year", 99, "CNY", "wechat", order, true, "直接购买", "vip-year");
+
+            var text = WaitText(order);
+            foreach (var key in new[] { "u", "a", "d", "id", "c", "g", "s", "en", "et", "ep" })
+                Assert.Contains("\"" + key + "\": ", text);
+            Assert.Contains("\"en\": \"Notification\"", text);
+            Assert.Contains("\"ns\": \"OB\"", text);
+            Assert.Contains("\"purchase_amount\": 99", text);
+            Assert.Contains("\"purchase_state\": \"success\"", text);
+            Assert.Contains("\"Purchase_Content\": \"vip-year\"", text);
+            Assert.True(long.Parse(Regex.Match(text, "\"install_time\": (-?\\d+)").Groups[1].Value) > 0);
+        }
+
+        // Job 2: a load/error report is a "WindowsEventLog" event; backslashes become "-".
+        [Fact]
+        public void LoadedReport_SendsWindowsEventLog()
+        {
+            TrackManager.Instance.Init("test.app", DataServicesPlatform.OB, new Version(1, 2, 3));
+            var marker = Guid.NewGuid().ToString("N");
+            TrackManager.Instance.LoadedReport("test.app", @"C:\err\" + marker);
+
+            var text = WaitText(marker);
+            Assert.Contains("\"en\": \"WindowsEventLog\"", text);
+            Assert.Contains("\"AppName\": \"test.app\"", text);
+            Assert.Contains("\"Error\": \"C:-err-" + marker + "\"", text);
+        }
+
+        // Job 3: launches and launch days are counted and saved; the install time is fixed once and kept.
+        [Fact]
+        public void UserConfig_CountsLaunchesAndKeepsInstallTime()
+        {
+            var config = UserConfig.Instance;
+            config.LastLaunchDate = DateTime.Now.AddDays(-1).ToString();
+            config.LaunchDays = 1;
+            int times = config.LaunchTimes;
+
+            config.UserLaunchedApp();
+            config.UserLaunchedApp();
+
+            Assert.Equal(times + 2, config.LaunchTimes);
+            Assert.Equal(2, config.LaunchDays);
+            Assert.False(config.IsNewUser());
+            var saved = UserConfig.InitialConfig();
+            Assert.Equal(times + 2, saved.LaunchTimes);
+            Assert.Equal(2, saved.LaunchDays);
+
+            long first = config.GetFirstInstallTime();
+            Assert.InRange(first, 1, DateTimeOffset.Now.ToUnixTimeMilliseconds());
+            Assert.Equal(first, new UserConfig().GetFirstInstallTime());
+        }
+
+        // Job 4: every TorlaVexHelp report reaches the receiver through PostClient's queue.
+        [Fact]
+        public void TorlaVexHelp_EveryReportReachesReceiver()
+        {
+            NetPowAnalysisManager.Init("test.app", "WMS", new Version(2, 0, 0));
+            var m = Guid.NewGuid().ToString("N");
+
+            TorlaVexHelp.SendInstallReport(m);
+            TorlaVexHelp.Instance.SendCustonPointsByButton("btn-" + m, "成功");
+            TorlaVexHelp.Instance.SendCustonPoints("evt-" + m, "act-" + m, "0");
+            TorlaVexHelp.SendFunctionCustonPointsReport("fn-" + m, "loc-" + m, "act", "1", "why");
+            TorlaVexHelp.LoginStatueReport("login-" + m);
+            TorlaVexHelp.ReportPurchase(PurchaseCategory.one_year, 99, "CNY", "alipay", "order-" + m, true, null, "content");
+
+            Func<JObject, string, string, string, bool> ev = (o, en, key, value) =>
+                (string)o["en"] == en && (string)o["ep"][key] == value;
+            var callback = Wait006(o => ev(o, "np_callback_event", "customProperty", m));
+            Assert.Equal("test.app", (string)callback["a"]["ad"]);
+            Assert.Equal("WMS", (string)callback["c"]);
+            Assert.Equal("b", (string)callback["u"]["type"]);
+            foreach (var key in new[] { "id", "u", "a", "d", "s", "et", "g" })
+                Assert.NotNull(callback.Property(key));
+            Wait006(o => ev(o, "按钮点击事件", "Location", "btn-" + m));
+            Wait006(o => ev(o, "evt-" + m, "Location", "act-" + m));
+            Assert.Equal("why", (string)Wait006(o => ev(o, "fn-" + m, "Location", "loc-" + m))["ep"]["FailReason"]);
+            Wait006(o => ev(o, "登录状态", "Location", "login-" + m));
+            var purchase = Wait006(o => ev(o, "Notification", "purchase_order", "order-" + m));
+            Assert.Equal("直接购买", (string)purchase["ep"]["purchase_source"]);
+            Assert.Equal("one_year", (string)purchase["ep"]["purchase_length"]);
+            // The three install steps, besides the callback above.
+            foreach (var step in new[] { "安装成功", "点击启动按钮", "成功启动软件" })
+                Wait006(o => ev(o, "安装过程", "Location", step) && (string)o["s"] == (string)callback["s"]);
+        }
+
+        // Job 5: a first send that fails is stored; a later start on the same day resends it and deletes it.
+        [Fact]
+        public void PostClient_StoresFailedSendAndResendsAtNextStart()
+        {
+            NetPowAnalysisManager.Init("test.app", "WMS", new Version(2, 0, 0));
+            var m = Guid.NewGuid().ToString("N");
+            Func<int> stored = () => DBHelper.GetUploadFailStringForToday().Count(s => s.Contains(m));
+
+            Stub.Server.AnalyticsRefuse = true;
+            try
+            {
+                // A page event also sends its derived click message: two messages carry the marker.
+                TorlaVexHelp.SendFunctionCustonPointsReport("fail-" + m, "loc-" + m, "act", "1", "");
+                WaitUntil(() => stored() == 2, "both failed messages stored");
+            }
+            finally
+            {
+                Stub.Server.AnalyticsRefuse = false;
+            }
+            Assert.DoesNotContain(Stub.Server.AnalyticsSnapshot(), e => e.Contains(m));
+
+            new NetPowAnalysisMain.Utils.PostClient();
+
+            Wait006(o => (string)o["en"] == "fail-" + m);
+            Wait006(o => (string)o["en"] == "按钮点击事件" && (string)o["ep"]["Location"] == "loc-" + m);
+            WaitUntil(() => stored() == 0, "resent messages deleted");
+        }
+    }
+}
