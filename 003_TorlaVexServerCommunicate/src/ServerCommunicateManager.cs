@@ -56,64 +56,69 @@ namespace TorlaVex.ServerCommunicate
         /// Assigned from appAuthSalt by the constructor, together with the package name.
         /// </summary>
         internal static string Lantanex_AUTH_Salt = "";
+        /// <summary>
+        /// The names the request models read: the same values as the two fields above.
+        /// </summary>
+        internal static string Camory_AUTH_PackageName => Lantanex_AUTH_PackageName;
+        internal static string Camory_AUTH_Salt => Lantanex_AUTH_Salt;
 
         #region Request Url
 
         /// <summary>
         /// 创建支付订单
         /// </summary>
-        internal const string Debug_CreatePaymentUrl = "https://testpay.appservice.example/appPay/api/evritra/order/trade";
+        public static string Debug_CreatePaymentUrl = "https://testpay.appservice.example/appPay/api/evritra/order/trade";
         /// <summary>
         /// Order-record endpoint used by SendLyPayInfoToTorlaVex before the SDK pay window opens,
         /// unlike the trade endpoint, whose reply carries a trade number and URL.
         /// </summary>
-        internal const string Debug_CreatePaymentUrl2 = "https://testpay.appservice.example/appPay/api/evritra/order/uploadOrder";
+        public static string Debug_CreatePaymentUrl2 = "https://testpay.appservice.example/appPay/api/evritra/order/uploadOrder";
         /// <summary>
         /// Reaches the SDK as the payNotify value of every PopUpLy request, through the
         /// PayCallbackUrl2 property.
         /// </summary>
-        internal const string Debug_PayCallbackUrl2 = "https://testpay.appservice.example/appPay/api/evritra/order/payCallback";
-        internal const string Debug_Lantanex_GetWeChatPayLink_URL = "https://testpay.appservice.example/appPay/api/weixin/order/getQrCode";
-        internal const string Debug_Lantanex_GetALIPayddLink_URL = "https://testpay.appservice.example/appPay/api/alipay/order/getQrCode";
+        public static string Debug_PayCallbackUrl2 = "https://testpay.appservice.example/appPay/api/evritra/order/payCallback";
+        public static string Debug_Lantanex_GetWeChatPayLink_URL = "https://testpay.appservice.example/appPay/api/weixin/order/getQrCode";
+        public static string Debug_Lantanex_GetALIPayddLink_URL = "https://testpay.appservice.example/appPay/api/alipay/order/getQrCode";
         /// <summary>
         /// One endpoint serves the WeChat, ALI, device and Evritra account lookups; only the request
         /// model built by the matching CommonJsonModel factory differs between them.
         /// </summary>
-        internal const string Debug_Lantanex_GetUserInfo_URL = "https://testpay.appservice.example/appPay/api/user/info/threePartiesLogin";
-        internal const string Debug_Lantanex_GetPrice_URL = "https://testpay.appservice.example/appPay/api/pay/price/getPrice";
-        internal const string Debug_Lantanex_GetWeChatPassCheck_URL = "https://testpay.appservice.example/appPay/api/weixin/common/getPassCheck";
-        internal const string Debug_Lantanex_GetAlipayPassCheck_URL = "https://testpay.appservice.example/appPay/api/alipay/common/getPassCheck";
+        public static string Debug_Lantanex_GetUserInfo_URL = "https://testpay.appservice.example/appPay/api/user/info/threePartiesLogin";
+        public static string Debug_Lantanex_GetPrice_URL = "https://testpay.appservice.example/appPay/api/pay/price/getPrice";
+        public static string Debug_Lantanex_GetWeChatPassCheck_URL = "https://testpay.appservice.example/appPay/api/weixin/common/getPassCheck";
+        public static string Debug_Lantanex_GetAlipayPassCheck_URL = "https://testpay.appservice.example/appPay/api/alipay/common/getPassCheck";
         /// <summary>
         /// The OSS key address is on a separate host, and its property is static because
         /// GetOssAccessSecretKey is static and has no instance.
         /// </summary>
-        internal const string Debug_Lantanex_GetOssAccessSecretKey_URL = "https://test-appother.appservice.example/appOther/api/oss/secretKey";
-        internal const string Debug_Lantanex_ReduceUseCount_URL = "https://testpay.appservice.example/appPay/api/user/info/reduceUseNumber";
-        internal const string Debug_Lantanex_EvritraVipSyncCondition_URL = "https://testpay.appservice.example/appPay/api/user/info/evritraVipSyncCondition";
-        internal const string Debug_Lantanex_EvritraVipSync_URL = "https://testpay.appservice.example/appPay/api/user/info/evritraVipSync";
+        public static string Debug_Lantanex_GetOssAccessSecretKey_URL = "https://test-appother.appservice.example/appOther/api/oss/secretKey";
+        public static string Debug_Lantanex_ReduceUseCount_URL = "https://testpay.appservice.example/appPay/api/user/info/reduceUseNumber";
+        public static string Debug_Lantanex_EvritraVipSyncCondition_URL = "https://testpay.appservice.example/appPay/api/user/info/evritraVipSyncCondition";
+        public static string Debug_Lantanex_EvritraVipSync_URL = "https://testpay.appservice.example/appPay/api/user/info/evritraVipSync";
         /// <summary>
         /// Read only through the static Lantanex_UploadOrder_Url property that UploadOrder uses.
         /// </summary>
-        internal const string Debug_Lantanex_UploadOrder_Url = "https://testpay.appservice.example/appPay/api/joint360/order/uploadOrder";
+        public static string Debug_Lantanex_UploadOrder_Url = "https://testpay.appservice.example/appPay/api/joint360/order/uploadOrder";
         /// <summary>
         /// The Release_ constants mirror the Debug_ set path for path; a new endpoint needs both
         /// constants and a property that switches on IsRelease, or one build will post to the wrong
         /// host.
         /// </summary>
-        internal const string Release_CreatePaymentUrl = "https://pay.appservice.example/appPay/api/evritra/order/trade";
-        internal const string Release_CreatePaymentUrl2 = "https://pay.appservice.example/appPay/api/evritra/order/uploadOrder";
-        internal const string Release_PayCallbackUrl2 = "https://pay.appservice.example/appPay/api/evritra/order/payCallback";
-        internal const string Release_Lantanex_GetWeChatPayLink_URL = "https://pay.appservice.example/appPay/api/weixin/order/getQrCode";
-        internal const string Release_Lantanex_GetALIPayddLink_URL = "https://pay.appservice.example/appPay/api/alipay/order/getQrCode";
-        internal const string Release_Lantanex_GetUserInfo_URL = "https://pay.appservice.example/appPay/api/user/info/threePartiesLogin";
-        internal const string Release_Lantanex_GetPrice_URL = "https://pay.appservice.example/appPay/api/pay/price/getPrice";
-        internal const string Release_Lantanex_GetWeChatPassCheck_URL = "https://pay.appservice.example/appPay/api/weixin/common/getPassCheck";
-        internal const string Release_Lantanex_GetAlipayPassCheck_URL = "https://pay.appservice.example/appPay/api/alipay/common/getPassCheck";
-        internal const string Release_Lantanex_GetOssAccessSecretKey_URL = "https://appother.appservice.example/appOther/api/oss/secretKey";
-        internal const string Release_Lantanex_ReduceUseCount_URL = "https://pay.appservice.example/appPay/api/user/info/reduceUseNumber";
-        internal const string Release_Lantanex_EvritraVipSyncCondition_URL = "https://pay.appservice.example/appPay/api/user/info/evritraVipSyncCondition";
-        internal const string Release_Lantanex_EvritraVipSync_URL = "https://pay.appservice.example/appPay/api/user/info/evritraVipSync";
-        internal const string Release_Lantanex_UploadOrder_Url = "https://pay.appservice.example/appPay/api/joint360/order/uploadOrder";
+        public static string Release_CreatePaymentUrl = "https://pay.appservice.example/appPay/api/evritra/order/trade";
+        public static string Release_CreatePaymentUrl2 = "https://pay.appservice.example/appPay/api/evritra/order/uploadOrder";
+        public static string Release_PayCallbackUrl2 = "https://pay.appservice.example/appPay/api/evritra/order/payCallback";
+        public static string Release_Lantanex_GetWeChatPayLink_URL = "https://pay.appservice.example/appPay/api/weixin/order/getQrCode";
+        public static string Release_Lantanex_GetALIPayddLink_URL = "https://pay.appservice.example/appPay/api/alipay/order/getQrCode";
+        public static string Release_Lantanex_GetUserInfo_URL = "https://pay.appservice.example/appPay/api/user/info/threePartiesLogin";
+        public static string Release_Lantanex_GetPrice_URL = "https://pay.appservice.example/appPay/api/pay/price/getPrice";
+        public static string Release_Lantanex_GetWeChatPassCheck_URL = "https://pay.appservice.example/appPay/api/weixin/common/getPassCheck";
+        public static string Release_Lantanex_GetAlipayPassCheck_URL = "https://pay.appservice.example/appPay/api/alipay/common/getPassCheck";
+        public static string Release_Lantanex_GetOssAccessSecretKey_URL = "https://appother.appservice.example/appOther/api/oss/secretKey";
+        public static string Release_Lantanex_ReduceUseCount_URL = "https://pay.appservice.example/appPay/api/user/info/reduceUseNumber";
+        public static string Release_Lantanex_EvritraVipSyncCondition_URL = "https://pay.appservice.example/appPay/api/user/info/evritraVipSyncCondition";
+        public static string Release_Lantanex_EvritraVipSync_URL = "https://pay.appservice.example/appPay/api/user/info/evritraVipSync";
+        public static string Release_Lantanex_UploadOrder_Url = "https://pay.appservice.example/appPay/api/joint360/order/uploadOrder";
         /// <summary>
         /// Every URL property below follows one rule: IsRelease true gives the Release_ constant,
         /// false gives the Debug_ one. IsRelease starts true, so a new manager talks to the release
@@ -310,7 +315,7 @@ namespace TorlaVex.ServerCommunicate
         /// <summary>
         /// 查询微信支付结果URL
         /// </summary>
-        internal static string QueryWeChatTradeUrl = "https://api.mch.weixin.qq.com/pay/orderquery";
+        public static string QueryWeChatTradeUrl = "https://api.mch.weixin.qq.com/pay/orderquery";
 
         #endregion
 
@@ -320,7 +325,7 @@ namespace TorlaVex.ServerCommunicate
         /// Token exchange address for GetEvritraAccountByToken; it has no Debug_ twin and ignores
         /// IsRelease.
         /// </summary>
-        internal static string EvritraIDUri = "https://cloud-rest.lenovomm.com/cloud-intermodal-core/api/v1/oauth/token";
+        public static string EvritraIDUri = "https://cloud-rest.lenovomm.com/cloud-intermodal-core/api/v1/oauth/token";
 
         #endregion
 
@@ -711,15 +716,15 @@ namespace TorlaVex.ServerCommunicate
             {
                 string tradeNo = response.Data.data.tradeNo; 
 
-                // Price is kept in hundredths, truncated by the int cast: a price of 12.5 is
-                // stored as 1250. CheckPass stays null because the Evritra flow does not use a pass
+                // Price is kept in hundredths, converted through decimal so 19.9 is stored as
+                // 1990. CheckPass stays null because the Evritra flow does not use a pass
                 // check.
                 QRcodeModel qRcodeModel = new QRcodeModel(AccountCategory.Evritra, true)
                 {
                     QRcode = response.Data.data.tradeUrl,
                     CheckPass = null,
                     TradeNo = tradeNo,
-                    Price = (int)(price * 100)
+                    Price = (int)((decimal)price * 100)
                 };
                 // Stored only after success and replacing any older entry for this key, so a
                 // failed call leaves the cache as it was.
@@ -773,7 +778,7 @@ namespace TorlaVex.ServerCommunicate
                     QRcode = response.Data.data.tradeUrl,
                     CheckPass = null,
                     TradeNo = tradeNo,
-                    Price = (int)(price * 100)
+                    Price = (int)((decimal)price * 100)
                 };
                 //存储到缓存中
                 SetCache(accountId, functionId, AccountCategory.Evritra, qRcodeModel);
@@ -817,8 +822,8 @@ namespace TorlaVex.ServerCommunicate
                     // request fails, CheckPass is null but the QR model is still returned.
                     string passCheck = GetCheckPass(accountId, qrModel.TradeNo, category);
                     qrModel.CheckPass = passCheck;
-                    // Price in hundredths, truncated: 12.5 becomes 1250.
-                    qrModel.Price = (int)(price * 100);
+                    // Price in hundredths: 19.9 becomes 1990.
+                    qrModel.Price = (int)((decimal)price * 100);
                     return qrModel;
                 }
                 else
@@ -862,7 +867,7 @@ namespace TorlaVex.ServerCommunicate
                     qrModel.TradeNo = response.Data.data.outTradeId != null ? response.Data.data.outTradeId : response.Data.data.out_trade_no;
                     string passCheck = GetCheckPass(useId, qrModel.TradeNo, category);
                     qrModel.CheckPass = passCheck;
-                    qrModel.Price = (int)(price * 100);
+                    qrModel.Price = (int)((decimal)price * 100);
                     return qrModel;
                 }
                 else
@@ -995,10 +1000,9 @@ namespace TorlaVex.ServerCommunicate
             var restRequest = new RestRequest(Lantanex_UploadOrder_Url, DataFormat.Json);
             restRequest.AddJsonBody(post);
 
-            var response = restClient.Post<object>(restRequest);
-            // With T as object, IsResponseOK finds no succ property, so any HTTP 200 reply that
-            // deserialises to a body counts as success.
-            return IsResponseOK<object>(response);
+            var response = restClient.Post<PassCheckMsgJsonModel>(restRequest);
+            // Success needs HTTP 200, a parsed body and succ true.
+            return IsResponseOK<PassCheckMsgJsonModel>(response);
         }
         /// <summary>
         /// Requests a signature for the trade and returns a channel-specific string made from the
@@ -1010,7 +1014,7 @@ namespace TorlaVex.ServerCommunicate
             if (category == AccountCategory.WeChat)
             {
                 var restRequest = new RestRequest(Lantanex_GetWeChatPassCheck_URL);
-                var jsonModelResult = PassCheckJsonModel.GetWeChatPassCheckModel(accountId, tradeNo);
+                IDictionary<string, object> jsonModelResult = PassCheckJsonModel.GetWeChatPassCheckModel(accountId, tradeNo);
                 restRequest.AddJsonBody(jsonModelResult);
 
                 var response = restClient.Post<PassCheckMsgJsonModel>(restRequest);
@@ -1031,7 +1035,7 @@ namespace TorlaVex.ServerCommunicate
             else if (category == AccountCategory.ALI)
             {
                 var restRequest = new RestRequest(Lantanex_GetAlipayPassCheck_URL);
-                var jsonModelResult = PassCheckJsonModel.GetAlipayPassCheckModel(accountId, tradeNo);
+                IDictionary<string, object> jsonModelResult = PassCheckJsonModel.GetAlipayPassCheckModel(accountId, tradeNo);
                 restRequest.AddJsonBody(jsonModelResult);
 
                 var response = restClient.Post<PassCheckMsgJsonModel>(restRequest);
@@ -1389,12 +1393,12 @@ namespace TorlaVex.ServerCommunicate
         /// <summary>
         /// The ticket and scan-status endpoints are fixed addresses that ignore IsRelease.
         /// </summary>
-        public string WxOfficialAccountTicketUrl => "https://publicaccount.appservice.example/account/api/wx/officialAccount/ticket";
-        public string WxOfficialAccountScanStatusUrl => "https://publicaccount.appservice.example/account/api/wx/officialAccount/scanStatus";
+        public static string WxOfficialAccountTicketUrl { get; set; } = "https://publicaccount.appservice.example/account/api/wx/officialAccount/ticket";
+        public static string WxOfficialAccountScanStatusUrl { get; set; } = "https://publicaccount.appservice.example/account/api/wx/officialAccount/scanStatus";
         /// <summary>
         /// Format string: the ticket text returned by the ticket endpoint fills {0}.
         /// </summary>
-        public string WxOfficialAccountQrcodeUrl => "https://mp.weixin.qq.com/cgi-bin/showqrcode?ticket={0}";
+        public static string WxOfficialAccountQrcodeUrl { get; set; } = "https://mp.weixin.qq.com/cgi-bin/showqrcode?ticket={0}";
         /// <summary>
         /// 获取微信公众号二维码
         /// </summary>

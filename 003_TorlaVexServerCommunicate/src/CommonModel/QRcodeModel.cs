@@ -45,15 +45,15 @@ namespace TorlaVex.ServerCommunicate.CommonModel
         /// <summary>
         /// 微信渠道查询链接
         /// </summary>
-        string WCQueryTradeUrl = "https://api.mch.weixin.qq.com/pay/orderquery";
+        public static string WCQueryTradeUrl = "https://api.mch.weixin.qq.com/pay/orderquery";
         /// <summary>
         /// 支付宝渠道查询链接
         /// </summary>
-        string AliQueryTradeUrl = "https://openapi.alipay.com/gateway.do?";
+        public static string AliQueryTradeUrl = "https://openapi.alipay.com/gateway.do?";
         /// <summary>
         /// 联想渠道查询链接
         /// </summary>
-        string EvritraQueryTradeUrl = "https://cloud-rest.lenovomm.com/cloud-intermodal-core/api/v1/pay/query/trade";
+        public static string EvritraQueryTradeUrl = "https://cloud-rest.lenovomm.com/cloud-intermodal-core/api/v1/pay/query/trade";
         /// <summary>
         /// RestClient
         /// </summary>

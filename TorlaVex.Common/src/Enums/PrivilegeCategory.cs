@@ -1,0 +1,46 @@
+/*
+ * The kind of a price item. Plan lengths are spelled two ways (_1month / Month, ...); each pair
+ * shares one value. The server's buyCount codes map through PrivilegeCategoryHelper.
+ */
+namespace TorlaVex.Common.Enums
+{
+    public enum PrivilegeCategory
+    {
+        None = 0,
+        _1week = 1,
+        _1month = 2,
+        Month = _1month,
+        _3month = 3,
+        Quarter = _3month,
+        _12month = 4,
+        Year = _12month,
+        EasyGoForever = 5,
+        Life = EasyGoForever,
+        CommonVip = 6,
+        MonthlyVip = 7,
+        QuarterlyVip = 8,
+        Vip = 9,
+        ToolAdvanced = 10,
+        ProHD4k = 11,
+    }
+
+    public static class PrivilegeCategoryHelper
+    {
+        /// <summary>
+        /// Maps the server's buyCount: 7 week, 1 month, 3 quarter, 12 year, 13 forever; anything
+        /// else is None.
+        /// </summary>
+        public static PrivilegeCategory ToPrivilegeCategory(string buyCount)
+        {
+            switch (buyCount?.Trim())
+            {
+                case "7": return PrivilegeCategory._1week;
+                case "1": return PrivilegeCategory._1month;
+                case "3": return PrivilegeCategory._3month;
+                case "12": return PrivilegeCategory._12month;
+                case "13": return PrivilegeCategory.EasyGoForever;
+                default: return PrivilegeCategory.None;
+            }
+        }
+    }
+}
