@@ -7,5 +7,6 @@ namespace TorlaVex.ServerCommunicate
     /// </summary>
     /// <param name="nRetCode"></param>
     /// <param name="orderNum"></param>
-    public delegate void BRILEZO_PAYSTATUS_CALLBACK([Out] int nRetCode, [Out] string orderNum);
+    // Both values come in from native code by value: no [Out] (Mono cannot build the callback with it).
+    public delegate void BRILEZO_PAYSTATUS_CALLBACK(int nRetCode, string orderNum);
 }

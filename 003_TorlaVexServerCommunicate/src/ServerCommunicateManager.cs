@@ -1069,7 +1069,8 @@ namespace TorlaVex.ServerCommunicate
         {
             var restRequest = new RestRequest(ServerCommunicateManager.Lantanex_GetOssAccessSecretKey_URL);
             var jsonModel = GetAccessSecretKeyJsonModel.GetStandardModel(ossKey, packName, salt);
-            restRequest.AddJsonBody(jsonModel);
+            // Serialised by Newtonsoft so [JsonIgnore] keeps the salt off the wire.
+            restRequest.AddParameter("application/json", JsonConvert.SerializeObject(jsonModel), ParameterType.RequestBody);
 
             RestClient client = new RestClient();
             var response = client.Post(restRequest);
