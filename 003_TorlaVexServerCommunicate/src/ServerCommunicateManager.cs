@@ -1392,7 +1392,7 @@ namespace TorlaVex.ServerCommunicate
         #region for tv login
 
         /// <summary>
-        /// The ticket and scan-status endpoints are fixed addresses that ignore IsRelease.
+        /// The ticket and scan-status endpoints have one address each and ignore IsRelease.
         /// </summary>
         public static string WxOfficialAccountTicketUrl { get; set; } = "https://publicaccount.appservice.example/account/api/wx/officialAccount/ticket";
         public static string WxOfficialAccountScanStatusUrl { get; set; } = "https://publicaccount.appservice.example/account/api/wx/officialAccount/scanStatus";

@@ -1,6 +1,7 @@
 /*
- * The kind of a price item. Plan lengths are spelled two ways (_1month / Month, ...); each pair
- * shares one value. The server's buyCount codes map through PrivilegeCategoryHelper.
+ * The kind of a price item. Plan lengths are spelled in several ways (_1month / Month /
+ * MonthlyVip, ...); the names of one length share one value. The server's buyCount codes map
+ * through PrivilegeCategoryHelper.
  */
 namespace TorlaVex.Common.Enums
 {
@@ -10,18 +11,18 @@ namespace TorlaVex.Common.Enums
         _1week = 1,
         _1month = 2,
         Month = _1month,
+        MonthlyVip = _1month,
         _3month = 3,
         Quarter = _3month,
+        QuarterlyVip = _3month,
         _12month = 4,
         Year = _12month,
         EasyGoForever = 5,
         Life = EasyGoForever,
         CommonVip = 6,
-        MonthlyVip = 7,
-        QuarterlyVip = 8,
-        Vip = 9,
-        ToolAdvanced = 10,
-        ProHD4k = 11,
+        Vip = 7,
+        ToolAdvanced = 8,
+        ProHD4k = 9,
     }
 
     public static class PrivilegeCategoryHelper
