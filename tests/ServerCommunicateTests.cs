@@ -141,7 +141,7 @@ namespace Tests
         }
 
         [Fact]
-        public void QrPurchase_WeChatAndAlipay_PollsTheOrder_WhichStaysUnpaid()
+        public async System.Threading.Tasks.Task QrPurchase_WeChatAndAlipay_PollsTheOrder_WhichStaysUnpaid()
         {
             var scm = Manager();
             var wx = scm.PurchaseTorlavexAccount("user-1", 19.9, "Month", 1, "2026-01-01", AccountCategory.WeChat);
@@ -149,27 +149,27 @@ namespace Tests
             Assert.Equal(1990, wx.Price);
             var xml = XElement.Parse(wx.CheckPass);
             Assert.Equal((wx.TradeNo, "STUBSIGN" + wx.TradeNo), ((string)xml.Element("out_trade_no"), (string)xml.Element("sign")));
-            wx.UpdateStatusAsync().Wait();
+            await wx.UpdateStatusAsync();
             Assert.Equal(TradeStatus.NotPay, wx.TradeStatus);
 
             var ali = scm.PurchaseTimeTorlavexAccount("fn-1", "user-1", 0.29, "Times", 0, "2026-01-01", AccountCategory.AliPay);
             Assert.Equal(29, ali.Price);
             Assert.Contains("method=alipay.trade.query", ali.CheckPass);
             Assert.Equal("fn-1", (string)LastBody("/appPay/api/alipay/order/getQrCode")["functions"][0]["functionId"]);
-            ali.UpdateStatusAsync().Wait();
+            await ali.UpdateStatusAsync();
             Assert.Equal(TradeStatus.NotPay, ali.TradeStatus);
 
             // Set paid from test code only: both channels are really polled.
             Stub.Server.TorlaVexPaidOrders.Add(wx.TradeNo);
             Stub.Server.TorlaVexPaidOrders.Add(ali.TradeNo);
-            wx.UpdateStatusAsync().Wait();
-            ali.UpdateStatusAsync().Wait();
+            await wx.UpdateStatusAsync();
+            await ali.UpdateStatusAsync();
             Assert.Equal((TradeStatus.Success, TradeStatus.Success), (wx.TradeStatus, ali.TradeStatus));
             Assert.Null(scm.PurchaseTorlavexAccount("", 1, "x", 1, "t", AccountCategory.WeChat));
         }
 
         [Fact]
-        public void VendorPurchaseLink_IsCachedPerAccountAndFunction_AndTheTradeStaysUnpaid()
+        public async System.Threading.Tasks.Task VendorPurchaseLink_IsCachedPerAccountAndFunction_AndTheTradeStaysUnpaid()
         {
             var scm = Manager();
             var id = "ev-buy-" + Guid.NewGuid().ToString("N");
@@ -180,10 +180,10 @@ namespace Tests
             var other = scm.PurchaseEvritraAccountWithLogin(id, "fn-w", 9.9, "9.9", "Vip", 1, "2026-01-01");
             Assert.NotEqual(link.TradeNo, other.TradeNo);
 
-            link.UpdateStatusAsync().Wait();
+            await link.UpdateStatusAsync();
             Assert.Equal(TradeStatus.NotPay, link.TradeStatus);
             Stub.Server.TorlaVexPaidOrders.Add(link.TradeNo);
-            link.UpdateStatusAsync().Wait();
+            await link.UpdateStatusAsync();
             Assert.Equal(TradeStatus.Success, link.TradeStatus);
             Assert.Null(scm.PurchaseEvritraAccount("", "tok", "fn-v", 1, "1", "Vip", 1, "t"));
         }
