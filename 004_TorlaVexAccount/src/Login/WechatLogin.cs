@@ -96,7 +96,7 @@ namespace TorlaVex.Account.Login
         private WechatUserInfoResponseModel GetHeadImageByOpenId(string AccessToken,string OpenId)
         {
             var restclient = new RestClient();
-            string uri = "https://api.weixin.qq.com/sns/userinfo?access_token=" + AccessToken + "&openid=" + OpenId + "&lang=zh_CN";
+            string uri = StaticConfig.StaticConfig.WeChatApi_Host + "/sns/userinfo?access_token=" + AccessToken + "&openid=" + OpenId + "&lang=zh_CN";
             var request = new RestRequest(uri, Method.GET);
             // Forces JSON handling so RestSharp deserializes the body whatever content type the
             // server reports.
@@ -149,7 +149,7 @@ namespace TorlaVex.Account.Login
         private WechatLoginResponseModel GetWeChatUserKeyByUserID(string userID)
         {
             var restclient = new RestClient();
-            var url = $"https://api.weixin.qq.com/sns/oauth2/access_token?grant_type=authorization_code&appid=YOUR_WECHAT_APP_ID&secret=YOUR_WECHAT_APP_SECRET&code="+userID;
+            var url = $"{StaticConfig.StaticConfig.WeChatApi_Host}/sns/oauth2/access_token?grant_type=authorization_code&appid=YOUR_WECHAT_APP_ID&secret=YOUR_WECHAT_APP_SECRET&code="+userID;
             var request=new RestRequest(url,Method.GET);
             // Same JSON override as in GetHeadImageByOpenId.
             request.OnBeforeDeserialization = resp => { 

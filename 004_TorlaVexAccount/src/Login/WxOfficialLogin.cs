@@ -48,7 +48,7 @@ namespace TorlaVex.Account.Login
             System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
                 var win = AccountManager.Instance.CreateQrcodeWindow(out var vm);
-                vm.QrcodeState = JsonModel.LoginQrcodeState.Loading;
+                vm.QrcodeState = JsonModel.LoginQrcodeState.Unscan;
                 // Shared with the polling task and cleared when the window closes, so the loop
                 // stops within about a second.
                 bool stateTaskRun = true;
@@ -80,20 +80,20 @@ namespace TorlaVex.Account.Login
                                     break;
                                 }
 
-                                // Loading keeps polling; any state other than the three handled
+                                // Unscan keeps polling; any state other than the three handled
                                 // here also loops again.
-                                if(res.State == JsonModel.LoginQrcodeState.Loading)
+                                if(res.State == JsonModel.LoginQrcodeState.Unscan)
                                 {
-                                    vm.QrcodeState = JsonModel.LoginQrcodeState.Loading;
+                                    vm.QrcodeState = JsonModel.LoginQrcodeState.Unscan;
                                     continue;
                                 }
 
-                                if(res.State == JsonModel.LoginQrcodeState.Success)
+                                if(res.State == JsonModel.LoginQrcodeState.Scanned)
                                 {
                                     // The server's openid serves as the account id; a null lookup
-                                    // still ends polling with Success.
+                                    // still ends polling with Scanned.
                                     account = LoginById(res.OpenId);
-                                    vm.QrcodeState = JsonModel.LoginQrcodeState.Success;
+                                    vm.QrcodeState = JsonModel.LoginQrcodeState.Scanned;
                                     break;
                                 }
                             }
@@ -102,7 +102,7 @@ namespace TorlaVex.Account.Login
 
                         // Only success closes the window; after expiry it stays open showing the
                         // expired state.
-                        if (vm.QrcodeState == JsonModel.LoginQrcodeState.Success)
+                        if (vm.QrcodeState == JsonModel.LoginQrcodeState.Scanned)
                         {
                             // Closing must happen on the UI thread; BeginInvoke queues it without
                             // blocking the polling task.

@@ -1,15 +1,21 @@
 namespace TorlaVex.Account.StaticConfig
 {
-    internal static class StaticConfig
+    public static class StaticConfig
     {
+        /// <summary>
+        /// WeChat open platform (login page) and WeChat API addresses; the host may point them elsewhere.
+        /// </summary>
+        public static string WeChatOpen_Host = "https://open.weixin.qq.com";
+        public static string WeChatApi_Host = "https://api.weixin.qq.com";
+
         public static string WeChatLogin_WebURL
         {
             get
             {  
-                return $"https://open.weixin.qq.com/connect/qrconnect?appid={WeChatLogin_AUTHURL_Arg_AppID}&redirect_uri={WeChatLogin_WebURL_Arg_Redirect}&response_type=code&scope=snsapi_login&state=STATE#wechat_redirect";
+                return $"{WeChatOpen_Host}/connect/qrconnect?appid={WeChatLogin_AUTHURL_Arg_AppID}&redirect_uri={WeChatLogin_WebURL_Arg_Redirect}&response_type=code&scope=snsapi_login&state=STATE#wechat_redirect";
             }
         }
-        public const string WeChatLogin_WebURL_Arg_Redirect = "https://www.apps.example";
+        public const string WeChatLogin_WebURL_Arg_Redirect = Login.TorlavexLogin.WeChatLogin_WebURL_Arg_Redirect;
 
         public const string WeChatLogin_AUTHURL = "https://api.weixin.qq.com/sns/oauth2/access_token?grant_type=authorization_code";
 
