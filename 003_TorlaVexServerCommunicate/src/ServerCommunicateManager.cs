@@ -480,8 +480,7 @@ namespace TorlaVex.ServerCommunicate
 
         /// <summary>
         /// Uses the same endpoint and mapping as GetTorlavexAccountById, keyed by device id through
-        /// GetDeviceUserInfoModel, but a reply that IsResponseOK does not accept throws
-        /// ArgumentException here instead of returning null.
+        /// GetDeviceUserInfoModel; a reply that IsResponseOK does not accept returns null.
         /// </summary>
         public AccountModel GetTorlavexAccountByDeviceId(string deviceId)
         {
@@ -517,7 +516,7 @@ namespace TorlaVex.ServerCommunicate
                 }
                 else
                 {
-                    throw new ArgumentException($"invalid account category ");
+                    return null;
                 }
             }
             else
