@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json;
+using TorlaVex.Account;
+using TorlaVex.Account.Model;
+using TorlaVex.Common.Enums;
+using TorlaVex.ServerCommunicate;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// 004 AccountManager's jobs that need no window, through its public entry, against stubs/Server
+    /// and the BRILEZO2 stand-in. Each test starts the manager for a package name of its own, so
+    /// each has its own cache file.
+    /// </summary>
+    public class AccountTests : IDisposable
+    {
+        // Mono has no WPF; AccountManager names a WPF window type (see stubs/WpfOnMono).
+        static AccountTests() => WpfOnMono.StandIn.Install();
+
+        private readonly string package = "tests.account." + Guid.NewGuid().ToString("N");
+        private readonly List<LoginStatus> statuses = new List<LoginStatus>();
+
+        private string CacheFile => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create),
+            "TorlaVexCacheData", package, "torlavex.dat");
+
+        private AccountManager Start()
+        {
+            ServerCommunicateManager.Release_Lantanex_GetUserInfo_URL = Stub.Url + "/appPay/api/user/info/threePartiesLogin";
+            ServerCommunicateManager.Release_Lantanex_ReduceUseCount_URL = Stub.Url + "/appPay/api/user/info/reduceUseNumber";
+            ServerCommunicateManager.EvritraIDUri = Stub.Url + "/cloud-intermodal-core/api/v1/oauth/token";
+            TorlaVex.Account.StaticConfig.StaticConfig.WeChatApi_Host = Stub.Url;
+            AccountManager.Initialize("2021000000000000", package, "salt", "1001", "2002", "key", "1.0.0");
+            AccountManager.Instance.LoginStatusChanged += (s, e) => statuses.Add(e.LoginStatus);
+            return AccountManager.Instance;
+        }
+
+        /// <summary>What an earlier run left: the Base64 JSON cache of a signed-in account.</summary>
+        private void WriteCache(AccountCategory loginType, DateTime cacheTime, string id = "wx-cached")
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(CacheFile));
+            var json = JsonConvert.SerializeObject(new AccountInfo { Id = id, UserName = "u-cached", LoginType = loginType, CacheTime = cacheTime, Token = "cached-token" });
+            File.WriteAllText(CacheFile, Convert.ToBase64String(Encoding.UTF8.GetBytes(json)));
+        }
+
+        private AccountInfo ReadCache() =>
+            JsonConvert.DeserializeObject<AccountInfo>(Encoding.UTF8.GetString(Convert.FromBase64String(File.ReadAllText(CacheFile))));
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            for (var i = 0; i < 100 && !condition(); i++) Thread.Sleep(100);
+            Assert.True(condition());
+        }
+
+        public void Dispose()
+        {
+            var dir = Path.GetDirectoryName(CacheFile);
+            if (Directory.Exists(dir)) Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void AutoSignInTakesTheCachedAccountThenRefreshesItFromTheServer()
+        {
+            WriteCache(AccountCategory.Wechat, DateTime.Now.AddDays(-2));
+            var manager = Start();
+
+            Assert.True(manager.LoginByAuto());
+            Assert.Equal(LoginStatus.LoginSuccess, manager.LoginStatus);
+            Assert.Equal("wx-cached", manager.CurrentAccount.Id);
+            WaitFor(() => manager.CurrentAccount.Token != "cached-token");
+            WaitFor(() => ReadCache().Token == manager.CurrentAccount.Token);
+            Assert.False(manager.CurrentAccount.IsVip);
+            Assert.Equal(new[] { LoginStatus.LoginSuccess }, statuses);
+        }
+
+        [Fact]
+        public void AutoSignInWithoutAUsableCacheFails()
+        {
+            var manager = Start();
+            Assert.False(manager.LoginByAuto());
+            Assert.Equal(LoginStatus.LoginError, manager.LoginStatus);
+
+            WriteCache(AccountCategory.Wechat, DateTime.Now.AddDays(-8));
+            Assert.False(manager.LoginByAuto());
+            Assert.Equal(LoginStatus.LoginError, manager.LoginStatus);
+        }
+
+        [Fact]
+        public void MicrosoftStoreSignInIsTheLocalUserWithoutVipAndIsNotCached()
+        {
+            var manager = Start();
+
+            Assert.True(manager.LoginByManual(AccountCategory.google).Result);
+            Assert.Equal(LoginStatus.LoginSuccess, manager.LoginStatus);
+            Assert.Equal(Environment.UserName, manager.CurrentAccount.UserName);
+            Assert.False(manager.CurrentAccount.IsVip);
+            Assert.True(manager.RefreshCurrentAccountWithoutNotify().Result);
+            Assert.False(File.Exists(CacheFile));
+        }
+
+        [Fact]
+        public void DeviceIdSignInUsesTheSdkDeviceId()
+        {
+            var manager = Start();
+            var deviceId = manager.GetDeviceId(AccountCategory.Evritra);
+            Assert.False(string.IsNullOrEmpty(deviceId));
+
+            Assert.True(manager.LoginByDeviceId(AccountCategory.Evritra).Result);
+            Assert.Equal(LoginStatus.LoginSuccess, manager.LoginStatus);
+            Assert.Equal(deviceId, manager.CurrentAccount.Id);
+            Assert.False(string.IsNullOrEmpty(manager.CurrentAccount.UserName));
+            Assert.False(manager.CurrentAccount.IsVip);
+        }
+
+        [Fact]
+        public void RefusedDeviceIdSignInEndsInLoginError()
+        {
+            var manager = Start();
+            ServerCommunicateManager.Release_Lantanex_GetUserInfo_URL = Stub.Url + "/refused";
+
+            Assert.False(manager.LoginByDeviceId(AccountCategory.Evritra).Result);
+            Assert.Equal(new[] { LoginStatus.LogingIn, LoginStatus.LoginError }, statuses);
+        }
+
+        [Fact]
+        public void RefreshAsksTheServerAgainAndKeepsTheCache()
+        {
+            WriteCache(AccountCategory.Wechat, DateTime.Now);
+            var manager = Start();
+            manager.LoginByAuto();
+            WaitFor(() => manager.CurrentAccount.Token != "cached-token");
+            statuses.Clear();
+            File.Delete(CacheFile);
+
+            Assert.True(manager.RefreshCurrentAccount().Result);
+            Assert.Equal(new[] { LoginStatus.LogingIn, LoginStatus.LoginSuccess }, statuses);
+            Assert.Equal(manager.CurrentAccount.Token, ReadCache().Token);
+        }
+
+        [Fact]
+        public void EveryCachedLoginTypeFindsItsProviderForRefreshAndLogout()
+        {
+            foreach (var loginType in new[] { AccountCategory.Wechat, AccountCategory.Torlavex, AccountCategory.WechatOfficial })
+            {
+                WriteCache(loginType, DateTime.Now);
+                var manager = Start();
+                manager.LoginByAuto();
+                WaitFor(() => manager.CurrentAccount.Token != "cached-token");
+
+                Assert.True(manager.RefreshCurrentAccount().Result, loginType.ToString());
+                manager.Logout();
+                Assert.Equal(LoginStatus.LoginError, manager.LoginStatus);
+            }
+        }
+
+        [Fact]
+        public void LogoutForgetsTheAccountAndItsCache()
+        {
+            WriteCache(AccountCategory.Wechat, DateTime.Now);
+            var manager = Start();
+            manager.LoginByAuto();
+            WaitFor(() => manager.CurrentAccount.Token != "cached-token");
+
+            manager.Logout();
+            Assert.Equal(LoginStatus.LoginError, manager.LoginStatus);
+            Assert.Equal("0", manager.CurrentAccount.Id);
+            Assert.False(manager.CurrentAccount.IsVip);
+            Assert.False(File.Exists(CacheFile));
+        }
+
+        [Fact]
+        public void ReduceFunctionUseNumberTakesTheServersNewCounts()
+        {
+            WriteCache(AccountCategory.Wechat, DateTime.Now);
+            var manager = Start();
+            manager.LoginByAuto();
+            WaitFor(() => manager.CurrentAccount.Token != "cached-token");
+
+            Assert.True(manager.ReduceFunctionUseNumber("0610", manager.CurrentAccount.Token).Result);
+            Assert.NotNull(manager.CurrentAccount.Functions);
+            Assert.Equal(manager.CurrentAccount.Functions.Length, ReadCache().Functions.Length);
+        }
+    }
+}
