@@ -24,6 +24,7 @@ namespace Tests
         static AccountTests() => WpfOnMono.StandIn.Install();
 
         private readonly string package = "tests.account." + Guid.NewGuid().ToString("N");
+        private string CachedId => "wx-" + package;
         private readonly List<LoginStatus> statuses = new List<LoginStatus>();
 
         private string CacheFile => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create),
@@ -41,10 +42,10 @@ namespace Tests
         }
 
         /// <summary>What an earlier run left: the Base64 JSON cache of a signed-in account.</summary>
-        private void WriteCache(AccountCategory loginType, DateTime cacheTime, string id = "wx-cached")
+        private void WriteCache(AccountCategory loginType, DateTime cacheTime)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(CacheFile));
-            var json = JsonConvert.SerializeObject(new AccountInfo { Id = id, UserName = "u-cached", LoginType = loginType, CacheTime = cacheTime, Token = "cached-token" });
+            var json = JsonConvert.SerializeObject(new AccountInfo { Id = CachedId, UserName = "u-cached", LoginType = loginType, CacheTime = cacheTime, Token = "cached-token" });
             File.WriteAllText(CacheFile, Convert.ToBase64String(Encoding.UTF8.GetBytes(json)));
         }
 
@@ -71,11 +72,11 @@ namespace Tests
 
             Assert.True(manager.LoginByAuto());
             Assert.Equal(LoginStatus.LoginSuccess, manager.LoginStatus);
-            Assert.Equal("wx-cached", manager.CurrentAccount.Id);
+            Assert.Equal(CachedId, manager.CurrentAccount.Id);
             WaitFor(() => manager.CurrentAccount.Token != "cached-token");
             WaitFor(() => ReadCache().Token == manager.CurrentAccount.Token);
             Assert.False(manager.CurrentAccount.IsVip);
-            Assert.Equal(new[] { LoginStatus.LoginSuccess }, statuses);
+            Assert.Equal("LoginSuccess", string.Join(",", statuses));
         }
 
         [Fact]
@@ -124,7 +125,7 @@ namespace Tests
             ServerCommunicateManager.Release_Lantanex_GetUserInfo_URL = Stub.Url + "/refused";
 
             Assert.False(manager.LoginByDeviceId(AccountCategory.Evritra).Result);
-            Assert.Equal(new[] { LoginStatus.LogingIn, LoginStatus.LoginError }, statuses);
+            Assert.Equal("LogingIn,LoginError", string.Join(",", statuses));
         }
 
         [Fact]
@@ -136,10 +137,13 @@ namespace Tests
             WaitFor(() => manager.CurrentAccount.Token != "cached-token");
             statuses.Clear();
             File.Delete(CacheFile);
+            lock (Stub.Server.TorlaVexPaidUsers) Stub.Server.TorlaVexPaidUsers.Add("tv-WX-" + CachedId);
 
             Assert.True(manager.RefreshCurrentAccount().Result);
-            Assert.Equal(new[] { LoginStatus.LogingIn, LoginStatus.LoginSuccess }, statuses);
-            Assert.Equal(manager.CurrentAccount.Token, ReadCache().Token);
+            Assert.Equal("LogingIn,LoginSuccess", string.Join(",", statuses));
+            Assert.True(manager.CurrentAccount.IsVip);
+            Assert.True(manager.CurrentAccount.VipExpired > DateTime.Now);
+            Assert.True(ReadCache().IsVip);
         }
 
         [Fact]
@@ -182,8 +186,10 @@ namespace Tests
             WaitFor(() => manager.CurrentAccount.Token != "cached-token");
 
             Assert.True(manager.ReduceFunctionUseNumber("0610", manager.CurrentAccount.Token).Result);
-            Assert.NotNull(manager.CurrentAccount.Functions);
-            Assert.Equal(manager.CurrentAccount.Functions.Length, ReadCache().Functions.Length);
+            Assert.True(manager.ReduceFunctionUseNumber("0610", manager.CurrentAccount.Token).Result);
+            var left = Stub.Server.TorlaVexStartUses - 2;
+            Assert.Equal(left, manager.CurrentAccount.Functions.Single(f => f.FunctionId == "0610").UseNumber);
+            Assert.Equal(left, ReadCache().Functions.Single(f => f.FunctionId == "0610").UseNumber);
         }
     }
 }

@@ -13,5 +13,5 @@ namespace TorlaVex.Account.EvritraChannel
     /// 登出回调
     /// </summary>
     /// <param name="errorInfo"></param>
-    internal delegate void BRILEZO_LOGOUT_CALLBACK([Out] int errorInfo);
+    internal delegate void BRILEZO_LOGOUT_CALLBACK(int errorInfo);
 }
