@@ -1,0 +1,130 @@
+/*
+ * The TorlaVex screens' analytics events, sent through 006's TorlaVexHelp (which queues them for
+ * upload). The host starts 006 itself; a purchase reported before that is dropped by 006. The
+ * source of the last opened VIP page is kept and sent as the purchase source. Reporting never
+ * throws into the caller.
+ */
+using NetPowAnalysisMain.TorlaVexAnsay;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TorlaVex.Common.Enums;
+using static NetPowAnalysisMain.MsgModels.PurchaseEventParamModel;
+
+namespace TorlaVex.AnalysisReport
+{
+    public static class AnalysisReportHelper
+    {
+        /// <summary>
+        /// 最近一次打开会员页的来源，作为购买来源上报（null 时 006 记为直接购买）
+        /// </summary>
+        private static string purchaseSource;
+
+        /// <summary>
+        /// 登录成功
+        /// </summary>
+        public static void Report_LoginState()
+        {
+            Report(() => TorlaVexHelp.LoginStatueReport("登录成功"));
+        }
+
+        /// <summary>
+        /// 点击登录
+        /// </summary>
+        public static void Report_ClickLogin()
+        {
+            Report(() => TorlaVexHelp.LoginStatueReport("点击登录"));
+        }
+
+        /// <summary>
+        /// 点击退出登录
+        /// </summary>
+        public static void Report_ClickLoginOut()
+        {
+            Report(() => TorlaVexHelp.Instance.SendCustonPointsByButton("退出登录", "成功"));
+        }
+
+        /// <summary>
+        /// 刷新账户信息
+        /// </summary>
+        public static void Report_RefreshCurrentAccount()
+        {
+            Report(() => TorlaVexHelp.Instance.SendCustonPointsByButton("刷新账户信息", "成功"));
+        }
+
+        /// <summary>
+        /// 弹出个人信息窗
+        /// </summary>
+        public static void Report_UserInfoPopup()
+        {
+            Report(() => TorlaVexHelp.Instance.SendCustonPointsByButton("个人信息弹窗", "成功"));
+        }
+
+        /// <summary>
+        /// 打开会员页
+        /// </summary>
+        /// <param name="source">打开来源</param>
+        public static void Report_OpenVipPage(string source)
+        {
+            purchaseSource = source;
+            Report(() => TorlaVexHelp.SendFunctionCustonPointsReport("打开会员页", source));
+        }
+
+        /// <summary>
+        /// 自定义事件，键为 Location、ActionType、EventStatus、FailReason
+        /// </summary>
+        public static void Report_CustomEvent(string eventName, params KeyValuePair<string, string>[] keyValues)
+        {
+            string Value(string key) => keyValues.LastOrDefault(v => v.Key == key).Value ?? "";
+            Report(() => TorlaVexHelp.SendFunctionCustonPointsReport(eventName, Value("Location"), Value("ActionType"), Value("EventStatus"), Value("FailReason")));
+        }
+
+        public static KeyValuePair<string, string> AddKeyValue(string key, string value)
+        {
+            return new KeyValuePair<string, string>(key, value);
+        }
+
+        /// <summary>
+        /// 购买会员
+        /// </summary>
+        /// <param name="category">会员类型</param>
+        /// <param name="amount">金额（分）</param>
+        /// <param name="unit">币种</param>
+        /// <param name="channel">渠道</param>
+        /// <param name="orderNo">订单号</param>
+        /// <param name="suc">是否成功</param>
+        public static void Report_VipBuy(PrivilegeCategory category, int amount, string unit, string channel, string orderNo, bool suc = true)
+        {
+            Report(() => TorlaVexHelp.ReportPurchase(ToPurchaseCategory(category), amount, unit, channel, orderNo, suc, purchaseSource));
+        }
+
+        /// <summary>
+        /// 会员时长转为 006 的购买类型；时长不明的为 unknow
+        /// </summary>
+        internal static PurchaseCategory ToPurchaseCategory(PrivilegeCategory category)
+        {
+            if (category == PrivilegeCategory._1week)
+                return PurchaseCategory.one_week;
+            if (category == PrivilegeCategory._1month || category == PrivilegeCategory.Month || category == PrivilegeCategory.MonthlyVip)
+                return PurchaseCategory.one_month;
+            if (category == PrivilegeCategory._3month || category == PrivilegeCategory.Quarter || category == PrivilegeCategory.QuarterlyVip)
+                return PurchaseCategory.three_month;
+            if (category == PrivilegeCategory._12month || category == PrivilegeCategory.Year)
+                return PurchaseCategory.one_year;
+            if (category == PrivilegeCategory.Life || category == PrivilegeCategory.EasyGoForever)
+                return PurchaseCategory.permanent;
+            return PurchaseCategory.unknow;
+        }
+
+        internal static void Report(Action report)
+        {
+            try
+            {
+                report();
+            }
+            catch (Exception)
+            {
+            }
+        }
+    }
+}
