@@ -103,17 +103,26 @@ namespace TorlaVex.AnalysisReport
         /// </summary>
         internal static PurchaseCategory ToPurchaseCategory(PrivilegeCategory category)
         {
-            if (category == PrivilegeCategory._1week)
-                return PurchaseCategory.one_week;
-            if (category == PrivilegeCategory._1month || category == PrivilegeCategory.Month || category == PrivilegeCategory.MonthlyVip)
-                return PurchaseCategory.one_month;
-            if (category == PrivilegeCategory._3month || category == PrivilegeCategory.Quarter || category == PrivilegeCategory.QuarterlyVip)
-                return PurchaseCategory.three_month;
-            if (category == PrivilegeCategory._12month || category == PrivilegeCategory.Year)
-                return PurchaseCategory.one_year;
-            if (category == PrivilegeCategory.Life || category == PrivilegeCategory.EasyGoForever)
-                return PurchaseCategory.permanent;
-            return PurchaseCategory.unknow;
+            switch (category)
+            {
+                case PrivilegeCategory._1week:
+                    return PurchaseCategory.one_week;
+                case PrivilegeCategory._1month:
+                case PrivilegeCategory.MonthlyVip:
+                case PrivilegeCategory.Vip:
+                    return PurchaseCategory.one_month;
+                case PrivilegeCategory._3month:
+                case PrivilegeCategory.QuarterlyVip:
+                    return PurchaseCategory.three_month;
+                case PrivilegeCategory._12month:
+                case PrivilegeCategory.ToolAdvanced:
+                    return PurchaseCategory.one_year;
+                case PrivilegeCategory.EasyGoForever:
+                case PrivilegeCategory.ProHD4k:
+                    return PurchaseCategory.permanent;
+                default:
+                    return PurchaseCategory.unknow;
+            }
         }
 
         internal static void Report(Action report)

@@ -75,9 +75,10 @@ namespace TorlaVex.Payment
         public Task<QRcodeModel> BuyPrivileges(PrivilegeItem item, string accountId, string token, AccountCategory category, DataServicesPlatform channel, DateTime firstInstallDateTime, DateTime updateDateTime)
         {
             string time = GetOrderTime(firstInstallDateTime, updateDateTime);
+            string title = GetOrderTitle(item, channel);
             return Task.Run(() => category == AccountCategory.Evritra
-                ? scm.PurchaseEvritraAccount(accountId, token, item.FunctionId, item.DiscountPrice, item.OriginalPrice.ToString(), item.Description, GetVipLength(item.Category), time)
-                : scm.PurchaseTorlavexAccount(accountId, item.DiscountPrice, item.Description, GetVipLength(item.Category), time, category));
+                ? scm.PurchaseEvritraAccount(accountId, token, item.FunctionId, item.DiscountPrice, item.OriginalPrice.ToString(), title, GetVipLength(item.Category), time)
+                : scm.PurchaseTorlavexAccount(accountId, item.DiscountPrice, title, GetVipLength(item.Category), time, category));
         }
 
         /// <summary>
@@ -97,7 +98,7 @@ namespace TorlaVex.Payment
         public int PopUpLyPay(IntPtr hwnd, PrivilegeItem item, string evritraId, string evritraToken, DataServicesPlatform channel, DateTime firstInstallDateTime, DateTime updateDateTime, Action<bool, string, PrivilegeItem> callback)
         {
             string orderNo = NewOrderNo();
-            return scm.PopUpLyPay(orderNo, evritraId, evritraToken, item.FunctionId, item.DiscountPrice, item.OriginalPrice.ToString(), item.Description,
+            return scm.PopUpLyPay(orderNo, evritraId, evritraToken, item.FunctionId, item.DiscountPrice, item.OriginalPrice.ToString(), GetOrderTitle(item, channel),
                 GetVipLength(item.Category), GetOrderTime(firstInstallDateTime, updateDateTime), hwnd, GetLyPayCallback(orderNo, item, callback));
         }
 
@@ -107,7 +108,7 @@ namespace TorlaVex.Payment
         public int PopUpLyPayNoAccountSigning(IntPtr hwnd, PrivilegeItem item, string accountId, string token, DataServicesPlatform channel, DateTime firstInstallDateTime, DateTime updateDateTime, Action<bool, string, PrivilegeItem> callback)
         {
             string orderNo = NewOrderNo();
-            return scm.PopUpLyPayNoAccountSigning(orderNo, accountId, token, item.FunctionId, item.DiscountPrice, item.OriginalPrice.ToString(), item.Description,
+            return scm.PopUpLyPayNoAccountSigning(orderNo, accountId, token, item.FunctionId, item.DiscountPrice, item.OriginalPrice.ToString(), GetOrderTitle(item, channel),
                 GetVipLength(item.Category), GetOrderTime(firstInstallDateTime, updateDateTime), hwnd, GetLyPayCallback(orderNo, item, callback));
         }
 
@@ -137,6 +138,14 @@ namespace TorlaVex.Payment
         }
 
         /// <summary>
+        /// 订单标题：权益描述加渠道后缀
+        /// </summary>
+        private static string GetOrderTitle(PrivilegeItem item, DataServicesPlatform channel)
+        {
+            return item.Description + "-" + channel.GetPaymentSuffix();
+        }
+
+        /// <summary>
         /// 安装时间与更新时间，格式同 UploadOrder 的 body
         /// </summary>
         private static string GetOrderTime(DateTime firstInstallDateTime, DateTime updateDateTime)
@@ -145,21 +154,30 @@ namespace TorlaVex.Payment
         }
 
         /// <summary>
-        /// 会员时长码（服务端 buyCount）：周 7、月 1、季 3、年 12、永久 13，其余 0
+        /// 会员时长码（服务端 buyCount）：周 7、月 1、季 3、年 12、永久 13，其余 0；Vip、ToolAdvanced、ProHD4k 同 360 订单的 1、12、13
         /// </summary>
         private static int GetVipLength(PrivilegeCategory category)
         {
-            if (category == PrivilegeCategory._1week)
-                return 7;
-            if (category == PrivilegeCategory._1month || category == PrivilegeCategory.Month || category == PrivilegeCategory.MonthlyVip)
-                return 1;
-            if (category == PrivilegeCategory._3month || category == PrivilegeCategory.Quarter || category == PrivilegeCategory.QuarterlyVip)
-                return 3;
-            if (category == PrivilegeCategory._12month || category == PrivilegeCategory.Year)
-                return 12;
-            if (category == PrivilegeCategory.Life || category == PrivilegeCategory.EasyGoForever)
-                return 13;
-            return 0;
+            switch (category)
+            {
+                case PrivilegeCategory._1week:
+                    return 7;
+                case PrivilegeCategory._1month:
+                case PrivilegeCategory.MonthlyVip:
+                case PrivilegeCategory.Vip:
+                    return 1;
+                case PrivilegeCategory._3month:
+                case PrivilegeCategory.QuarterlyVip:
+                    return 3;
+                case PrivilegeCategory._12month:
+                case PrivilegeCategory.ToolAdvanced:
+                    return 12;
+                case PrivilegeCategory.EasyGoForever:
+                case PrivilegeCategory.ProHD4k:
+                    return 13;
+                default:
+                    return 0;
+            }
         }
     }
 }
