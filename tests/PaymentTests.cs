@@ -4,7 +4,6 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using TorlaVex.AnalysisReport;
@@ -26,22 +25,86 @@ namespace Tests
     /// </summary>
     public class PaymentTests
     {
-        /// <summary>Points every address 003 names at the stub server and starts PaymentManager as PayHelper does.</summary>
+        /// <summary>Points every address 003 names at the stub server (as 003's tests do) and starts PaymentManager as PayHelper does.</summary>
         private static PaymentManager Start()
         {
-            foreach (var field in typeof(ServerCommunicateManager).GetFields().Concat(typeof(QRcodeModel).GetFields())
-                .Where(f => f.IsStatic && f.FieldType == typeof(string) && ((string)f.GetValue(null) ?? "").StartsWith("https://")))
-            {
-                field.SetValue(null, Regex.Replace((string)field.GetValue(null), "^https://[^/]+", Stub.Url));
-            }
-            PaymentManager.Initialize("aliApp", "com.test.payment", "salt", "1001", "2002", "", "1.0.0");
+            ServerCommunicateTests.Manager();
+            PaymentManager.Initialize("ali-app", "com.torlavex.test", "salt", "1001", "2002", ServerCommunicateManager.EvritraKey, "1.0.0");
             return PaymentManager.Instance;
         }
 
         private static PrivilegeItem Item(PrivilegeCategory category = PrivilegeCategory._1month) => new PrivilegeItem
         {
-            Category = category, Description = "会员", Discount = 1, Unit = "CNY", OriginalPrice = 19.9, FunctionId = "0610", PurchaseType = "subscribe"
+            Category = category, Description = "Vip", Discount = 1, Unit = "CNY", OriginalPrice = 19.9, FunctionId = "0610", PurchaseType = "subscribe"
         };
+
+        [Fact]
+        public async Task GetPrivileges_GivesThePlansWithTheirDiscountPrice()
+        {
+            var plans = await Start().GetPrivileges(new[] { "0610", "0611", "0612" });
+            Assert.Equal(new[] { "0610", "0611", "0612" }, plans.Select(p => p.FunctionId).ToArray());
+            Assert.Equal(new[] { PrivilegeCategory._1month, PrivilegeCategory._3month, PrivilegeCategory._12month }, plans.Select(p => p.Category).ToArray());
+            // The server's discount is a multiplier: 19.9 at 0.8 is 15.92.
+            Assert.Equal(15.92, plans[0].DiscountPrice, 6);
+            Assert.Equal("CNY", plans[0].Unit);
+        }
+
+        [Fact]
+        public async Task BuyPrivileges_QrForWeChatAlipayAndVendor_StaysUnpaid()
+        {
+            var pm = Start();
+            var user = "tv-" + Guid.NewGuid().ToString("N");
+            foreach (var category in new[] { AccountCategory.WeChat, AccountCategory.AliPay, AccountCategory.Evritra })
+            {
+                var qr = await pm.BuyPrivileges(Item(PrivilegeCategory.QuarterlyVip), user, "token-" + user, category, DataServicesPlatform.putao,
+                    new DateTime(2024, 1, 2, 3, 4, 5), new DateTime(2024, 2, 3, 4, 5, 6));
+                Assert.StartsWith(Stub.Url + "/", qr.QRcode);
+                Assert.Equal(1990, qr.Price);
+                await qr.UpdateStatusAsync();
+                Assert.Equal(TradeStatus.NotPay, qr.TradeStatus);
+            }
+            // The vendor order carries the plan length code, the channel suffix and the install and update times.
+            var body = Stub.Server.TorlaVexLastBody["/appPay/api/evritra/order/trade"];
+            Assert.Contains("\"vipLength\":3", body);
+            Assert.Contains("\"productName\":\"Vip-putao\"", body);
+            Assert.Contains("2024-01-02 03:04:05-2024-02-03 04:05:06", body);
+        }
+
+        [Fact]
+        public void PopUpLyPay_BothWindowsReachTheNativeStandInAndCallBackNotPaid()
+        {
+            var pm = Start();
+            var item = Item();
+            var calls = new List<Tuple<bool, string, PrivilegeItem>>();
+            Action<bool, string, PrivilegeItem> callback = (paid, orderNo, privilege) => { lock (calls) calls.Add(Tuple.Create(paid, orderNo, privilege)); };
+            Assert.Equal(0, pm.PopUpLyPay(IntPtr.Zero, item, "ev-1", "tok", DataServicesPlatform.Evritra, DateTime.Now, DateTime.Now, callback));
+            Assert.Equal(0, pm.PopUpLyPayNoAccountSigning(IntPtr.Zero, item, "ev-1", "tok", DataServicesPlatform.Evritra, DateTime.Now, DateTime.Now, callback));
+            for (int i = 0; i < 50 && calls.Count < 2; i++) Thread.Sleep(100);
+            Assert.Equal(2, calls.Count);
+            foreach (var call in calls)
+            {
+                Assert.False(call.Item1);
+                Assert.Matches("^\\d{21}$", call.Item2);
+                lock (Stub.Server.TorlaVexOrders) Assert.Contains(call.Item2, Stub.Server.TorlaVexOrders);
+                Assert.Same(item, call.Item3);
+            }
+        }
+
+        [Fact]
+        public void UploadOrder_RecordsThe360Order()
+        {
+            var order = "360-" + Guid.NewGuid().ToString("N");
+            Assert.True(Start().UploadOrder("tv-user", order, 5900, "1", "App-Vip-360", DateTime.Now, DateTime.Now));
+            lock (Stub.Server.TorlaVexOrders) Assert.Contains(order, Stub.Server.TorlaVexOrders);
+        }
+
+        [Fact]
+        public async Task BuyPrivileges_MicrosoftStore_AnswersFalse()
+        {
+            var pm = Start();
+            Assert.False(await pm.BuyPrivileges(Item()));
+            Assert.False(await pm.BuyPrivileges(null));
+        }
 
         [Fact]
         public void GetLang_GivesTheTextOfEachKey007Uses()
