@@ -1,0 +1,185 @@
+using CamoryUI;
+using NetPowAnalysisMain;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using TorlaVex.AnalysisReport;
+using TorlaVex.AnalysisReport.Sem;
+using TorlaVex.Common.Enums;
+using TorlaVex.Payment;
+using TorlaVex.Payment.Model;
+using TorlaVex.ServerCommunicate;
+using TorlaVex.ServerCommunicate.CommonModel;
+using TorlaVex.Tool.Enums;
+using TorlaVex.Tool.Utils;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// TorlaVex.Payment, TorlaVex.AnalysisReport, TorlaVex.Tool and CamoryUI as 007 calls them,
+    /// against stubs/Server and the native stand-in.
+    /// </summary>
+    public class PaymentTests
+    {
+        /// <summary>Points every address 003 names at the stub server (as 003's tests do) and starts PaymentManager as PayHelper does.</summary>
+        private static PaymentManager Start()
+        {
+            ServerCommunicateTests.Manager();
+            PaymentManager.Initialize("ali-app", "com.torlavex.test", "salt", "1001", "2002", ServerCommunicateManager.EvritraKey, "1.0.0");
+            return PaymentManager.Instance;
+        }
+
+        private static PrivilegeItem Item(PrivilegeCategory category = PrivilegeCategory._1month) => new PrivilegeItem
+        {
+            Category = category, Description = "Vip", Discount = 1, Unit = "CNY", OriginalPrice = 19.9, FunctionId = "0610", PurchaseType = "subscribe"
+        };
+
+        [Fact]
+        public async Task GetPrivileges_GivesThePlansWithTheirDiscountPrice()
+        {
+            var plans = await Start().GetPrivileges(new[] { "0610", "0611", "0612" });
+            Assert.Equal(new[] { "0610", "0611", "0612" }, plans.Select(p => p.FunctionId).ToArray());
+            Assert.Equal(new[] { PrivilegeCategory._1month, PrivilegeCategory._3month, PrivilegeCategory._12month }, plans.Select(p => p.Category).ToArray());
+            // The server's discount is a multiplier: 19.9 at 0.8 is 15.92.
+            Assert.Equal(15.92, plans[0].DiscountPrice, 6);
+            Assert.Equal("CNY", plans[0].Unit);
+        }
+
+        [Fact]
+        public async Task BuyPrivileges_QrForWeChatAlipayAndVendor_StaysUnpaid()
+        {
+            var pm = Start();
+            var user = "tv-" + Guid.NewGuid().ToString("N");
+            foreach (var category in new[] { AccountCategory.WeChat, AccountCategory.AliPay, AccountCategory.Evritra })
+            {
+                var qr = await pm.BuyPrivileges(Item(PrivilegeCategory.QuarterlyVip), user, "token-" + user, category, DataServicesPlatform.putao,
+                    new DateTime(2024, 1, 2, 3, 4, 5), new DateTime(2024, 2, 3, 4, 5, 6));
+                Assert.StartsWith(Stub.Url + "/", qr.QRcode);
+                Assert.Equal(1990, qr.Price);
+                await qr.UpdateStatusAsync();
+                Assert.Equal(TradeStatus.NotPay, qr.TradeStatus);
+            }
+            // The vendor order carries the plan length code, the channel suffix and the install and update times.
+            var body = Stub.Server.TorlaVexLastBody["/appPay/api/evritra/order/trade"];
+            Assert.Contains("\"vipLength\":3", body);
+            Assert.Contains("\"productName\":\"Vip-putao\"", body);
+            Assert.Contains("2024-01-02 03:04:05-2024-02-03 04:05:06", body);
+        }
+
+        [Fact]
+        public void PopUpLyPay_BothWindowsReachTheNativeStandInAndCallBackNotPaid()
+        {
+            var pm = Start();
+            var item = Item();
+            var calls = new List<Tuple<bool, string, PrivilegeItem>>();
+            Action<bool, string, PrivilegeItem> callback = (paid, orderNo, privilege) => { lock (calls) calls.Add(Tuple.Create(paid, orderNo, privilege)); };
+            Assert.Equal(0, pm.PopUpLyPay(IntPtr.Zero, item, "ev-1", "tok", DataServicesPlatform.Evritra, DateTime.Now, DateTime.Now, callback));
+            Assert.Equal(0, pm.PopUpLyPayNoAccountSigning(IntPtr.Zero, item, "ev-1", "tok", DataServicesPlatform.Evritra, DateTime.Now, DateTime.Now, callback));
+            for (int i = 0; i < 50 && calls.Count < 2; i++) Thread.Sleep(100);
+            Assert.Equal(2, calls.Count);
+            foreach (var call in calls)
+            {
+                Assert.False(call.Item1);
+                Assert.Matches("^\\d{21}$", call.Item2);
+                lock (Stub.Server.TorlaVexOrders) Assert.Contains(call.Item2, Stub.Server.TorlaVexOrders);
+                Assert.Same(item, call.Item3);
+            }
+        }
+
+        [Fact]
+        public void UploadOrder_RecordsThe360Order()
+        {
+            var order = "360-" + Guid.NewGuid().ToString("N");
+            Assert.True(Start().UploadOrder("tv-user", order, 5900, "1", "App-Vip-360", DateTime.Now, DateTime.Now));
+            lock (Stub.Server.TorlaVexOrders) Assert.Contains(order, Stub.Server.TorlaVexOrders);
+        }
+
+        [Fact]
+        public async Task BuyPrivileges_MicrosoftStore_AnswersFalse()
+        {
+            var pm = Start();
+            Assert.False(await pm.BuyPrivileges(Item()));
+            Assert.False(await pm.BuyPrivileges(null));
+        }
+
+        [Fact]
+        public void GetLang_GivesTheTextOfEachKey007Uses()
+        {
+            foreach (var key in new[] { "FreeTimeEx", "NeedVip", "Nopackageavailable", "NoExpiration", "Membersand", "dayswillitexpire", "ClicktoactivateVIP", "PermanentMember", "RenewalOfMembership", "ActivateMembership" })
+            {
+                Assert.NotEqual(key, CUI.GetLang(key));
+                Assert.Equal(CUI.GetLang(key), key.GetLang());
+            }
+            Assert.Equal("永久会员", "PermanentMember".GetLang());
+            Assert.Equal("NoSuchKey", "NoSuchKey".GetLang());
+        }
+
+        /// <summary>Waits for a 006 event, received after the first <paramref name="since"/> events, that matches.</summary>
+        private static JObject WaitEvent(int since, Func<JObject, bool> match)
+        {
+            for (int i = 0; i < 150; i++)
+            {
+                foreach (var e in Stub.Server.AnalyticsSnapshot().Skip(since))
+                {
+                    JObject o;
+                    try { o = JObject.Parse(e); } catch (Exception) { continue; }
+                    if (match(o)) return o;
+                }
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException("no matching event");
+        }
+
+        private static bool Is(JObject o, string en, string key, string value) => (string)o["en"] == en && (string)o["ep"]?[key] == value;
+
+        [Fact]
+        public void AnalysisReportHelper_EveryEventReachesReceiver()
+        {
+            NetPowAnalysisMain.Utils.PostClient.url = Stub.Url;
+            NetPowAnalysisManager.Init("torlavex.test", "putao", new Version(1, 0, 0));
+            var m = Guid.NewGuid().ToString("N");
+            int since = Stub.Server.AnalyticsSnapshot().Count;
+
+            AnalysisReportHelper.Report_LoginState();
+            AnalysisReportHelper.Report_ClickLogin();
+            AnalysisReportHelper.Report_ClickLoginOut();
+            AnalysisReportHelper.Report_RefreshCurrentAccount();
+            AnalysisReportHelper.Report_UserInfoPopup();
+            AnalysisReportHelper.Report_CustomEvent("弹出Vip限制窗", AnalysisReportHelper.AddKeyValue("Location", "loc-" + m));
+            AnalysisReportHelper.Report_OpenVipPage("src-" + m);
+            AnalysisReportHelper.Report_VipBuy(PrivilegeCategory.QuarterlyVip, 5900, "CNY", "putao", "q-" + m);
+            AnalysisReportHelper.Report_VipBuy(PrivilegeCategory.ProHD4k, 100, "CNY", "microsoft", "p-" + m, false);
+            SEMDataReport.SendNewUserPaymentMsg(5900);
+            SEMDataReport.SendDownloaderMsg(SemConvertType.BuyVip, false, "q-" + m);
+
+            WaitEvent(since, o => Is(o, "登录状态", "Location", "登录成功"));
+            WaitEvent(since, o => Is(o, "登录状态", "Location", "点击登录"));
+            foreach (var button in new[] { "退出登录", "刷新账户信息", "个人信息弹窗" })
+                WaitEvent(since, o => Is(o, "按钮点击事件", "Location", button));
+            WaitEvent(since, o => Is(o, "弹出Vip限制窗", "Location", "loc-" + m));
+            WaitEvent(since, o => Is(o, "打开会员页", "Location", "src-" + m));
+            // The purchase carries the plan length as 006's category and the last VIP page's source.
+            var quarter = WaitEvent(since, o => Is(o, "Notification", "purchase_order", "q-" + m));
+            Assert.Equal("three_month", (string)quarter["ep"]["purchase_length"]);
+            Assert.Equal("src-" + m, (string)quarter["ep"]["purchase_source"]);
+            Assert.Equal("success", (string)quarter["ep"]["purchase_state"]);
+            var forever = WaitEvent(since, o => Is(o, "Notification", "purchase_order", "p-" + m));
+            Assert.Equal("permanent", (string)forever["ep"]["purchase_length"]);
+            Assert.Equal("cancel", (string)forever["ep"]["purchase_state"]);
+            WaitEvent(since, o => Is(o, "SEM新用户付费", "ActionType", "5900"));
+            WaitEvent(since, o => Is(o, "SEM转化回传", "Location", "BuyVip") && (string)o["ep"]["ActionType"] == "q-" + m);
+        }
+
+        [Fact]
+        public void DataConversionUtils_NullOrTextGivesZero()
+        {
+            Assert.Equal(0, DataConversionUtils.GetDoubleFromString(null));
+            Assert.Equal(0, DataConversionUtils.GetDoubleFromString("abc"));
+            Assert.Equal(59, DataConversionUtils.GetDoubleFromString("59"));
+        }
+    }
+}
