@@ -38,8 +38,8 @@ namespace Example
             var deviceId = manager.GetDeviceId(AccountCategory.Evritra);
             Console.WriteLine("device id (Evritra SDK): " + deviceId);
             Console.WriteLine("device-id sign-in: " + manager.LoginByDeviceId(AccountCategory.Evritra).Result + Describe(manager));
-            Console.WriteLine("refresh: " + manager.RefreshCurrentAccount().Result + Describe(manager));
             Console.WriteLine("one trial use: " + manager.ReduceFunctionUseNumber("0610", manager.CurrentAccount.Token).Result + Describe(manager));
+            Console.WriteLine("refresh: " + manager.RefreshCurrentAccount().Result + Describe(manager));
             Console.WriteLine("Microsoft Store sign-in: " + manager.LoginByManual(AccountCategory.None).Result + Describe(manager));
             manager.Logout();
             Console.WriteLine("signed out:" + Describe(manager));
