@@ -108,11 +108,9 @@ namespace TorlaVex.AnalysisReport
                 case PrivilegeCategory._1week:
                     return PurchaseCategory.one_week;
                 case PrivilegeCategory._1month:
-                case PrivilegeCategory.MonthlyVip:
                 case PrivilegeCategory.Vip:
                     return PurchaseCategory.one_month;
                 case PrivilegeCategory._3month:
-                case PrivilegeCategory.QuarterlyVip:
                     return PurchaseCategory.three_month;
                 case PrivilegeCategory._12month:
                 case PrivilegeCategory.ToolAdvanced:

@@ -163,11 +163,9 @@ namespace TorlaVex.Payment
                 case PrivilegeCategory._1week:
                     return 7;
                 case PrivilegeCategory._1month:
-                case PrivilegeCategory.MonthlyVip:
                 case PrivilegeCategory.Vip:
                     return 1;
                 case PrivilegeCategory._3month:
-                case PrivilegeCategory.QuarterlyVip:
                     return 3;
                 case PrivilegeCategory._12month:
                 case PrivilegeCategory.ToolAdvanced:
