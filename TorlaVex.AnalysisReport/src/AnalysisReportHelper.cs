@@ -103,24 +103,18 @@ namespace TorlaVex.AnalysisReport
         /// </summary>
         internal static PurchaseCategory ToPurchaseCategory(PrivilegeCategory category)
         {
-            switch (category)
-            {
-                case PrivilegeCategory._1week:
-                    return PurchaseCategory.one_week;
-                case PrivilegeCategory._1month:
-                case PrivilegeCategory.Vip:
-                    return PurchaseCategory.one_month;
-                case PrivilegeCategory._3month:
-                    return PurchaseCategory.three_month;
-                case PrivilegeCategory._12month:
-                case PrivilegeCategory.ToolAdvanced:
-                    return PurchaseCategory.one_year;
-                case PrivilegeCategory.EasyGoForever:
-                case PrivilegeCategory.ProHD4k:
-                    return PurchaseCategory.permanent;
-                default:
-                    return PurchaseCategory.unknow;
-            }
+            // One value per plan length, whichever of its names (_1month, Month, MonthlyVip, ...) is used.
+            if (category == PrivilegeCategory._1week)
+                return PurchaseCategory.one_week;
+            if (category == PrivilegeCategory._1month || category == PrivilegeCategory.Vip)
+                return PurchaseCategory.one_month;
+            if (category == PrivilegeCategory._3month)
+                return PurchaseCategory.three_month;
+            if (category == PrivilegeCategory._12month || category == PrivilegeCategory.ToolAdvanced)
+                return PurchaseCategory.one_year;
+            if (category == PrivilegeCategory.EasyGoForever || category == PrivilegeCategory.ProHD4k)
+                return PurchaseCategory.permanent;
+            return PurchaseCategory.unknow;
         }
 
         internal static void Report(Action report)

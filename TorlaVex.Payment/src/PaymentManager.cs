@@ -158,24 +158,18 @@ namespace TorlaVex.Payment
         /// </summary>
         private static int GetVipLength(PrivilegeCategory category)
         {
-            switch (category)
-            {
-                case PrivilegeCategory._1week:
-                    return 7;
-                case PrivilegeCategory._1month:
-                case PrivilegeCategory.Vip:
-                    return 1;
-                case PrivilegeCategory._3month:
-                    return 3;
-                case PrivilegeCategory._12month:
-                case PrivilegeCategory.ToolAdvanced:
-                    return 12;
-                case PrivilegeCategory.EasyGoForever:
-                case PrivilegeCategory.ProHD4k:
-                    return 13;
-                default:
-                    return 0;
-            }
+            // One value per plan length, whichever of its names (_1month, Month, MonthlyVip, ...) is used.
+            if (category == PrivilegeCategory._1week)
+                return 7;
+            if (category == PrivilegeCategory._1month || category == PrivilegeCategory.Vip)
+                return 1;
+            if (category == PrivilegeCategory._3month)
+                return 3;
+            if (category == PrivilegeCategory._12month || category == PrivilegeCategory.ToolAdvanced)
+                return 12;
+            if (category == PrivilegeCategory.EasyGoForever || category == PrivilegeCategory.ProHD4k)
+                return 13;
+            return 0;
         }
     }
 }
