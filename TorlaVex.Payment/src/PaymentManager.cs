@@ -5,6 +5,7 @@
  * before Instance is read. The server calls block, so the Task members run them on the pool.
  */
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using TorlaVex.Common.Enums;
@@ -23,7 +24,7 @@ namespace TorlaVex.Payment
         /// <summary>
         /// 联想支付回调，持有引用以免本机 SDK 回调前被回收
         /// </summary>
-        private BRILEZO_PAYSTATUS_CALLBACK lyPayCallback;
+        private readonly List<BRILEZO_PAYSTATUS_CALLBACK> lyPayCallbacks = new List<BRILEZO_PAYSTATUS_CALLBACK>();
 
         private PaymentManager(string aliAppId, string packageName, string authKey, string evritraMchId, string evritraAppId, string evritraPrivateKey, string version)
         {
@@ -125,8 +126,12 @@ namespace TorlaVex.Payment
         /// </summary>
         private BRILEZO_PAYSTATUS_CALLBACK GetLyPayCallback(string orderNo, PrivilegeItem item, Action<bool, string, PrivilegeItem> callback)
         {
-            lyPayCallback = (code, orderNum) => callback?.Invoke(code == 0, string.IsNullOrEmpty(orderNum) ? orderNo : orderNum, item);
-            return lyPayCallback;
+            BRILEZO_PAYSTATUS_CALLBACK payCallback = (code, orderNum) => callback?.Invoke(code == 0, string.IsNullOrEmpty(orderNum) ? orderNo : orderNum, item);
+            lock (lyPayCallbacks)
+            {
+                lyPayCallbacks.Add(payCallback);
+            }
+            return payCallback;
         }
 
         /// <summary>
