@@ -22,7 +22,7 @@ namespace TorlaVex.Payment
         private ServerCommunicateManager scm;
 
         /// <summary>
-        /// 联想支付回调，持有引用以免本机 SDK 回调前被回收
+        /// Evritra支付回调，持有引用以免本机 SDK 回调前被回收
         /// </summary>
         private readonly List<BRILEZO_PAYSTATUS_CALLBACK> lyPayCallbacks = new List<BRILEZO_PAYSTATUS_CALLBACK>();
 
@@ -71,7 +71,7 @@ namespace TorlaVex.Payment
         }
 
         /// <summary>
-        /// 扫码购买：微信、支付宝下单，或联想渠道的支付链接；按折后价下单。服务端拒绝时为 null
+        /// 扫码购买：微信、支付宝下单，或Evritra渠道的支付链接；按折后价下单。服务端拒绝时为 null
         /// </summary>
         public Task<QRcodeModel> BuyPrivileges(PrivilegeItem item, string accountId, string token, AccountCategory category, DataServicesPlatform channel, DateTime firstInstallDateTime, DateTime updateDateTime)
         {
@@ -94,7 +94,7 @@ namespace TorlaVex.Payment
         }
 
         /// <summary>
-        /// 唤起联想收银台（用联想账户签名），回调 (是否支付成功, 订单号, 权益)
+        /// 唤起Evritra收银台（用Evritra账户签名），回调 (是否支付成功, 订单号, 权益)
         /// </summary>
         public int PopUpLyPay(IntPtr hwnd, PrivilegeItem item, string evritraId, string evritraToken, DataServicesPlatform channel, DateTime firstInstallDateTime, DateTime updateDateTime, Action<bool, string, PrivilegeItem> callback)
         {
@@ -104,7 +104,7 @@ namespace TorlaVex.Payment
         }
 
         /// <summary>
-        /// 唤起联想收银台（不用联想账户签名），回调 (是否支付成功, 订单号, 权益)
+        /// 唤起Evritra收银台（不用Evritra账户签名），回调 (是否支付成功, 订单号, 权益)
         /// </summary>
         public int PopUpLyPayNoAccountSigning(IntPtr hwnd, PrivilegeItem item, string accountId, string token, DataServicesPlatform channel, DateTime firstInstallDateTime, DateTime updateDateTime, Action<bool, string, PrivilegeItem> callback)
         {
