@@ -16,6 +16,7 @@ namespace Example
             Console.WriteLine("stub server: " + url);
             TorlaVexServer.Run(url);
             TorlaVexAccount.Run(url);
+            TorlaVexPayment.Run(url);
         }
     }
 }
