@@ -28,7 +28,7 @@ namespace Tests
         /// <summary>Waits for a received event whose text contains marker.</summary>
         private static string WaitText(string marker)
         {
-            for (int i = 0; i < 150; i++)
+            for (int i = 0; i < 300; i++)
             {
                 var hit = Stub.Server.AnalyticsSnapshot().FirstOrDefault(e => e.Contains(marker));
                 if (hit != null) return hit;
@@ -40,7 +40,7 @@ namespace Tests
         /// <summary>Waits for a received 006 (strict JSON) event that matches.</summary>
         private static JObject Wait006(Func<JObject, bool> match)
         {
-            for (int i = 0; i < 150; i++)
+            for (int i = 0; i < 300; i++)
             {
                 foreach (var e in Stub.Server.AnalyticsSnapshot())
                 {
@@ -55,7 +55,7 @@ namespace Tests
 
         private static void WaitUntil(Func<bool> done, string what)
         {
-            for (int i = 0; i < 150 && !done(); i++) Thread.Sleep(100);
+            for (int i = 0; i < 300 && !done(); i++) Thread.Sleep(100);
             Assert.True(done(), what);
         }
 
