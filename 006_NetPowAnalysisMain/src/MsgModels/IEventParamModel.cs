@@ -16,7 +16,7 @@ namespace NetPowAnalysisMain.MsgModels
     /// <summary>
     /// A payload read back from storage; it serializes as the same JSON object it was read from.
     /// </summary>
-    public class StoredEventParam : JObject, IEventParamModel
+    internal class StoredEventParam : JObject, IEventParamModel
     {
         public StoredEventParam(JObject other) : base(other)
         {
@@ -27,7 +27,7 @@ namespace NetPowAnalysisMain.MsgModels
     /// Reads an IEventParamModel as a StoredEventParam; null stays null. Writing is left to the
     /// serializer.
     /// </summary>
-    public class StoredEventParamConverter : JsonConverter
+    internal class StoredEventParamConverter : JsonConverter
     {
         public override bool CanWrite => false;
 
