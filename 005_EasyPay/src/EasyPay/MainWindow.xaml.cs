@@ -137,7 +137,7 @@ namespace EasyPay
                 Task.Run(() =>
                 {
                     var json = JsonModel.LantanexJsonModel.GetPriceItemModel(productIds);
-                    var request = new RestSharp.RestRequest("https://pay.camoryapps.example/appPay/api/pay/price/getPrice", RestSharp.Method.POST, RestSharp.DataFormat.Json);
+                    var request = new RestSharp.RestRequest(AccountConfig.OncePriceServerUrl + "pay/price/getPrice", RestSharp.Method.POST, RestSharp.DataFormat.Json);
                     request.AddJsonBody(json);
 
                     var client = new RestSharp.RestClient() { Timeout = 30000 };

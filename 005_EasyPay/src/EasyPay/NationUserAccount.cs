@@ -36,11 +36,11 @@ namespace EasyPay
             {
                 if (LoginType == LoginType.Wechat)
                 {
-                    return string.Format("https://open.weixin.qq.com/connect/qrconnect?appid={0}&redirect_uri={1}&response_type=code&scope=snsapi_login&state=STATE#wechat_redirect", AccountConfig.WeChatLogin_WebURL_Arg_APPID, UrlEncode("https://www.payservice.example"));
+                    return string.Format("{2}?appid={0}&redirect_uri={1}&response_type=code&scope=snsapi_login&state=STATE#wechat_redirect", AccountConfig.WeChatLogin_WebURL_Arg_APPID, UrlEncode(AccountConfig.WeChatRedirectUrl), AccountConfig.WeChatLoginPageUrl);
                 }
                 else
                 {
-                    return string.Format("https://openauth.alipay.com/oauth2/publicAppAuthorize.htm?app_id={0}&scope=auth_user&redirect_uri={1}", AccountConfig.ALILogin_WebURL_Arg_APPID, UrlEncode("https://pay.payservice.example/appPay/api/authorize/callback/alipay"));
+                    return string.Format("{2}?app_id={0}&scope=auth_user&redirect_uri={1}", AccountConfig.ALILogin_WebURL_Arg_APPID, UrlEncode(AccountConfig.PayServerUrl + "authorize/callback/alipay"), AccountConfig.AliLoginPageUrl);
                 }
             }
         }
@@ -84,7 +84,7 @@ namespace EasyPay
             var param = new KeyValuePair<string, string>("appid", AccountConfig.WeChatLogin_WebURL_Arg_APPID)
                 , param2 = new KeyValuePair<string, string>("secret", AccountConfig.WeChatLogin_AUTHURL_Arg_Secret)
                 , param3 = new KeyValuePair<string, string>("code", userID);
-            var request = new RestRequest(AddParamToURL("https://api.weixin.qq.com/sns/oauth2/access_token?grant_type=authorization_code", param, param2, param3), Method.GET);
+            var request = new RestRequest(AddParamToURL(AccountConfig.WeChatApiUrl + "sns/oauth2/access_token?grant_type=authorization_code", param, param2, param3), Method.GET);
             request.OnBeforeDeserialization = resp => { resp.ContentType = "application/json"; };
             var response = restClient.Get<WechatLoginJsonModel>(request);
             UserKey = response.Data.openid;
@@ -127,7 +127,7 @@ namespace EasyPay
                 if (!string.IsNullOrEmpty(accessToken))
                 {
                     var jsonModel = LantanexJsonModel.GetUserTokenLoginModel(accessToken);
-                    var request = new RestRequest("https://pay.payservice.example/appPay/api/user/info/tokenLogin", Method.POST);
+                    var request = new RestRequest(AccountConfig.PayServerUrl + "user/info/tokenLogin", Method.POST);
                     request.AddJsonBody(jsonModel);
                     var response = restClient.Post<LantanexWrapUserInfoJsonModel>(request);
                     if (IsResultOK(response))
@@ -210,11 +210,11 @@ namespace EasyPay
         {
             if (LoginType == LoginType.Wechat)
             {
-                return url.OriginalString.Contains("https://www.payservice.example");
+                return url.OriginalString.Contains(AccountConfig.WeChatRedirectUrl);
             }
             else
             {
-                var result = url.OriginalString.Contains("https://pay.payservice.example");
+                var result = url.OriginalString.Contains(new Uri(AccountConfig.PayServerUrl).GetLeftPart(UriPartial.Authority));
                 if (result && url.AbsolutePath == "/")
                 {
                     InternetSetOption(IntPtr.Zero, 42, IntPtr.Zero, 0);//清除cookies信息
@@ -298,7 +298,7 @@ namespace EasyPay
              {
                  CurrentLPrivilegeStatus = PrivilegeStatus.Loading;
                  var requestJsonModel = LantanexJsonModel.GetPriceItemModel(priceIds);
-                 var request = new RestRequest("https://pay.payservice.example/appPay/api/pay/price/getPrice", Method.POST);
+                 var request = new RestRequest(AccountConfig.PayServerUrl + "pay/price/getPrice", Method.POST);
                  request.AddJsonBody(requestJsonModel);
                  var resp = restClient.Post<LantanexWrapPrivilegeJsonModel>(request);
                  if (IsResultOK(resp))
@@ -418,7 +418,7 @@ namespace EasyPay
 
         protected bool GetUserInfo(LantanexJsonModel lantanexJsonModel)
         {
-            var request = new RestRequest("https://pay.payservice.example/appPay/api/user/info/threePartiesLogin", Method.POST);
+            var request = new RestRequest(AccountConfig.PayServerUrl + "user/info/threePartiesLogin", Method.POST);
             request.AddJsonBody(lantanexJsonModel);
             var response = restClient.Post<LantanexWrapUserInfoJsonModel>(request);
             if (IsResultOK(response))
@@ -516,12 +516,12 @@ namespace EasyPay
                 if (userAccountType == LoginType.Wechat)
                 {
                     requestJsonModel.attach = traker;
-                    url = "https://pay.payservice.example/appPay/api/weixin/order/getQrCode";
+                    url = AccountConfig.PayServerUrl + "weixin/order/getQrCode";
                 }
                 else
                 {
                     requestJsonModel.body = traker;
-                    url = "https://pay.payservice.example/appPay/api/alipay/order/getQrCode";
+                    url = AccountConfig.PayServerUrl + "alipay/order/getQrCode";
                 }
                 var request = new RestRequest(url, Method.POST);
 
@@ -565,12 +565,12 @@ namespace EasyPay
                 if (userAccountType == LoginType.Wechat)
                 {
                     param.attach = traker;
-                    url = "https://pay.payservice.example/appPay/api/weixin/order/getQrCode";
+                    url = AccountConfig.PayServerUrl + "weixin/order/getQrCode";
                 }
                 else
                 {
                     param.body = traker;
-                    url = "https://pay.payservice.example/appPay/api/alipay/order/getQrCode";
+                    url = AccountConfig.PayServerUrl + "alipay/order/getQrCode";
                 }
                 var dic = ObjectToMap(param);
                 Dictionary<string, string>[] keyValues = new Dictionary<string, string>[1];
@@ -708,7 +708,7 @@ namespace EasyPay
             LocalDataFactory.GetLocalDataByCurrentEnv().SetValue("falseName", "");
             LocalDataFactory.GetLocalDataByCurrentEnv().SetValue("UserInfo", null);
             UserInfoConfig.Reload();
-            if (UserInfoConfig.Instance.userInfo != "")
+            if (!string.IsNullOrEmpty(UserInfoConfig.Instance.token))
             {
                 UserInfoConfig.Instance.userInfo = "";
                 UserInfoConfig.Instance.token = "";
@@ -720,7 +720,7 @@ namespace EasyPay
             userKey = null;
             User = null;
             CurrentLoginStatus = LoginStatus.Fail;
-            if (UserAccountHelper.CurrentPlatform == DataServicesPlatform.LY)
+            if (UserAccountHelper.IsEvritraLYMode)
             {
                 LyHelper.BRILEZO_LidLogout();
                 LyUserInfo.Instance.Clear();
@@ -912,7 +912,7 @@ namespace EasyPay
             return await Task.Run(()=> {
 
                 var requestJsonModel = LantanexJsonModel.GetUserTokenLoginModel(accessToken);
-                var request = new RestRequest("https://pay.payservice.example/appPay/api/user/info/getUserOrders", Method.POST);
+                var request = new RestRequest(AccountConfig.PayServerUrl + "user/info/getUserOrders", Method.POST);
                 request.AddJsonBody(requestJsonModel);
                 var response = restClient.Post<UserOrdersModel>(request);
                 if (IsResultOK(response))

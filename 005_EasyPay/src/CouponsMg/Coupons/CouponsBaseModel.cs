@@ -26,10 +26,10 @@ namespace CouponsMg.Coupons
                        + "\\" + AppName;
         public static string ConfigFilePath { get { return CurrentPah + "\\" + ConfigFileName; } }
         public const string ConfigFileName = "Coupons.xml";
-        public const string QiNiuYun_Coupon_EvritraIntermodal = "http://coupons.example/PDFConvert-Coupon-EvritraIntermodal.xml";
-        public const string QiNiuYun_Coupon_EvritraIntermodal_V5_0 = "http://coupons.example/PDFConvert-Coupon-EvritraIntermodal_V5_0.xml";
-        public const string QiNiuYun_Coupon_Other = "http://coupons.example/PDFConvert-Coupon-Other.xml";
-        public const string QiNiuYun_EnterpriseVip_Coupon = "http://coupons.example/PDFConvert-EnterpriseVip-Coupon_V5_0.xml";
+        public static string QiNiuYun_Coupon_EvritraIntermodal = "http://coupons.example/PDFConvert-Coupon-EvritraIntermodal.xml";
+        public static string QiNiuYun_Coupon_EvritraIntermodal_V5_0 = "http://coupons.example/PDFConvert-Coupon-EvritraIntermodal_V5_0.xml";
+        public static string QiNiuYun_Coupon_Other = "http://coupons.example/PDFConvert-Coupon-Other.xml";
+        public static string QiNiuYun_EnterpriseVip_Coupon = "http://coupons.example/PDFConvert-EnterpriseVip-Coupon_V5_0.xml";
 
 
 
@@ -122,7 +122,7 @@ c.ThresholdAmount <= price && c.CanBeShown
         private void Coupons_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "CanBeShown" || e.PropertyName == "CanBePickup" || e.PropertyName == "IsExpired"
-                || e.PropertyName == "IsPickedup")
+                || e.PropertyName == "IsPickedUp")
             {
                 CouponsStatusChanged?.Invoke();
                 Save();
@@ -437,9 +437,10 @@ c.ThresholdAmount <= price && c.CanBeShown
             get { return effectiveDate; }
             set
             {
+                effectiveDate = value;
                 if (CouponDeadline == CouponDeadlineType.FixedTime)
                 {
-                    ExpireDate = DateTime.Now.AddHours((int)EffectivePeriodType);
+                    ExpireDate = value.AddHours((int)EffectivePeriodType);
                 }
                 OnPropertyChanged();
             }
@@ -454,7 +455,7 @@ c.ThresholdAmount <= price && c.CanBeShown
             get { return expireDate; }
             set
             {
-                if (effectiveDate > expireDate)
+                if (effectiveDate > value)
                 {
                     throw new ArgumentOutOfRangeException("优惠券生效日期不能大于失效日期");
                 }

@@ -34,6 +34,7 @@ namespace EasyPay.Config
         static UserInfoConfig()
         {
             ConfigPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "LantanexPDF", "UserInfo.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(ConfigPath));
             Instance = InitialConfig();
         }
 

@@ -28,10 +28,11 @@ namespace EasyPay.Utils
         }
 
         private string PriceConfigContent { get; set; }
+        public static string PriceConfigUrl = "http://scannerfeedback.example/PdfScanner/PdfScanner-VipPrice.json";
         public string Url
         {
             get =>
-                "http://scannerfeedback.example/PdfScanner/PdfScanner-VipPrice.json";
+                PriceConfigUrl;
         }
 
         private GetPriceConfigHelper()
