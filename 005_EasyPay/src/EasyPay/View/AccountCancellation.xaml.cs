@@ -39,7 +39,11 @@ namespace EasyPay.View
 
         private void DoCancellation()
         {
-            
+            // The account's session ends here; the dialog closes with a confirmed result.
+            UserAccountHelper.DefaultAccount.UserLogoutAsync();
+            var viewModel = (AccountCancellationViewModel)this.DataContext;
+            viewModel.Result = true;
+            viewModel.CloseAction?.Invoke();
         }
     }
 }

@@ -97,7 +97,7 @@ namespace EasyPay.View
             regionDict = null;
             try
             {
-                var info = Application.GetResourceStream(new Uri($@"Resources/Globalization/{name}.txt", UriKind.Relative));
+                var info = Application.GetResourceStream(new Uri($@"/EasyPay;component/Resources/Globalization/{name}.txt", UriKind.Relative));
                 regionDict = new Dictionary<string, string>();
                 var reader = new System.IO.StreamReader(info.Stream);
                 while (!reader.EndOfStream)

@@ -1,0 +1,41 @@
+/*
+ * The view model of the retention popup UserBuyVipViewModel.OnClose opens: the first plan and the
+ * payment already requested for it (MaxPrirePayResult), whose QR code the popup shows.
+ */
+using EasyPay.Model;
+using EasyPay.Utils;
+using GalaSoft.MvvmLight.Command;
+using System.Windows.Media.Imaging;
+
+namespace EasyPay.ViewModel
+{
+    public class KeepPopupViewModel : VipBaseViewModel
+    {
+        private PayResult maxPrirePayResult;
+        public PayResult MaxPrirePayResult
+        {
+            get { return maxPrirePayResult; }
+            set
+            {
+                Set(ref maxPrirePayResult, value);
+                RaisePropertyChanged("QRCode");
+            }
+        }
+
+        public BitmapImage QRCode
+        {
+            get { return MaxPrirePayResult != null && MaxPrirePayResult.IsSuccess ? QRCodeHelper.Code(MaxPrirePayResult.SuccessMessage, 5, 8) : null; }
+        }
+
+        public RelayCommand CloseCommand { get; set; }
+
+        public KeepPopupViewModel()
+        {
+            CloseCommand = new RelayCommand(() =>
+            {
+                Result = false;
+                CloseAction?.Invoke();
+            });
+        }
+    }
+}
