@@ -13,6 +13,7 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Interop;
 using System.Windows.Threading;
+using RestSharp;
 
 namespace EasyPay
 {

@@ -81,7 +81,7 @@ namespace EasyPay
 
         private bool GetWeChatUserKeyByUserID(string userID)
         {
-            var param = new KeyValuePair<string, string>("appid", AccountConfig.WeChatLogin_WebURL_Arg_APPID)
+            KeyValuePair<string, string> param = new KeyValuePair<string, string>("appid", AccountConfig.WeChatLogin_WebURL_Arg_APPID)
                 , param2 = new KeyValuePair<string, string>("secret", AccountConfig.WeChatLogin_AUTHURL_Arg_Secret)
                 , param3 = new KeyValuePair<string, string>("code", userID);
             var request = new RestRequest(AddParamToURL(AccountConfig.WeChatApiUrl + "sns/oauth2/access_token?grant_type=authorization_code", param, param2, param3), Method.GET);
