@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using CommonLibrary.Enums;
@@ -21,6 +22,14 @@ namespace Tests
     public class EasyPayTests
     {
         static EasyPayTests()
+        {
+            // Mono has no WPF; NationUserAccount names WPF types in its fields (see stubs/WpfOnMono).
+            WpfOnMono.StandIn.Install();
+            Setup();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void Setup()
         {
             var url = Stub.Url + "/easypay/";
             AccountConfig.PayServerUrl = url + "appPay/api/";
@@ -82,7 +91,7 @@ namespace Tests
                 UserInfoConfig.Instance.token = "refused";
                 UserInfoConfig.SaveConfig();
                 Assert.True(await Account.ThirdPartAutoLoginAsync(true));
-                Assert.Equal(new[] { LoginStatus.Loading, LoginStatus.Suc }, states);
+                Assert.Equal(new[] { LoginStatus.Loading, LoginStatus.Suc }, states.ToArray());
 
                 // Without the cache the refused token falls back to the last id (WeChat openId).
                 Assert.True(await Account.ThirdPartAutoLoginAsync(false));

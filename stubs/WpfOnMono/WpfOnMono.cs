@@ -13,7 +13,7 @@ namespace WpfOnMono
 {
     public static class StandIn
     {
-        private static readonly string[] typeNames = { "System.Windows.Window" };
+        private static readonly string[] typeNames = { "System.Windows.Window", "System.Windows.Controls.WebBrowser" };
         private static Assembly standIn;
 
         public static void Install()
