@@ -109,7 +109,7 @@ namespace StubServer
                 var token = req.Headers["token"];
                 return string.IsNullOrEmpty(token) || EasyPayField(req.BodyText, "sign") == null
                     ? new Reply { Status = 401, Body = "{\"code\":\"401\",\"message\":\"unsigned\"}" }
-                    : Reply.Json("{\"code\":\"0000\",\"data\":\"" + "ly" + token.GetHashCode().ToString("x8") + "\",\"message\":\"ok\"}");
+                    : Reply.Json("{\"code\":\"0000\",\"data\":\"ly-" + token + "\",\"message\":\"ok\"}");
             });
             Route("/easypay/cloud-intermodal-core/api/v1/pay/trade", req =>
             {

@@ -11,7 +11,7 @@ using System.Reflection.Emit;
 
 namespace WpfOnMono
 {
-    public static class StandIn
+    public static partial class StandIn
     {
         private static readonly string[] typeNames = { "System.Windows.Window", "System.Windows.Controls.WebBrowser" };
         private static Assembly standIn;
@@ -28,9 +28,12 @@ namespace WpfOnMono
             {
                 module.DefineType(name, TypeAttributes.Public | TypeAttributes.Class).CreateType();
             }
+            DefineMembers(module);
             standIn = builder;
             AppDomain.CurrentDomain.AssemblyResolve += (sender, args) =>
                 new AssemblyName(args.Name).Name == "PresentationFramework" ? standIn : null;
         }
+
+        static partial void DefineMembers(ModuleBuilder module);
     }
 }
