@@ -16,6 +16,7 @@ namespace Example
             Console.WriteLine("stub server: " + url);
             TorlaVexAccount.Run(url);
             EasyPay.Run(url);
+            TorlaVexServer.Run(url);
         }
     }
 }

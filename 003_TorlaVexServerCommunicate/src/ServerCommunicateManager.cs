@@ -1068,7 +1068,8 @@ namespace TorlaVex.ServerCommunicate
         {
             var restRequest = new RestRequest(ServerCommunicateManager.Lantanex_GetOssAccessSecretKey_URL);
             var jsonModel = GetAccessSecretKeyJsonModel.GetStandardModel(ossKey, packName, salt);
-            restRequest.AddJsonBody(jsonModel);
+            // Serialised by Newtonsoft so [JsonIgnore] keeps the salt off the wire.
+            restRequest.AddParameter("application/json", JsonConvert.SerializeObject(jsonModel), ParameterType.RequestBody);
 
             RestClient client = new RestClient();
             var response = client.Post(restRequest);
@@ -1390,7 +1391,7 @@ namespace TorlaVex.ServerCommunicate
         #region for tv login
 
         /// <summary>
-        /// The ticket and scan-status endpoints are fixed addresses that ignore IsRelease.
+        /// The ticket and scan-status endpoints have one address each and ignore IsRelease.
         /// </summary>
         public static string WxOfficialAccountTicketUrl { get; set; } = "https://publicaccount.appservice.example/account/api/wx/officialAccount/ticket";
         public static string WxOfficialAccountScanStatusUrl { get; set; } = "https://publicaccount.appservice.example/account/api/wx/officialAccount/scanStatus";
