@@ -77,6 +77,22 @@ namespace Example
                 Console.WriteLine("EasyPay: coupons for " + item.Key + ": " + string.Join(", ", coupons.GetCoupons(item.DigitalPrice, item.VIPType, item.Key).Select(c => c.CouponsTitle)));
 
             Console.WriteLine("EasyPay: sign-out " + account.UserLogoutAsync() + " " + account.CurrentLoginStatus + ", saved token '" + UserInfoConfig.Instance.token + "'");
+
+            // A host of the LY channel (礼品中心) signs in through the vendor SDK (the native stand-in)
+            // with its merchant key (here a fresh one) and orders through the vendor's trade address.
+            var keys = new Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator();
+            keys.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(new Org.BouncyCastle.Security.SecureRandom(), 1024));
+            LyHelper.Key = Convert.ToBase64String(Org.BouncyCastle.Pkcs.PrivateKeyInfoFactory.CreatePrivateKeyInfo(keys.GenerateKeyPair().Private).GetDerEncoded());
+            UserAccountHelper.Initialize("wx-app", "wx-secret", "ali-app", "com.example.pdf", "salt", "礼品中心", "1.0.0",
+                DateTime.Now.ToString(), DataServicesPlatform.礼品中心);
+            var lySignedIn = account.LYAutoLoginAsync(true, true).Result;
+            Console.WriteLine("EasyPay: LY auto sign-in " + lySignedIn + " " + account.CurrentLoginStatus + ", LY id " + LyUserInfo.Instance.EvritraID);
+            if (lySignedIn)
+            {
+                var ly = account.Purchase(account.Privileges.First(p => p.VIPType == 13)).Result;
+                Console.WriteLine("EasyPay: LY order " + ly.IsSuccess + " " + ly.PurchaseOrder + " QR " + ly.SuccessMessage);
+            }
+            Console.WriteLine("EasyPay: LY sign-out " + account.UserLogoutAsync() + ", LY id '" + LyUserInfo.Instance.EvritraID + "'");
         }
     }
 }
