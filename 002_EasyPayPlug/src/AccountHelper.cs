@@ -9,17 +9,13 @@
  */
 using CommonLibrary.DataServices;
 using CommonLibrary.Enums;
-using CommonLibrary.IPC.Delegates;
 using EasyPay;
 using EasyPay.Enums;
-using EasyPay.Models;
 using EasyPay.View;
 using EasyPayPlug.Achieve;
 using EasyPayPlug.Constant;
 using EasyPayPlug.Interface;
 using NetPowAnalysis;
-using NetPowAnalysis.Models.ModelSend;
-using NetPowAnalysisMain.Common;
 using NetPowAnalysisMain.MsgModels;
 using NetPowAnalysisMain.TorlaVexAnsay;
 using System;
@@ -89,8 +85,8 @@ namespace EasyPayPlug
         private static void DefaultAccount_CurrentLoginStatusChanged(LoginStatus obj)
         {
             // VipStatusChanged fires on every status change. It is true only when the status is
-            // LoggedIned and there is a user whose IsVIP is set, and false in every other case.
-            if (obj == LoginStatus.LoggedIned && UserAccountHelper.DefaultAccount.User != null && UserAccountHelper.DefaultAccount.User.IsVIP)
+            // Suc and there is a user whose IsVIP is set, and false in every other case.
+            if (obj == LoginStatus.Suc && UserAccountHelper.DefaultAccount.User != null && UserAccountHelper.DefaultAccount.User.IsVIP)
             {
                 VipStatusChanged?.Invoke(true);
             }
@@ -98,62 +94,64 @@ namespace EasyPayPlug
             {
                 VipStatusChanged?.Invoke(false);
             }
-            if (obj == LoginStatus.LoggedIned && UserAccountHelper.DefaultAccount.User != null)
+            if (obj == LoginStatus.Suc && UserAccountHelper.DefaultAccount.User != null)
             {
                 LoginStatusChanged?.Invoke(true);
             }
             else
             {
-                // No login event is raised for a status other than LoggedIned or None while a user
+                // No login event is raised for a status other than Suc or Fail while a user
                 // object still exists.
-                if (obj == LoginStatus.None || UserAccountHelper.DefaultAccount.User == null)
+                if (obj == LoginStatus.Fail || UserAccountHelper.DefaultAccount.User == null)
                 {
                     LoginStatusChanged?.Invoke(false);
                 }
             }
 
-            // This flag depends on whether a user object is present, not on the user's IsVIP
-            // value.
-            NetPowAnalysis.TrackManager.Instance.IsVip = AccountHelper.LoginRelated.UserInfo != null;
+            NetPowAnalysis.TrackManager.Instance.IsVip = AccountHelper.LoginRelated.UserInfo?.IsVIP == true;
         }
 
         // 购买vip成功回调
         private static void DefaultAccount_VipPurchased(int amount, string unit, int kind, string channel, string orderNo, bool suc, string source, bool isRenewal, string purchaseContent)
         {
-            // Any kind not listed keeps vip. For example, kind 1 gives goods, kind 36 gives
-            // continuousVip and kind 2 stays vip. The checked values are distinct, so at most one
+            // Any kind not listed keeps unknow. For example, kind 1 gives one_month, kind 36 gives
+            // three_years and kind 2 stays unknow. The checked values are distinct, so at most one
             // override applies.
-            var category = PurchaseEventParamModel.PurchaseCategory.vip;
-            if (kind == -1) category = PurchaseEventParamModel.PurchaseCategory.course;
-            if (kind == 1) category = PurchaseEventParamModel.PurchaseCategory.goods;
-            if (kind == 3) category = PurchaseEventParamModel.PurchaseCategory.member;
-            if (kind == 12) category = PurchaseEventParamModel.PurchaseCategory.agreement1;
-            if (kind == 13) category = PurchaseEventParamModel.PurchaseCategory.agreement2;
-            if (kind == 36) category = PurchaseEventParamModel.PurchaseCategory.continuousVip;
+            var category = PurchaseEventParamModel.PurchaseCategory.unknow;
+            if (kind == -1) category = PurchaseEventParamModel.PurchaseCategory.one_day;
+            if (kind == 1) category = PurchaseEventParamModel.PurchaseCategory.one_month;
+            if (kind == 3) category = PurchaseEventParamModel.PurchaseCategory.three_month;
+            if (kind == 12) category = PurchaseEventParamModel.PurchaseCategory.one_year;
+            if (kind == 13) category = PurchaseEventParamModel.PurchaseCategory.permanent;
+            if (kind == 36) category = PurchaseEventParamModel.PurchaseCategory.three_years;
             var isVip = LoginRelated.UserInfo.IsVIP;
             var launchDays = UserConfig.Instance.LaunchDays;
             var launchTimes = UserConfig.Instance.LaunchTimes;
             NetPowAnalysis.TrackManager.Instance.VipPurchaseReport(category.ToString(), amount, unit, channel, orderNo, suc, source, purchaseContent);
             NetPowAnalysisMain.TorlaVexAnsay.TorlaVexHelp.ReportPurchase(category, amount, unit, channel, orderNo, suc, source, purchaseContent);
-            // This is raised for every purchase callback, before suc is checked.
-            VipStatusChanged?.Invoke(true);
             if (suc)
             {
+                VipStatusChanged?.Invoke(true);
                 // 如果是成功的购买，弹出支付成功界面
-                System.Windows.Application.Current.Dispatcher.Invoke(() =>
-                {
-                    SuccessInfoWindow window = new SuccessInfoWindow();
-                    window.StartCloseTimer("支付成功");
-                    // Setting the main window as owner keeps the dialog above it.
-                    window.Owner = System.Windows.Application.Current.MainWindow;
-                    window.ShowDialog();
-                });
+                ShowSuccessInfoWindow();
                 // 如果平台为搜索，成功支付后，调用搜索场次购买
                 if (UserAccountHelper.CurrentPlatform == DataServicesPlatform.BaiduSEM || UserAccountHelper.CurrentPlatform == DataServicesPlatform.SEMHaoKan)
                 {
                     SEMPurchseChange?.Invoke(BDConvertType.Purchase, false, orderNo);
                 }
             }
+        }
+
+        private static void ShowSuccessInfoWindow()
+        {
+            System.Windows.Application.Current.Dispatcher.Invoke(() =>
+            {
+                SuccessInfoWindow window = new SuccessInfoWindow();
+                window.StartCloseTimer("支付成功");
+                // Setting the main window as owner keeps the dialog above it.
+                window.Owner = System.Windows.Application.Current.MainWindow;
+                window.ShowDialog();
+            });
         }
     }
 }

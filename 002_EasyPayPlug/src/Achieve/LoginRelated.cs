@@ -17,7 +17,7 @@ namespace EasyPayPlug.Achieve
 
         public void JumpToAboutUs()
         {
-            
+            UserAccountHelper.DefaultAccount.JumpToAboutUs();
         }
 
         /// <summary>
