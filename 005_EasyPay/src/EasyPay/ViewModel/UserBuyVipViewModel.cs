@@ -1138,11 +1138,35 @@ namespace EasyPay.ViewModel
                 {
                     PayItemInfos.Add(SelectedPurchaseItem.StoreID, payResult);
                 }
+                WatchPurchaseOrder(payResult.PurchaseOrder);
             }
             else
             {
                 IsShowDisconnect = true;
                 QRCode = null;
+            }
+        }
+
+        /// <summary>
+        /// Looks at the order again every 3 s while it is the page's current order and the page is
+        /// open: once the account's order list holds it, the order is paid and ReportPurchase
+        /// reports it. A newer call stops the older one.
+        /// </summary>
+        private int purchaseWatch;
+        private async void WatchPurchaseOrder(string order)
+        {
+            int watch = ++purchaseWatch;
+            var account = UserAccountHelper.DefaultAccount as NationUserAccount;
+            while (account != null && !string.IsNullOrEmpty(order))
+            {
+                await System.Threading.Tasks.Task.Delay(3000);
+                if (watch != purchaseWatch || order != PurchaseOrder || !account.IsHasShowVip) return;
+                var (suc, orders) = await account.GetHistoricalOrders();
+                if (watch == purchaseWatch && order == PurchaseOrder && suc && orders.Any(v => v.outTradeNo == order || v.orderNo == order))
+                {
+                    ReportPurchase(SelectedPurchaseItem);
+                    return;
+                }
             }
         }
 
