@@ -1148,21 +1148,24 @@ namespace EasyPay.ViewModel
         }
 
         /// <summary>
-        /// Looks at the order again every 3 s while it is the page's current order and the page is
-        /// open: once the account's order list holds it, the order is paid and ReportPurchase
-        /// reports it. A newer call stops the older one.
+        /// Looks again every 3 s, while the order is the page's current one and the page is open,
+        /// at what the server says of the user: once the user is a member who was not one, or whose
+        /// expiry moved, the order is paid and ReportPurchase reports it. A newer call stops the
+        /// older one.
         /// </summary>
         private int purchaseWatch;
         private async void WatchPurchaseOrder(string order)
         {
             int watch = ++purchaseWatch;
-            var account = UserAccountHelper.DefaultAccount as NationUserAccount;
-            while (account != null && !string.IsNullOrEmpty(order))
+            var account = (BaseUserAccount)UserAccountHelper.DefaultAccount;
+            bool wasVip = account.User?.IsVIP == true;
+            string expiredDate = account.User?.ExpiredDate;
+            while (!string.IsNullOrEmpty(order))
             {
                 await System.Threading.Tasks.Task.Delay(3000);
                 if (watch != purchaseWatch || order != PurchaseOrder || !account.IsHasShowVip) return;
-                var (suc, orders) = await account.GetHistoricalOrders();
-                if (watch == purchaseWatch && order == PurchaseOrder && suc && orders.Any(v => v.outTradeNo == order || v.orderNo == order))
+                if (await account.GetUserInfo(false) && watch == purchaseWatch && order == PurchaseOrder
+                    && account.User.IsVIP && (!wasVip || account.User.ExpiredDate != expiredDate))
                 {
                     ReportPurchase(SelectedPurchaseItem);
                     return;
