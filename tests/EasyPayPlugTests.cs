@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using CommonLibrary.Enums;
+using CouponsMg.Coupons;
+using EasyPay;
+using EasyPay.BrileZo;
+using EasyPay.Config;
+using EasyPay.Enums;
+using EasyPay.Utils;
+using EasyPayPlug;
+using NetPowAnalysis;
+using NetPowAnalysisMain;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>002 EasyPayPlug as the host drives it (AccountHelper, LoginRelated), against stubs/Server.</summary>
+    public class EasyPayPlugTests
+    {
+        private static readonly List<bool> logins = new List<bool>();
+        private static readonly List<bool> vips = new List<bool>();
+
+        static EasyPayPlugTests()
+        {
+            // Mono has no WPF; 005's account names WPF window types (see stubs/WpfOnMono).
+            WpfOnMono.StandIn.Install();
+            var url = Stub.Url + "/easypay/";
+            AccountConfig.PayServerUrl = url + "appPay/api/";
+            AccountConfig.OncePriceServerUrl = url + "appPay/api/";
+            AccountConfig.WeChatApiUrl = url;
+            LyHelper.DomainUrl = url;
+            GetPriceConfigHelper.PriceConfigUrl = url + "PdfScanner/PdfScanner-VipPrice.json";
+            CouponsConfig.QiNiuYun_Coupon_Other = url + "coupons/PDFConvert-Coupon-Other.xml";
+            CouponsConfig.QiNiuYun_Coupon_EvritraIntermodal = url + "coupons/PDFConvert-Coupon-EvritraIntermodal.xml";
+            CouponsConfig.QiNiuYun_Coupon_EvritraIntermodal_V5_0 = url + "coupons/PDFConvert-Coupon-EvritraIntermodal_V5_0.xml";
+            CouponsConfig.QiNiuYun_EnterpriseVip_Coupon = url + "coupons/PDFConvert-EnterpriseVip-Coupon_V5_0.xml";
+            NetPowAnalysis.PostClient.WMAPI = Stub.Url + "/api/log/gzip/receive";
+            NetPowAnalysisMain.Utils.PostClient.url = Stub.Url;
+            TrackManager.Instance.Init("test.app", DataServicesPlatform.OB, new Version(1, 0, 0));
+            NetPowAnalysisManager.Init("test.app", "WO", new Version(1, 0, 0));
+            AccountHelper.LoginStatusChanged += v => { lock (logins) logins.Add(v); };
+            AccountHelper.VipStatusChanged += v => { lock (vips) vips.Add(v); };
+            Init(DataServicesPlatform.OB);
+        }
+
+        private static void Init(DataServicesPlatform platform) =>
+            AccountHelper.Init("com.example.pdf", platform, DateTime.Now.AddDays(-3).ToString());
+
+        private static void WaitUntil(Func<bool> done, string what)
+        {
+            for (int i = 0; i < 150 && !done(); i++) Thread.Sleep(100);
+            Assert.True(done(), what);
+        }
+
+        /// <summary>Signs out, leaves user's token as a past session would, and lets the plug-in sign in.</summary>
+        private static void AutoLogin(string user)
+        {
+            UserAccountHelper.DefaultAccount.UserLogoutAsync();
+            UserInfoConfig.Instance.token = "tok-" + user;
+            UserInfoConfig.SaveConfig();
+            lock (logins) logins.Clear();
+            lock (vips) vips.Clear();
+            AccountHelper.LoginRelated.AutoLogin();
+            WaitUntil(() => { lock (logins) return logins.Contains(true); }, "LoginStatusChanged(true)");
+        }
+
+        // Job 1: the key (sign salt) and channel follow the platform, 005 is started, the handlers are attached.
+        [Fact]
+        public void Init_KeyAndChannelPerPlatform_StartsEasyPayWithHandlers()
+        {
+            try
+            {
+                Init(DataServicesPlatform.EvritraIntermodal);
+                Assert.Equal("YOUR_EVRITRA_INTERMODAL_KEY", AccountConfig.Lantanex_AUTH_Salt);
+                Assert.Equal("WLL", AccountConfig.Lantanex_ChannelName);
+                Init(DataServicesPlatform.BaiduSEM);
+                Assert.Equal("YOUR_PUT_KEY", AccountConfig.Lantanex_AUTH_Salt);
+                Assert.Equal("BSEM", AccountConfig.Lantanex_ChannelName);
+                Assert.Equal("com.example.pdf", AccountConfig.Lantanex_AUTH_PackageName);
+                Assert.Equal(typeof(AccountHelper).Assembly.GetName().Version.ToString(), AccountConfig.Lantanex_AUTH_PackageVersionCode);
+                Assert.Equal(DataServicesPlatform.BaiduSEM, UserAccountHelper.CurrentPlatform);
+
+                lock (logins) logins.Clear();
+                UserAccountHelper.DefaultAccount.UserLogoutAsync();
+                lock (logins) Assert.Contains(false, logins);
+            }
+            finally
+            {
+                Init(DataServicesPlatform.OB);
+            }
+        }
+
+        // Job 2: auto sign-in through the saved token; the plug-in's events, user and state follow 005.
+        // A free user is signed in but not a member, also for the tracker (it was fed "signed in").
+        [Fact]
+        public void AutoLogin_SignsInAndRaisesLoginAndVipStatus()
+        {
+            var user = "plug-free-" + Guid.NewGuid().ToString("N");
+            AutoLogin(user);
+            Assert.Equal(LoginStatus.Suc, AccountHelper.LoginRelated.LoginState);
+            Assert.Equal(user, AccountHelper.LoginRelated.UserInfo.UserName);
+            lock (vips) Assert.Equal(new[] { false }, vips.Distinct());
+            Assert.False(TrackManager.Instance.IsVip);
+        }
+
+        // Job 7: "about us" reaches the account's AboutUs event, which the host handles.
+        [Fact]
+        public void JumpToAboutUs_RaisesTheAccountsAboutUs()
+        {
+            int raised = 0;
+            Action count = () => raised++;
+            UserAccountHelper.DefaultAccount.AboutUs += count;
+            try
+            {
+                AccountHelper.LoginRelated.JumpToAboutUs();
+                Assert.Equal(1, raised);
+            }
+            finally
+            {
+                UserAccountHelper.DefaultAccount.AboutUs -= count;
+            }
+        }
+
+        // Job 6: an order made and then paid (set in the stand-in); the page sees the user become a
+        // member and reports the order: 002 reports it to 001 and 006 as its plan length, raises
+        // VipStatusChanged(true), then shows the toast (needs WPF, so it throws here).
+        [Fact]
+        public async Task FinishedPurchase_ReportedTo001And006_VipStatusRaised()
+        {
+            var user = "plug-buyer-" + Guid.NewGuid().ToString("N");
+            AutoLogin(user);
+            var account = (BaseUserAccount)UserAccountHelper.DefaultAccount;
+            Assert.True(await account.GetAllPrivilegeItem());
+            var item = account.Privileges.First(p => p.VIPType == 12);
+            account.SetWin32PayType(() => LoginType.Wechat);
+            var order = (await account.Purchase(item)).PurchaseOrder;
+            Assert.False(string.IsNullOrEmpty(order));
+
+            Stub.Server.EasyPayPaidUsers.Add(user);
+            Assert.True(await account.GetUserInfo(false));
+            Assert.True(account.User.IsVIP);
+            lock (vips) vips.Clear();
+            // A purchase reported as failed is no membership.
+            account.NotifyPurchased((int)(item.DigitalPrice * 100), "CNY", item.VIPType ?? 0, "wechat", order + "-cancel", false);
+            lock (vips) Assert.DoesNotContain(true, vips);
+            Assert.NotNull(Record.Exception(() =>
+                account.NotifyPurchased((int)(item.DigitalPrice * 100), "CNY", item.VIPType ?? 0, "wechat", order, true)));
+
+            lock (vips) Assert.Contains(true, vips);
+            Func<string, bool> report001 = e => e.Contains(order + "\"") && e.Contains("\"purchase_length\": \"one_year\"") && e.Contains("\"purchase_state\": \"success\"");
+            Func<string, bool> report006 = e =>
+            {
+                try { var o = JObject.Parse(e); return (string)o["ep"]["purchase_order"] == order && (string)o["ep"]["purchase_length"] == "one_year"; }
+                catch (Exception) { return false; }
+            };
+            WaitUntil(() => Stub.Server.AnalyticsSnapshot().Any(report001), "001 report");
+            WaitUntil(() => Stub.Server.AnalyticsSnapshot().Any(report006), "006 report");
+        }
+    }
+}
