@@ -5,6 +5,7 @@
  * and VIP-info views and the success toast need a window.
  */
 using System;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using CommonLibrary.Enums;
 using EasyPay;
@@ -22,14 +23,15 @@ namespace Example
             Jobs(url);
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void Jobs(string url)
         {
             var easyPay = url + "/easypay/";
             AccountConfig.PayServerUrl = easyPay + "appPay/api/";
             AccountConfig.OncePriceServerUrl = easyPay + "appPay/api/";
             AccountConfig.WeChatApiUrl = easyPay;
-            EasyPay.BrileZo.LyHelper.DomainUrl = easyPay;
-            EasyPay.Utils.GetPriceConfigHelper.PriceConfigUrl = easyPay + "PdfScanner/PdfScanner-VipPrice.json";
+            global::EasyPay.BrileZo.LyHelper.DomainUrl = easyPay;
+            global::EasyPay.Utils.GetPriceConfigHelper.PriceConfigUrl = easyPay + "PdfScanner/PdfScanner-VipPrice.json";
             CouponsMg.Coupons.CouponsConfig.QiNiuYun_Coupon_Other = easyPay + "coupons/PDFConvert-Coupon-Other.xml";
             CouponsMg.Coupons.CouponsConfig.QiNiuYun_Coupon_EvritraIntermodal = easyPay + "coupons/PDFConvert-Coupon-EvritraIntermodal.xml";
             CouponsMg.Coupons.CouponsConfig.QiNiuYun_Coupon_EvritraIntermodal_V5_0 = easyPay + "coupons/PDFConvert-Coupon-EvritraIntermodal_V5_0.xml";

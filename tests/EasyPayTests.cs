@@ -14,6 +14,10 @@ using EasyPay.Model;
 using EasyPay.Tool;
 using EasyPay.Utils;
 using EasyPay.ViewModel;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Generators;
+using Org.BouncyCastle.Pkcs;
+using Org.BouncyCastle.Security;
 using Xunit;
 
 namespace Tests
@@ -102,6 +106,35 @@ namespace Tests
             finally
             {
                 Account.CurrentLoginStatusChanged -= record;
+            }
+        }
+
+        [Fact]
+        public async Task LyAutoSignIn_SdkTokenExchangedForAnIdThenTheLxUser_AndSignOutEndsTheSdkSession()
+        {
+            var keys = new RsaKeyPairGenerator();
+            keys.Init(new KeyGenerationParameters(new SecureRandom(), 1024));
+            LyHelper.Key = Convert.ToBase64String(PrivateKeyInfoFactory.CreatePrivateKeyInfo(keys.GenerateKeyPair().Private).GetDerEncoded());
+            Account.UserLogoutAsync();
+            UserAccountHelper.CurrentPlatform = DataServicesPlatform.礼品中心;
+            try
+            {
+                Assert.True(UserAccountHelper.IsEvritraLYMode);
+                Assert.True(await Account.LYAutoLoginAsync(true));
+                Assert.Equal(LoginStatus.Suc, Account.CurrentLoginStatus);
+                Assert.StartsWith("ly-", LyUserInfo.Instance.EvritraID);
+                Assert.Equal(LyUserInfo.Instance.EvritraID, Account.User.ShowName);
+                Assert.Contains("\"signType\":\"RSA2\"", Stub.Server.EasyPayRequests["/easypay/cloud-intermodal-core/api/v1/oauth/token"]);
+                Assert.Contains("\"loginPlatform\":\"LX\"", Stub.Server.EasyPayRequests["/easypay/appPay/api/user/info/threePartiesLogin"]);
+
+                Assert.True(Account.UserLogoutAsync());
+                Assert.Null(LyUserInfo.Instance.EvritraID);
+                Assert.Null(LyUserInfo.Instance.Token);
+            }
+            finally
+            {
+                UserAccountHelper.CurrentPlatform = DataServicesPlatform.Tencent;
+                LyUserInfo.Instance.Clear();
             }
         }
 
