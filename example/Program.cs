@@ -17,6 +17,7 @@ namespace Example
             TorlaVexAccount.Run(url);
             EasyPay.Run(url);
             TorlaVexServer.Run(url);
+            EasyPayPlug.Run(url);
         }
     }
 }
