@@ -14,9 +14,9 @@ namespace Example
         {
             var url = args.Length > 0 ? args[0].TrimEnd('/') : "http://127.0.0.1:5080";
             Console.WriteLine("stub server: " + url);
+            TorlaVexServer.Run(url);
             TorlaVexAccount.Run(url);
             EasyPay.Run(url);
-            TorlaVexServer.Run(url);
             EasyPayPlug.Run(url);
         }
     }
