@@ -171,6 +171,11 @@ namespace Tests
                 Assert.True(Account.User.IsVIP);
                 Assert.True(Account.User.IsForeverVIP);
                 Assert.Equal(LoginStatus.Suc, Account.CurrentLoginStatus);
+
+                // The token the LX sign-in saved refreshes the same member with its per-use functions.
+                Assert.True(await Account.GetUserInfo());
+                Assert.Equal("ly-dave", Account.User.UserName);
+                Assert.Equal("10", Account.User.functions.Single()["useNumber"]);
             }
             finally
             {

@@ -44,7 +44,7 @@ namespace StubServer
             var paid = EasyPayPaidUsers.Contains(userId);
             return "{\"succ\":true,\"statusCode\":200,\"msg\":\"ok\",\"time\":0,\"data\":{\"userId\":\"" + userId
                 + "\",\"accessToken\":\"tok-" + userId + "\",\"isR\":" + (paid ? "true" : "false")
-                + ",\"timeExpire\":\"" + (paid ? "2099-12-31 00:00:00" : "") + "\",\"timeStart\":\"\"}}";
+                + ",\"timeExpire\":\"" + (paid ? "2099-12-31 00:00:00" : "") + "\",\"timeStart\":\"\",\"functions\":[" + (paid ? "{\"functionId\":\"0376\",\"timeExpired\":\"2099-12-31\",\"useNumber\":\"10\",\"purchaseType\":\"times\"}" : "") + "]}}";
         }
 
         private Reply EasyPayOrder(Request req, string channel)

@@ -462,7 +462,7 @@ namespace EasyPay.JsonModel
         /// Each element is a string-to-string map, so each entry's keys come from the reply, not
         /// from this type.
         /// </summary>
-        public Dictionary<string,string>[] functions
+        public List<Dictionary<string,string>> functions
         {
             get;
             set;

@@ -17,7 +17,7 @@ namespace EasyPay
         /// 到期日期 yyyy-MM-dd
         /// </summary>
         public string ExpiredDate { get; set; }
-        public Dictionary<string, string>[] functions { get; set; }
+        public List<Dictionary<string, string>> functions { get; set; }
         /// <summary>
         /// 缓存时间
         /// </summary>
