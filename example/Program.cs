@@ -18,6 +18,8 @@ namespace Example
             TorlaVexServer.Run(url);
             TorlaVexAccount.Run(url);
             TorlaVexPayment.Run(url);
+            EasyPay.Run(url);
+            EasyPayPlug.Run(url);
         }
     }
 }

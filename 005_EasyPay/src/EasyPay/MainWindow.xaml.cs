@@ -13,6 +13,7 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Interop;
 using System.Windows.Threading;
+using RestSharp;
 
 namespace EasyPay
 {
@@ -137,7 +138,7 @@ namespace EasyPay
                 Task.Run(() =>
                 {
                     var json = JsonModel.LantanexJsonModel.GetPriceItemModel(productIds);
-                    var request = new RestSharp.RestRequest("https://pay.camoryapps.example/appPay/api/pay/price/getPrice", RestSharp.Method.POST, RestSharp.DataFormat.Json);
+                    var request = new RestSharp.RestRequest(AccountConfig.OncePriceServerUrl + "pay/price/getPrice", RestSharp.Method.POST, RestSharp.DataFormat.Json);
                     request.AddJsonBody(json);
 
                     var client = new RestSharp.RestClient() { Timeout = 30000 };

@@ -1138,11 +1138,38 @@ namespace EasyPay.ViewModel
                 {
                     PayItemInfos.Add(SelectedPurchaseItem.StoreID, payResult);
                 }
+                WatchPurchaseOrder(payResult.PurchaseOrder);
             }
             else
             {
                 IsShowDisconnect = true;
                 QRCode = null;
+            }
+        }
+
+        /// <summary>
+        /// Looks again every 3 s, while the order is the page's current one and the page is open,
+        /// at what the server says of the user: once the user is a member who was not one, or whose
+        /// expiry moved, the order is paid and ReportPurchase reports it. A newer call stops the
+        /// older one.
+        /// </summary>
+        private int purchaseWatch;
+        private async void WatchPurchaseOrder(string order)
+        {
+            int watch = ++purchaseWatch;
+            var account = (BaseUserAccount)UserAccountHelper.DefaultAccount;
+            bool wasVip = account.User?.IsVIP == true;
+            string expiredDate = account.User?.ExpiredDate;
+            while (!string.IsNullOrEmpty(order))
+            {
+                await System.Threading.Tasks.Task.Delay(3000);
+                if (watch != purchaseWatch || order != PurchaseOrder || !account.IsHasShowVip) return;
+                if (await account.GetUserInfo(false) && watch == purchaseWatch && order == PurchaseOrder
+                    && account.User.IsVIP && (!wasVip || account.User.ExpiredDate != expiredDate))
+                {
+                    ReportPurchase(SelectedPurchaseItem);
+                    return;
+                }
             }
         }
 
