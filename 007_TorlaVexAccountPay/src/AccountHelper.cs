@@ -96,7 +96,7 @@ namespace TorlaVex.AccountPay
             }
             set
             {
-                _isVip = value;
+                _isLogin = value;
             }
         }
         public bool _isVip;

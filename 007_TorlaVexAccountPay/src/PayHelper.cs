@@ -27,6 +27,10 @@ namespace TorlaVex.AccountPay
         private static PayHelper instance;
         static object lockObject = new object();
         private static string AppVersion;
+        /// <summary>
+        /// The privacy / service agreement page the purchase screens link to; the host may set it.
+        /// </summary>
+        public static string PrivacyUrl = "https://www.apps.example/privacy";
         public static PayHelper Instance
         {
             get

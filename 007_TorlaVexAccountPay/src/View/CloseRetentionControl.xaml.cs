@@ -1,6 +1,6 @@
 /*
  * Code-behind for the exit-retention dialog that PayHelper.ShowCloseRetention opens in "Main"; it
- * only loads the XAML with its two text blocks.
+ * loads the XAML and runs the view model's LoadedCommand once the control is loaded.
  */
 using System.Windows;
 using System.Windows.Controls;
@@ -19,6 +19,7 @@ namespace TorlaVex.AccountPay.View
         public CloseRetentionControl()
         {
             InitializeComponent();
+            Loaded += (s, e) => ((VipViewModelBase)DataContext).LoadedCommand.Execute(null);
         }
     }
 }

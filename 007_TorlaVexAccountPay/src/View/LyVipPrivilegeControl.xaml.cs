@@ -1,6 +1,6 @@
 /*
  * Purchase dialog for the DataServicesPlatform.evritra channel, opened by PayHelper.ShowVipView;
- * the code-behind loads the layout and handles the privacy hyperlink.
+ * the code-behind loads the layout, runs LoadedCommand on load and handles the privacy hyperlink.
  */
 using System.Windows.Controls;
 using Hc = HandyControl.Controls;
@@ -20,6 +20,7 @@ namespace TorlaVex.AccountPay.View
         public LyVipPrivilegeControl()
         {
             InitializeComponent();
+            Loaded += (s, e) => ((VipViewModelBase)DataContext).LoadedCommand.Execute(null);
         }
 
         //隐私链接

@@ -1,7 +1,7 @@
 /*
  * Purchase dialog for the DataServicesPlatform.microsoft channel, opened by PayHelper.ShowVipView
- * in the requested owner container; the code-behind only loads its text blocks and product list
- * from XAML.
+ * in the requested owner container; the code-behind loads its text blocks and product list from
+ * XAML and runs LoadedCommand on load.
  */
 using System.Windows;
 using System.Windows.Controls;
@@ -25,6 +25,7 @@ namespace TorlaVex.AccountPay.View
         public MicrosoftVipControl()
         {
             InitializeComponent();
+            Loaded += (s, e) => ((VipViewModelBase)DataContext).LoadedCommand.Execute(null);
         }
 
    

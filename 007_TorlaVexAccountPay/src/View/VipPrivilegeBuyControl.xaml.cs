@@ -2,7 +2,8 @@
  * Purchase dialog shared by the IsPutPlatform and Is360IntermodalPack channels, opened by
  * PayHelper.ShowVipView. The constructor preselects wechatPayBtn once InitializeComponent has
  * created it. The press handler records a start point, the move handler shifts the control's
- * Margin by the pointer's offset, and the release handler stops tracking.
+ * Margin by the pointer's offset, and the release handler stops tracking. LoadedCommand runs on
+ * load, and a plan picked by the user runs PriceSelectionChangeCommand.
  */
 using System.Windows;
 using System.Windows.Controls;
@@ -27,6 +28,7 @@ namespace TorlaVex.AccountPay.View
         public VipPrivilegeBuyControl()
         {
             InitializeComponent();
+            Loaded += (s, e) => ((VipViewModelBase)DataContext).LoadedCommand.Execute(null);
             // This must follow InitializeComponent, which creates the button; checking it makes it
             // the default over aliPayBtn, because the two radio buttons share payGrid as their
             // parent.
@@ -46,7 +48,19 @@ namespace TorlaVex.AccountPay.View
 
         private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)
         {
-         
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(e.Uri.AbsoluteUri));
+            e.Handled = true;
+        }
+
+        /// <summary>
+        /// Only a pick by the user rebuilds the code; the preselection made while loading does not.
+        /// </summary>
+        private void productsListbox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (productsListbox.IsKeyboardFocusWithin)
+            {
+                ((VipViewModelBase)DataContext).PriceSelectionChangeCommand.Execute(null);
+            }
         }
 
         private void UserControl_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

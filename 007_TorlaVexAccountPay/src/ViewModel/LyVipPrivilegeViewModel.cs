@@ -1,6 +1,6 @@
 /*
- * Purchase view model that requests three item ids and applies no fixed prices of its own, since
- * its repricing hook returns null for every privilege regardless of category.
+ * Purchase view model that requests three item ids and applies no fixed prices of its own: its
+ * repricing hook keeps each privilege's own amounts, whatever its category.
  */
 using HandyControl.Controls;
 using HandyControl.Tools.Extension;
@@ -51,7 +51,7 @@ namespace TorlaVex.AccountPay.ViewModel
 
         protected override PurchaseItem RepricingVIPProduct(PrivilegeItem privilegeItem)
         {
-            return null;
+            return base.RepricingVIPProduct(privilegeItem);
         }
     }
 }

@@ -1,6 +1,6 @@
 /*
- * Purchase view model that supplies an empty id array and returns null from repricing for every
- * item, so it adds no prices of its own.
+ * Purchase view model that supplies an empty id array and keeps each item's own amounts when
+ * repricing, so it adds no prices of its own.
  */
 using TorlaVex.Payment.Model;
 
@@ -18,7 +18,7 @@ namespace TorlaVex.AccountPay.ViewModel
 
         protected override Model.PurchaseItem RepricingVIPProduct(PrivilegeItem privilegeItem)
         {
-            return null;
+            return base.RepricingVIPProduct(privilegeItem);
         }
 
 

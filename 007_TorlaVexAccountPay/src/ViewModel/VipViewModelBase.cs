@@ -563,7 +563,7 @@ namespace TorlaVex.AccountPay.ViewModel
         {
             // Amount is already in cents and is copied into Price unchanged. The SDK's QR text
             // becomes the code that SetPayQRCode renders.
-            return new QRcodeModel(AccountCategory.LightningPlay)
+            return new QRcodeModel(AccountCategory.LightningPlay, false)
             {
                 Price = (int)sdk360Order.Amount,
                 QRcode = sdk360Order.QrCode
@@ -688,7 +688,7 @@ namespace TorlaVex.AccountPay.ViewModel
                             // UpdateStatusAsync may return null, so the Wait is skipped in that
                             // case.
                             QRcodeModel.UpdateStatusAsync()?.Wait();
-                            if (QRcodeModel?.TradeStatus == TradeStatus.Finish)
+                            if (QRcodeModel?.TradeStatus == TradeStatus.Success)
                             {
                                 var privileg = GetPrivilegeItem(SelectedPurchaseItem);
                                 AnalysisReportHelper.Report_VipBuy(privileg.Category, (int)(privileg.DiscountPrice * 100),
