@@ -8,17 +8,10 @@ using TorlaVex.AccountPay.Model;
 using TorlaVex.AccountPay.View;
 using TorlaVex.Account;
 using TorlaVex.AnalysisReport;
-using TorlaVex.AnalysisReport.AnalysisDataModel;
-using TorlaVex.AnalysisReport.DAU;
-using TorlaVex.AnalysisReport.PurchaseReport;
-using TorlaVex.AnalysisReport.Repor;
 using TorlaVex.Common;
 using TorlaVex.Common.Enums;
-using TorlaVex.Common.Interfaces;
 using TorlaVex.Config;
 using TorlaVex.Payment.Model;
-using TorlaVex.Payment.Model.LianYunPay;
-using TorlaVex.Payment.Enum;
 using System.Windows;
 using Path = System.IO.Path;
 

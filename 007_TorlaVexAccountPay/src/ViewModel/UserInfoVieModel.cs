@@ -13,7 +13,6 @@ using CamoryUI;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using HandyControl.Tools.Extension;
-using HandyControl.Interactivity;
 using TorlaVex.Account;
 using TorlaVex.Tool.Utils;
 
