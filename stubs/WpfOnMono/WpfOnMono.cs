@@ -1,8 +1,9 @@
 /*
- * Stand-in for WPF's PresentationFramework under Mono, which has no WPF. A class whose field is of
- * a WPF type (AccountManager keeps the QR window's owner, a System.Windows.Window) cannot even load
- * there, so its non-window jobs could not run. Install() answers Mono's request for
- * PresentationFramework with an assembly that holds only the bare type names such fields name;
+ * Stand-in for WPF's PresentationFramework and PresentationCore under Mono, which has no WPF. A class
+ * whose field is of a WPF type (AccountManager keeps the QR window's owner, a System.Windows.Window;
+ * 007's AccountHelper a System.Windows.Media.ImageSource) cannot even load there, so its non-window
+ * jobs could not run. Install() answers Mono's request for PresentationFramework or PresentationCore
+ * with an assembly that holds only the bare type names such fields name;
  * nothing of WPF runs, and any window path still fails. On .NET Framework it does nothing.
  */
 using System;
@@ -13,7 +14,7 @@ namespace WpfOnMono
 {
     public static class StandIn
     {
-        private static readonly string[] typeNames = { "System.Windows.Window" };
+        private static readonly string[] typeNames = { "System.Windows.Window", "System.Windows.Media.ImageSource" };
         private static Assembly standIn;
 
         public static void Install()
@@ -30,7 +31,7 @@ namespace WpfOnMono
             }
             standIn = builder;
             AppDomain.CurrentDomain.AssemblyResolve += (sender, args) =>
-                new AssemblyName(args.Name).Name == "PresentationFramework" ? standIn : null;
+                new AssemblyName(args.Name).Name == "PresentationFramework" || new AssemblyName(args.Name).Name == "PresentationCore" ? standIn : null;
         }
     }
 }
