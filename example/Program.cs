@@ -16,6 +16,8 @@ namespace Example
             Console.WriteLine("stub server: " + url);
             TorlaVexAccount.Run(url);
             TorlaVexServer.Run(url);
+            TorlaVexServer.Run(url);
+            TorlaVexAccount.Run(url);
         }
     }
 }
