@@ -18,6 +18,7 @@ namespace Example
             TorlaVexServer.Run(url);
             TorlaVexServer.Run(url);
             TorlaVexAccount.Run(url);
+            TorlaVexPayment.Run(url);
         }
     }
 }
