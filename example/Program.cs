@@ -14,8 +14,6 @@ namespace Example
         {
             var url = args.Length > 0 ? args[0].TrimEnd('/') : "http://127.0.0.1:5080";
             Console.WriteLine("stub server: " + url);
-            TorlaVexAccount.Run(url);
-            TorlaVexServer.Run(url);
             TorlaVexServer.Run(url);
             TorlaVexAccount.Run(url);
             TorlaVexPayment.Run(url);
