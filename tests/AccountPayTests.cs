@@ -1,7 +1,15 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using TorlaVex.Account;
+using TorlaVex.Account.Model;
 using TorlaVex.AccountPay;
 using TorlaVex.Common.Enums;
 using TorlaVex.Config;
@@ -12,22 +20,35 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>007 TorlaVex.AccountPay as the host calls it, against stubs/Server.</summary>
-    public class AccountPayTests
+    /// <summary>007 TorlaVex.AccountPay as the host calls it (AccountHelper, PayHelper), against stubs/Server.</summary>
+    public class AccountPayTests : IDisposable
     {
         // Mono has no WPF; AccountHelper and AccountManager name WPF types (see stubs/WpfOnMono).
         static AccountPayTests() => WpfOnMono.StandIn.Install();
 
-        /// <summary>Points 003's addresses at the stub server, fills AccountConfig and starts both helpers as the host does.</summary>
-        private static AccountHelper Start()
+        private readonly string package = "tests.accountpay." + Guid.NewGuid().ToString("N");
+
+        private string CacheDir => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create),
+            "TorlaVexCacheData", package);
+
+        /// <summary>
+        /// Does the host's start: points 003's addresses and 006's receiver at the stub server, fills
+        /// AccountConfig, sets the versions and reads both Instances. AccountHelper is a process-wide
+        /// singleton that starts AccountManager once, so it is dropped first to start afresh here.
+        /// </summary>
+        private AccountHelper Start(DataServicesPlatform channel)
         {
             foreach (var field in typeof(ServerCommunicateManager).GetFields().Concat(typeof(QRcodeModel).GetFields())
                 .Where(f => f.IsStatic && f.FieldType == typeof(string) && ((string)f.GetValue(null) ?? "").StartsWith("https://")))
             {
                 field.SetValue(null, Regex.Replace((string)field.GetValue(null), "^https://[^/]+", Stub.Url));
             }
-            AccountConfig.PackageName = "com.test.accountpay";
-            AccountConfig.PackageChannel = DataServicesPlatform.putao;
+            NetPowAnalysisMain.Utils.PostClient.url = Stub.Url;
+            NetPowAnalysisMain.NetPowAnalysisManager.Init("test.accountpay", "WMS", new Version(1, 0, 0));
+            typeof(AccountHelper).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+
+            AccountConfig.PackageName = package;
+            AccountConfig.PackageChannel = channel;
             AccountHelper.InitVersion("1.0.0");
             PayHelper.InitVersion("1.0.0");
             var helper = AccountHelper.Instance;
@@ -35,13 +56,76 @@ namespace Tests
             return helper;
         }
 
+        public void Dispose()
+        {
+            if (Directory.Exists(CacheDir)) Directory.Delete(CacheDir, true);
+        }
+
+        private static void WaitFor(Func<bool> condition, string what)
+        {
+            for (var i = 0; i < 150 && !condition(); i++) Thread.Sleep(100);
+            Assert.True(condition(), what);
+        }
+
+        /// <summary>Waits for a 006 event named en whose Location is location, received after the first skip events.</summary>
+        private static void WaitReport(int skip, string en, string location)
+        {
+            WaitFor(() => Stub.Server.AnalyticsSnapshot().Skip(skip).Any(e =>
+            {
+                try { var o = JObject.Parse(e); return (string)o["en"] == en && (string)o["ep"]["Location"] == location; }
+                catch (Exception) { return false; }
+            }), en + " " + location);
+        }
+
+        // Job 1: the start the host makes brings up AccountManager and PaymentManager with the config.
         [Fact]
         public void Start_InstanceStartsAccountAndPaymentManagers()
         {
-            var helper = Start();
+            var helper = Start(DataServicesPlatform.putao);
             Assert.Same(AccountManager.Instance.CurrentAccount, helper.UserInfo);
-            Assert.NotNull(PaymentManager.Instance);
+            Assert.False(helper.IsLogin);
             Assert.True(helper.IsPutPlatform);
+            Assert.False(helper.IsMicrosoft || helper.IsEvritraIntermodalPack || helper.Is360IntermodalPack);
+            Assert.NotNull(PaymentManager.Instance);
+        }
+
+        // Job 2: auto sign-in from the cache, sign-in, refresh and sign-out, with their state and reports.
+        [Fact]
+        public void SignInRefreshAndSignOut_ChangeStateAndReport()
+        {
+            Directory.CreateDirectory(CacheDir);
+            var cached = new AccountInfo { Id = "wx-007", UserName = "u-007", LoginType = AccountCategory.Wechat, CacheTime = DateTime.Now, Token = "cached" };
+            File.WriteAllText(Path.Combine(CacheDir, "torlavex.dat"), Convert.ToBase64String(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(cached))));
+            var helper = Start(DataServicesPlatform.putao);
+            var changed = new List<string>();
+            helper.PropertyChanged += (s, e) => { lock (changed) changed.Add(e.PropertyName); };
+            var skip = Stub.Server.AnalyticsSnapshot().Count;
+
+            helper.LoginByAuto();
+            Assert.True(helper.IsLogin);
+            Assert.Equal("wx-007", helper.UserInfo.Id);
+            Assert.False(helper.IsVip);
+            Assert.False(helper.IsForeverVip);
+            Assert.Contains("IsVip", changed);
+            WaitReport(skip, "登录状态", "登录成功");
+
+            helper.RefreshAllVip();
+            WaitReport(skip, "按钮点击事件", "刷新账户信息");
+            WaitFor(() => helper.UserInfo.Token != "cached", "refreshed token");
+            Assert.True(helper.IsLogin);
+
+            helper.LoginOut();
+            Assert.False(helper.IsLogin);
+            Assert.Equal("0", helper.UserInfo.Id);
+            WaitReport(skip, "按钮点击事件", "退出登录");
+
+            // On the Microsoft Store channel Login() signs in the local Windows user.
+            AccountConfig.PackageChannel = DataServicesPlatform.microsoft;
+            helper.Login();
+            WaitFor(() => helper.IsLogin, "signed in");
+            Assert.Equal(Environment.UserName, helper.UserInfo.UserName);
+            Assert.False(helper.IsVip);
+            WaitReport(skip, "登录状态", "点击登录");
         }
     }
 }
