@@ -17,6 +17,7 @@ namespace Example
             TorlaVexServer.Run(url);
             TorlaVexAccount.Run(url);
             TorlaVexPayment.Run(url);
+            TorlaVexAccountPay.Run(url);
         }
     }
 }
