@@ -11,6 +11,7 @@ using Newtonsoft.Json.Linq;
 using TorlaVex.Account;
 using TorlaVex.Account.Model;
 using TorlaVex.AccountPay;
+using TorlaVex.AccountPay.Model;
 using TorlaVex.Common.Enums;
 using TorlaVex.Config;
 using TorlaVex.Payment;
@@ -126,6 +127,23 @@ namespace Tests
             Assert.Equal(Environment.UserName, helper.UserInfo.UserName);
             Assert.False(helper.IsVip);
             WaitReport(skip, "登录状态", "点击登录");
+        }
+
+        // The plan list the VIP screens show: each plan length 003 reads from the server reaches the
+        // name PayHelper gives it and the per-day slogan of PurchaseItem (several spellings, one value).
+        [Fact]
+        public void PlanList_EachPlanGetsItsNameAndSlogan()
+        {
+            Start(DataServicesPlatform.putao);
+            var plans = PayHelper.Instance.GetPrivileges().Result;
+
+            Assert.Equal(new[] { "0610", "0611", "0612" }, plans.Select(p => p.FunctionId));
+            Assert.Equal(new[] { "月度会员", "季度会员", "年度会员" }, plans.Select(PayHelper.SetVIPProductName));
+            foreach (var plan in plans)
+            {
+                var item = new PurchaseItem { RealPrice = plan.OriginalPrice.ToString(), VIPType = plan.Category };
+                Assert.StartsWith("低至", item.SloganText);
+            }
         }
     }
 }
