@@ -52,8 +52,7 @@ namespace Example
                 Console.WriteLine($"plan {plan.FunctionId}: {PayHelper.SetVIPProductName(plan)} ({plan.Category}) {plan.OriginalPrice} {plan.Unit}");
 
             AccountConfig.PackageChannel = DataServicesPlatform.microsoft;
-            account.Login();
-            for (int i = 0; i < 50 && !account.IsLogin; i++) Thread.Sleep(100);
+            account.Login().Wait();
             Console.WriteLine("sign-in on the Microsoft Store channel:" + Describe(account));
             account.RefreshAllVip();
             Thread.Sleep(1500);

@@ -219,12 +219,12 @@ namespace TorlaVex.AccountPay
         }
 
         /// <summary>
-        /// As async void, callers cannot await this and it returns at the first await. Each
+        /// Callers that act on the result await it (VipViewModelBase.Login); the others fire it. Each
         /// PackageChannel maps to one AccountCategory for LoginByManual, and every channel not
         /// listed falls back to putao. Afterwards the user-info dialog opens only if sign-in
         /// succeeded and the account is a member.
         /// </summary>
-        public async void Login()
+        public async Task Login()
         {
             AnalysisReportHelper.Report_ClickLogin();
             bool isLoginSuccess = false;

@@ -124,13 +124,14 @@ namespace TorlaVex.AccountPay.ViewModel
         }
 
         /// <summary>
-        /// The base close runs first with isPay. The retention offer then appears only if
-        /// AccountHelper still reports a non-member, whether or not isPay was true.
+        /// The base close runs first with isPay. The retention offer then appears only when the
+        /// user leaves without paying and AccountHelper still reports a non-member; a paid close
+        /// may come from the polling thread, where no dialog can open.
         /// </summary>
         public override void Close(bool isPay)
         {
             base.Close(isPay);
-            if (!AccountHelper.Instance.IsVip)
+            if (!isPay && !AccountHelper.Instance.IsVip)
             {
                 PayHelper.Instance.ShowCloseRetention();
             }

@@ -595,7 +595,7 @@ namespace TorlaVex.AccountPay.ViewModel
             {
                 if (!AccountHelper.Instance.IsLogin)
                 {
-                    AccountHelper.Instance.Login();
+                    await AccountHelper.Instance.Login();
                     AccountHelper.Instance.RefreshAllVip();
 
                     if (AccountHelper.Instance.IsLogin && AccountHelper.Instance.VipExpired < new DateTime(2098, 1, 1) && AccountHelper.Instance.VipExpired > DateTime.Now)
@@ -637,11 +637,13 @@ namespace TorlaVex.AccountPay.ViewModel
         /// <summary>
         /// Can be called from the polling thread, so Result and CloseAction are marshalled to the
         /// dispatcher, with Result set first so the dialog reads the right value. Cancelling the
-        /// token lets the loop exit at the end of its current pass.
+        /// token lets the loop exit at the end of its current pass, and a closed dialog no longer
+        /// orders a new code on login changes.
         /// </summary>
         public virtual void Close(bool isPay)
         {
             Sdk360PayHelper.PayStatusChanged -= this.Sdk360PayHelper_PayStatusChanged;
+            AccountManager.Instance.LoginStatusChanged -= UserLoginStatusChanged;
             cancellationTokenSource.Cancel();
             QRCode = null;
             QRcodeModel = null;
