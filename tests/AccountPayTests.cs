@@ -110,10 +110,21 @@ namespace Tests
             Assert.Contains("IsVip", changed);
             WaitReport(skip, "登录状态", "登录成功");
 
-            helper.RefreshAllVip();
-            WaitReport(skip, "按钮点击事件", "刷新账户信息");
-            WaitFor(() => helper.UserInfo.Token != "cached", "refreshed token");
-            Assert.True(helper.IsLogin);
+            // The server now answers this user as paid (stand-in state set from test code only).
+            var paidUser = "tv-WX-wx-007";
+            lock (Stub.Server.TorlaVexPaidUsers) Stub.Server.TorlaVexPaidUsers.Add(paidUser);
+            try
+            {
+                helper.RefreshAllVip();
+                WaitReport(skip, "按钮点击事件", "刷新账户信息");
+                WaitFor(() => helper.IsVip, "paid user is VIP after refresh");
+                Assert.True(helper.VipExpired > DateTime.Now);
+                Assert.False(helper.IsForeverVip);
+            }
+            finally
+            {
+                lock (Stub.Server.TorlaVexPaidUsers) Stub.Server.TorlaVexPaidUsers.Remove(paidUser);
+            }
 
             helper.LoginOut();
             Assert.False(helper.IsLogin);
