@@ -5,6 +5,7 @@
  * before Instance is read. The server calls block, so the Task members run them on the pool.
  */
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using TorlaVex.Common.Enums;
@@ -21,9 +22,9 @@ namespace TorlaVex.Payment
         private ServerCommunicateManager scm;
 
         /// <summary>
-        /// 联想支付回调，持有引用以免本机 SDK 回调前被回收
+        /// Evritra支付回调，持有引用以免本机 SDK 回调前被回收
         /// </summary>
-        private BRILEZO_PAYSTATUS_CALLBACK lyPayCallback;
+        private readonly List<BRILEZO_PAYSTATUS_CALLBACK> lyPayCallbacks = new List<BRILEZO_PAYSTATUS_CALLBACK>();
 
         private PaymentManager(string aliAppId, string packageName, string authKey, string evritraMchId, string evritraAppId, string evritraPrivateKey, string version)
         {
@@ -70,7 +71,7 @@ namespace TorlaVex.Payment
         }
 
         /// <summary>
-        /// 扫码购买：微信、支付宝下单，或联想渠道的支付链接；按折后价下单。服务端拒绝时为 null
+        /// 扫码购买：微信、支付宝下单，或Evritra渠道的支付链接；按折后价下单。服务端拒绝时为 null
         /// </summary>
         public Task<QRcodeModel> BuyPrivileges(PrivilegeItem item, string accountId, string token, AccountCategory category, DataServicesPlatform channel, DateTime firstInstallDateTime, DateTime updateDateTime)
         {
@@ -93,7 +94,7 @@ namespace TorlaVex.Payment
         }
 
         /// <summary>
-        /// 唤起联想收银台（用联想账户签名），回调 (是否支付成功, 订单号, 权益)
+        /// 唤起Evritra收银台（用Evritra账户签名），回调 (是否支付成功, 订单号, 权益)
         /// </summary>
         public int PopUpLyPay(IntPtr hwnd, PrivilegeItem item, string evritraId, string evritraToken, DataServicesPlatform channel, DateTime firstInstallDateTime, DateTime updateDateTime, Action<bool, string, PrivilegeItem> callback)
         {
@@ -103,7 +104,7 @@ namespace TorlaVex.Payment
         }
 
         /// <summary>
-        /// 唤起联想收银台（不用联想账户签名），回调 (是否支付成功, 订单号, 权益)
+        /// 唤起Evritra收银台（不用Evritra账户签名），回调 (是否支付成功, 订单号, 权益)
         /// </summary>
         public int PopUpLyPayNoAccountSigning(IntPtr hwnd, PrivilegeItem item, string accountId, string token, DataServicesPlatform channel, DateTime firstInstallDateTime, DateTime updateDateTime, Action<bool, string, PrivilegeItem> callback)
         {
@@ -125,8 +126,12 @@ namespace TorlaVex.Payment
         /// </summary>
         private BRILEZO_PAYSTATUS_CALLBACK GetLyPayCallback(string orderNo, PrivilegeItem item, Action<bool, string, PrivilegeItem> callback)
         {
-            lyPayCallback = (code, orderNum) => callback?.Invoke(code == 0, string.IsNullOrEmpty(orderNum) ? orderNo : orderNum, item);
-            return lyPayCallback;
+            BRILEZO_PAYSTATUS_CALLBACK payCallback = (code, orderNum) => callback?.Invoke(code == 0, string.IsNullOrEmpty(orderNum) ? orderNo : orderNum, item);
+            lock (lyPayCallbacks)
+            {
+                lyPayCallbacks.Add(payCallback);
+            }
+            return payCallback;
         }
 
         /// <summary>
