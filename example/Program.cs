@@ -20,6 +20,7 @@ namespace Example
             TorlaVexPayment.Run(url);
             EasyPay.Run(url);
             EasyPayPlug.Run(url);
+            TorlaVexAccountPay.Run(url);
         }
     }
 }

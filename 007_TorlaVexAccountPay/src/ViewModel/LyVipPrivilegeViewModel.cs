@@ -1,6 +1,6 @@
 /*
- * Purchase view model that requests three item ids and applies no fixed prices of its own, since
- * its repricing hook returns null for every privilege regardless of category.
+ * Purchase view model that requests three item ids and applies no fixed prices of its own: its
+ * repricing hook keeps each privilege's own amounts, whatever its category.
  */
 using HandyControl.Controls;
 using HandyControl.Tools.Extension;
@@ -8,17 +8,10 @@ using TorlaVex.AccountPay.Model;
 using TorlaVex.AccountPay.View;
 using TorlaVex.Account;
 using TorlaVex.AnalysisReport;
-using TorlaVex.AnalysisReport.AnalysisDataModel;
-using TorlaVex.AnalysisReport.DAU;
-using TorlaVex.AnalysisReport.PurchaseReport;
-using TorlaVex.AnalysisReport.Repor;
 using TorlaVex.Common;
 using TorlaVex.Common.Enums;
-using TorlaVex.Common.Interfaces;
 using TorlaVex.Config;
 using TorlaVex.Payment.Model;
-using TorlaVex.Payment.Model.LianYunPay;
-using TorlaVex.Payment.Enum;
 using System.Windows;
 using Path = System.IO.Path;
 
@@ -51,7 +44,7 @@ namespace TorlaVex.AccountPay.ViewModel
 
         protected override PurchaseItem RepricingVIPProduct(PrivilegeItem privilegeItem)
         {
-            return null;
+            return base.RepricingVIPProduct(privilegeItem);
         }
     }
 }
