@@ -9,6 +9,8 @@ namespace Tests
     {
         private static readonly Lazy<StubServer.Server> server = new Lazy<StubServer.Server>(() =>
         {
+            // As the example does: under Mono the pool grows slowly, and 006 blocks a pool thread per upload.
+            System.Threading.ThreadPool.SetMinThreads(32, 32);
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             var port = ((IPEndPoint)probe.LocalEndpoint).Port;
