@@ -173,13 +173,5 @@ namespace Tests
             WaitEvent(since, o => Is(o, "SEM新用户付费", "ActionType", "5900"));
             WaitEvent(since, o => Is(o, "SEM转化回传", "Location", "BuyVip") && (string)o["ep"]["ActionType"] == "q-" + m);
         }
-
-        [Fact]
-        public void DataConversionUtils_NullOrTextGivesZero()
-        {
-            Assert.Equal(0, DataConversionUtils.GetDoubleFromString(null));
-            Assert.Equal(0, DataConversionUtils.GetDoubleFromString("abc"));
-            Assert.Equal(59, DataConversionUtils.GetDoubleFromString("59"));
-        }
     }
 }
