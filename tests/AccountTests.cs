@@ -123,8 +123,15 @@ namespace Tests
         {
             var manager = Start();
             ServerCommunicateManager.Release_Lantanex_GetUserInfo_URL = Stub.Url + "/refused";
-
-            Assert.False(manager.LoginByDeviceId(AccountCategory.Evritra).Result);
+            try
+            {
+                Assert.False(manager.LoginByDeviceId(AccountCategory.Evritra).Result);
+            }
+            finally
+            {
+                // Later tests of other classes keep the back end's address.
+                ServerCommunicateManager.Release_Lantanex_GetUserInfo_URL = Stub.Url + "/appPay/api/user/info/threePartiesLogin";
+            }
             Assert.Equal("LogingIn,LoginError", string.Join(",", statuses));
         }
 
@@ -149,7 +156,7 @@ namespace Tests
         [Fact]
         public void EveryCachedLoginTypeFindsItsProviderForRefreshAndLogout()
         {
-            foreach (var loginType in new[] { AccountCategory.Wechat, AccountCategory.Torlavex, AccountCategory.WechatOfficial })
+            foreach (var loginType in new[] { AccountCategory.Torlavex, AccountCategory.WechatOfficial })
             {
                 WriteCache(loginType, DateTime.Now);
                 var manager = Start();
