@@ -150,6 +150,8 @@ namespace Tests
 
             Assert.Equal(new[] { "0610", "0611", "0612" }, plans.Select(p => p.FunctionId));
             Assert.Equal(new[] { "月度会员", "季度会员", "年度会员" }, plans.Select(PayHelper.SetVIPProductName));
+            // The Store / 360 names of the same lengths (UWP plan list, 360 order type).
+            Assert.Equal(new[] { PrivilegeCategory.Vip, PrivilegeCategory.QuarterlyVip, PrivilegeCategory.ToolAdvanced }, plans.Select(p => p.Category).ToArray());
             foreach (var plan in plans)
             {
                 var item = new PurchaseItem { RealPrice = plan.OriginalPrice.ToString(), VIPType = plan.Category };

@@ -103,16 +103,16 @@ namespace TorlaVex.AnalysisReport
         /// </summary>
         internal static PurchaseCategory ToPurchaseCategory(PrivilegeCategory category)
         {
-            // One value per plan length, whichever of its names (_1month, Month, MonthlyVip, ...) is used.
+            // One value per plan length, whichever of its names (_1month, Month, MonthlyVip, Vip, ...) is used.
             if (category == PrivilegeCategory._1week)
                 return PurchaseCategory.one_week;
-            if (category == PrivilegeCategory._1month || category == PrivilegeCategory.Vip)
+            if (category == PrivilegeCategory._1month)
                 return PurchaseCategory.one_month;
             if (category == PrivilegeCategory._3month)
                 return PurchaseCategory.three_month;
-            if (category == PrivilegeCategory._12month || category == PrivilegeCategory.ToolAdvanced)
+            if (category == PrivilegeCategory._12month)
                 return PurchaseCategory.one_year;
-            if (category == PrivilegeCategory.EasyGoForever || category == PrivilegeCategory.ProHD4k)
+            if (category == PrivilegeCategory.EasyGoForever)
                 return PurchaseCategory.permanent;
             return PurchaseCategory.unknow;
         }

@@ -159,20 +159,20 @@ namespace TorlaVex.Payment
         }
 
         /// <summary>
-        /// 会员时长码（服务端 buyCount）：周 7、月 1、季 3、年 12、永久 13，其余 0；Vip、ToolAdvanced、ProHD4k 同 360 订单的 1、12、13
+        /// 会员时长码（服务端 buyCount）：周 7、月 1、季 3、年 12、永久 13，其余 0（同 360 订单的 Vip 1、ToolAdvanced 12、ProHD4k 13）
         /// </summary>
         private static int GetVipLength(PrivilegeCategory category)
         {
-            // One value per plan length, whichever of its names (_1month, Month, MonthlyVip, ...) is used.
+            // One value per plan length, whichever of its names (_1month, Month, MonthlyVip, Vip, ...) is used.
             if (category == PrivilegeCategory._1week)
                 return 7;
-            if (category == PrivilegeCategory._1month || category == PrivilegeCategory.Vip)
+            if (category == PrivilegeCategory._1month)
                 return 1;
             if (category == PrivilegeCategory._3month)
                 return 3;
-            if (category == PrivilegeCategory._12month || category == PrivilegeCategory.ToolAdvanced)
+            if (category == PrivilegeCategory._12month)
                 return 12;
-            if (category == PrivilegeCategory.EasyGoForever || category == PrivilegeCategory.ProHD4k)
+            if (category == PrivilegeCategory.EasyGoForever)
                 return 13;
             return 0;
         }

@@ -1,6 +1,6 @@
 /*
  * The kind of a price item. Plan lengths are spelled in several ways (_1month / Month /
- * MonthlyVip, ...); the names of one length share one value. The server's buyCount codes map
+ * MonthlyVip / Vip, ...); the names of one length share one value. The server's buyCount codes map
  * through PrivilegeCategoryHelper.
  */
 namespace TorlaVex.Common.Enums
@@ -20,9 +20,9 @@ namespace TorlaVex.Common.Enums
         EasyGoForever = 5,
         Life = EasyGoForever,
         CommonVip = 6,
-        Vip = 7,
-        ToolAdvanced = 8,
-        ProHD4k = 9,
+        Vip = _1month,
+        ToolAdvanced = _12month,
+        ProHD4k = EasyGoForever,
     }
 
     public static class PrivilegeCategoryHelper
