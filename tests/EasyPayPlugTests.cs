@@ -105,6 +105,21 @@ namespace Tests
             Assert.Equal(user, AccountHelper.LoginRelated.UserInfo.UserName);
             lock (vips) Assert.Equal(new[] { false }, vips.Distinct());
             Assert.False(TrackManager.Instance.IsVip);
+
+            // On the vendor's platform the plug-in signs in through the vendor SDK (native stand-in).
+            Init(DataServicesPlatform.礼品中心);
+            try
+            {
+                AutoLogin("unused");
+                Assert.StartsWith("ly-", LyUserInfo.Instance.EvritraID);
+                Assert.Equal(LoginStatus.Suc, AccountHelper.LoginRelated.LoginState);
+            }
+            finally
+            {
+                UserAccountHelper.DefaultAccount.UserLogoutAsync();
+                LyUserInfo.Instance.Clear();
+                Init(DataServicesPlatform.OB);
+            }
         }
 
         // Job 7: "about us" reaches the account's AboutUs event, which the host handles.
