@@ -14,6 +14,10 @@ using EasyPayPlug;
 using NetPowAnalysis;
 using NetPowAnalysisMain;
 using Newtonsoft.Json.Linq;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Generators;
+using Org.BouncyCastle.Pkcs;
+using Org.BouncyCastle.Security;
 using Xunit;
 
 namespace Tests
@@ -65,7 +69,7 @@ namespace Tests
             lock (logins) logins.Clear();
             lock (vips) vips.Clear();
             AccountHelper.LoginRelated.AutoLogin();
-            WaitUntil(() => { lock (logins) return logins.Contains(true); }, "LoginStatusChanged(true)");
+            WaitUntil(() => { lock (logins) return logins.Contains(true); }, "LoginStatusChanged(true) for " + user);
         }
 
         // Job 1: the key (sign salt) and channel follow the platform, 005 is started, the handlers are attached.
@@ -106,7 +110,11 @@ namespace Tests
             lock (vips) Assert.Equal(new[] { false }, vips.Distinct());
             Assert.False(TrackManager.Instance.IsVip);
 
-            // On the vendor's platform the plug-in signs in through the vendor SDK (native stand-in).
+            // On the vendor's platform the plug-in signs in through the vendor SDK (native stand-in);
+            // the vendor cloud call is signed with the host's key (a test key here).
+            var keys = new RsaKeyPairGenerator();
+            keys.Init(new KeyGenerationParameters(new SecureRandom(), 1024));
+            LyHelper.Key = Convert.ToBase64String(PrivateKeyInfoFactory.CreatePrivateKeyInfo(keys.GenerateKeyPair().Private).GetDerEncoded());
             Init(DataServicesPlatform.礼品中心);
             try
             {
