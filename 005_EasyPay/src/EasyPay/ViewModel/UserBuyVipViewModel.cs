@@ -941,8 +941,12 @@ namespace EasyPay.ViewModel
                         if (PayItemInfos.TryGetValue(purchaseItem.StoreID, out PayResult result))
                         {
                             vm.MaxPrirePayResult = result;
+                            // The popup's QR code pays this order: it is watched while the popup is open.
+                            keepPopup = vm;
+                            WatchPurchaseOrder(purchaseItem, PurchaseOrder = result.PurchaseOrder);
                         }
                     }));
+                    keepPopup = null;
                     this.Result = true;
                 }
             }
@@ -1138,7 +1142,7 @@ namespace EasyPay.ViewModel
                 {
                     PayItemInfos.Add(SelectedPurchaseItem.StoreID, payResult);
                 }
-                WatchPurchaseOrder(payResult.PurchaseOrder);
+                WatchPurchaseOrder(SelectedPurchaseItem, payResult.PurchaseOrder);
             }
             else
             {
@@ -1148,13 +1152,14 @@ namespace EasyPay.ViewModel
         }
 
         /// <summary>
-        /// Looks again every 3 s, while the order is the page's current one and the page is open,
-        /// at what the server says of the user: once the user is a member who was not one, or whose
-        /// expiry moved, the order is paid and ReportPurchase reports it. A newer call stops the
-        /// older one.
+        /// Looks again every 3 s, while the order is the page's current one and the page (or its
+        /// retention popup) is open, at what the server says of the user: once the user is a member
+        /// who was not one, or whose expiry moved, the order is paid and ReportPurchase reports it
+        /// (and an open popup closes). A newer call stops the older one.
         /// </summary>
         private int purchaseWatch;
-        private async void WatchPurchaseOrder(string order)
+        private KeepPopupViewModel keepPopup;
+        private async void WatchPurchaseOrder(PurchaseItem item, string order)
         {
             int watch = ++purchaseWatch;
             var account = (BaseUserAccount)UserAccountHelper.DefaultAccount;
@@ -1163,11 +1168,12 @@ namespace EasyPay.ViewModel
             while (!string.IsNullOrEmpty(order))
             {
                 await System.Threading.Tasks.Task.Delay(3000);
-                if (watch != purchaseWatch || order != PurchaseOrder || !account.IsHasShowVip) return;
+                if (watch != purchaseWatch || order != PurchaseOrder || !(account.IsHasShowVip || keepPopup != null)) return;
                 if (await account.GetUserInfo(false) && watch == purchaseWatch && order == PurchaseOrder
                     && account.User.IsVIP && (!wasVip || account.User.ExpiredDate != expiredDate))
                 {
-                    ReportPurchase(SelectedPurchaseItem);
+                    ReportPurchase(item);
+                    keepPopup?.CloseAction?.Invoke();
                     return;
                 }
             }
