@@ -916,6 +916,8 @@ namespace EasyPay.ViewModel
             curAcount.CurrentLoginStatusChanged -= DefaultAccount_CurrentLoginStatusChanged;
             curAcount.CurrentPrivilegeStatusChanged -= DefaultAccount_CurrentPrivilegeStatusChanged;
             UserAccountHelper.DefaultAccount.VipPurchased -= DefaultAccount_VipPurchased;
+            // A closed page no longer watches its order (a page opened later has its own).
+            purchaseWatch++;
             if (IsShowAlReadyBuy
                 || GetPrivilegeStatus != PrivilegeStatus.Suc
                 || Properties.Settings.Default.NotRemindAgain
