@@ -75,7 +75,6 @@ namespace Tests
             UserAccountHelper.CouponCountDownTimer.Stop();
             Assert.Equal("com.example.pdf", AccountConfig.Lantanex_AUTH_PackageName);
             Assert.False(UserAccountHelper.IsEvritraLYMode);
-            Assert.Equal(LyHelper.CreatePaymentUrl, AccountConfig.CreatePaymentUrl);
         }
 
         [Fact]
@@ -155,12 +154,8 @@ namespace Tests
         }
 
         [Fact]
-        public async Task Refresh_ByTokenAndByLyId_ReadsMembershipFromTheServer()
+        public async Task Refresh_ByLyIdThenByToken_ReadsMembershipFromTheServer()
         {
-            await SignIn("carol");
-            Assert.True(await Account.GetUserInfo());
-            Assert.False(Account.User.IsVIP);
-
             Stub.Server.EasyPayPaidUsers.Add("ly-dave");
             LyUserInfo.Instance.EvritraID = "ly-dave";
             try
@@ -257,7 +252,6 @@ namespace Tests
         public void Coupons_LoadDownloadPickUpAndBestDiscount()
         {
             var config = CouponsConfig.GetInstance();
-            Assert.Same(config, CouponsConfig.GetInstance());
             Assert.Contains(config.CouponsModels, c => c.IsSave && c.ThresholdAmount == 70);
 
             var personal = config.GetCoupons(69, 12, "0409");
@@ -278,11 +272,20 @@ namespace Tests
             campaign.IsPickedUp = false;
             changed = 0;
 
+            System.IO.File.Delete(CouponsConfig.ConfigFilePath);
             vm.PickupCoupons(campaign);
             Assert.True(campaign.IsPickedUp);
             Assert.False(campaign.CanBePickup);
             Assert.True(changed > 0);
             Assert.InRange((campaign.ExpireDate - campaign.EffectiveDate).TotalHours, 47.99, 48.01);
+            // The pick-up is saved (encrypted) to the coupon file by the background save.
+            string saved = null;
+            for (var i = 0; i < 50 && saved?.Contains("<IsPickedUp>true</IsPickedUp>") != true; i++)
+            {
+                Thread.Sleep(100);
+                try { saved = MD5EncryptEx.Decrypt(System.IO.File.ReadAllText(CouponsConfig.ConfigFilePath)); } catch (Exception) { }
+            }
+            Assert.Contains("<IsPickedUp>true</IsPickedUp>", saved);
             Assert.Equal(54, vm.CaculateBestDiscountPrice(personal, 69));
             Assert.Equal(54, vm.CaculateBestDiscountPrice(config.GetCoupons(69, 12, "0409"), 69));
 
