@@ -118,6 +118,10 @@ namespace Tests
             Init(DataServicesPlatform.礼品中心);
             try
             {
+                // The native stand-in is one library for the whole run: 005's own (live) callbacks
+                // go in first, so the sign-out AutoLogin starts with never calls an earlier
+                // caller's collected one.
+                UserAccountHelper.DefaultAccount.LYAutoLoginAsync(true).Wait();
                 AutoLogin("unused");
                 Assert.StartsWith("ly-", LyUserInfo.Instance.EvritraID);
                 Assert.Equal(LoginStatus.Suc, AccountHelper.LoginRelated.LoginState);
