@@ -32,16 +32,7 @@ namespace Tests
         {
             // Mono has no WPF; 005's account names WPF window types (see stubs/WpfOnMono).
             WpfOnMono.StandIn.Install();
-            var url = Stub.Url + "/easypay/";
-            AccountConfig.PayServerUrl = url + "appPay/api/";
-            AccountConfig.OncePriceServerUrl = url + "appPay/api/";
-            AccountConfig.WeChatApiUrl = url;
-            LyHelper.DomainUrl = url;
-            GetPriceConfigHelper.PriceConfigUrl = url + "PdfScanner/PdfScanner-VipPrice.json";
-            CouponsConfig.QiNiuYun_Coupon_Other = url + "coupons/PDFConvert-Coupon-Other.xml";
-            CouponsConfig.QiNiuYun_Coupon_EvritraIntermodal = url + "coupons/PDFConvert-Coupon-EvritraIntermodal.xml";
-            CouponsConfig.QiNiuYun_Coupon_EvritraIntermodal_V5_0 = url + "coupons/PDFConvert-Coupon-EvritraIntermodal_V5_0.xml";
-            CouponsConfig.QiNiuYun_EnterpriseVip_Coupon = url + "coupons/PDFConvert-EnterpriseVip-Coupon_V5_0.xml";
+            EasyPayAddresses.PointAtStub();
             NetPowAnalysis.PostClient.WMAPI = Stub.Url + "/api/log/gzip/receive";
             NetPowAnalysisMain.Utils.PostClient.url = Stub.Url;
             TrackManager.Instance.Init("test.app", DataServicesPlatform.OB, new Version(1, 0, 0));

@@ -22,6 +22,24 @@ using Xunit;
 
 namespace Tests
 {
+    /// <summary>Points every address 005 calls at stubs/Server (its /easypay paths).</summary>
+    internal static class EasyPayAddresses
+    {
+        public static void PointAtStub()
+        {
+            var url = Stub.Url + "/easypay/";
+            AccountConfig.PayServerUrl = url + "appPay/api/";
+            AccountConfig.OncePriceServerUrl = url + "appPay/api/";
+            AccountConfig.WeChatApiUrl = url;
+            LyHelper.DomainUrl = url;
+            GetPriceConfigHelper.PriceConfigUrl = url + "PdfScanner/PdfScanner-VipPrice.json";
+            CouponsConfig.QiNiuYun_Coupon_Other = url + "coupons/PDFConvert-Coupon-Other.xml";
+            CouponsConfig.QiNiuYun_Coupon_EvritraIntermodal = url + "coupons/PDFConvert-Coupon-EvritraIntermodal.xml";
+            CouponsConfig.QiNiuYun_Coupon_EvritraIntermodal_V5_0 = url + "coupons/PDFConvert-Coupon-EvritraIntermodal_V5_0.xml";
+            CouponsConfig.QiNiuYun_EnterpriseVip_Coupon = url + "coupons/PDFConvert-EnterpriseVip-Coupon_V5_0.xml";
+        }
+    }
+
     /// <summary>005 EasyPay through UserAccountHelper and its account, against stubs/Server.</summary>
     public class EasyPayTests
     {
@@ -35,16 +53,7 @@ namespace Tests
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void Setup()
         {
-            var url = Stub.Url + "/easypay/";
-            AccountConfig.PayServerUrl = url + "appPay/api/";
-            AccountConfig.OncePriceServerUrl = url + "appPay/api/";
-            AccountConfig.WeChatApiUrl = url;
-            LyHelper.DomainUrl = url;
-            GetPriceConfigHelper.PriceConfigUrl = url + "PdfScanner/PdfScanner-VipPrice.json";
-            CouponsConfig.QiNiuYun_Coupon_Other = url + "coupons/PDFConvert-Coupon-Other.xml";
-            CouponsConfig.QiNiuYun_Coupon_EvritraIntermodal = url + "coupons/PDFConvert-Coupon-EvritraIntermodal.xml";
-            CouponsConfig.QiNiuYun_Coupon_EvritraIntermodal_V5_0 = url + "coupons/PDFConvert-Coupon-EvritraIntermodal_V5_0.xml";
-            CouponsConfig.QiNiuYun_EnterpriseVip_Coupon = url + "coupons/PDFConvert-EnterpriseVip-Coupon_V5_0.xml";
+            EasyPayAddresses.PointAtStub();
             UserAccountHelper.Initialize("wx-app", "wx-secret", "ali-app", "com.example.pdf", "salt", "Tencent", "1.0.0",
                 DateTime.Now.AddDays(-3).ToString(), DataServicesPlatform.Tencent);
         }
