@@ -33,12 +33,6 @@ namespace StubServer
             new[] { "0403", "1", "6.9", "单次购买" },
         };
 
-        private static string EasyPayField(string json, string name)
-        {
-            var match = Regex.Match(json ?? "", "\"" + name + "\"\\s*:\\s*\"([^\"]*)\"");
-            return match.Success ? match.Groups[1].Value : null;
-        }
-
         private string EasyPayUser(string userId)
         {
             var paid = EasyPayPaidUsers.Contains(userId);
@@ -52,8 +46,8 @@ namespace StubServer
             lock (EasyPayOrders)
             {
                 var orderNo = channel + (EasyPayOrders.Count + 1).ToString("D6");
-                var userId = EasyPayField(req.BodyText, "userId");
-                EasyPayOrders.Add(new[] { orderNo, userId, EasyPayField(req.BodyText, "total_fee"), channel });
+                var userId = Field(req.BodyText, "userId");
+                EasyPayOrders.Add(new[] { orderNo, userId, Field(req.BodyText, "total_fee"), channel });
                 return Reply.Json(channel == "wx"
                     ? "{\"succ\":true,\"statusCode\":200,\"time\":0,\"data\":{\"outTradeId\":\"" + orderNo + "\",\"code_url\":\"weixin://wxpay/bizpayurl?pr=" + orderNo + "\",\"trade_type\":\"NATIVE\"}}"
                     : "{\"succ\":true,\"statusCode\":200,\"time\":0,\"data\":{\"out_trade_no\":\"" + orderNo + "\",\"qr_code\":\"https://qr.alipay.example/" + orderNo + "\"}}");
@@ -65,7 +59,7 @@ namespace StubServer
             const string api = "/easypay/appPay/api/";
             Route(api + "user/info/tokenLogin", req =>
             {
-                var token = EasyPayField(req.BodyText, "accessToken");
+                var token = Field(req.BodyText, "accessToken");
                 return token != null && token.StartsWith("tok-")
                     ? Reply.Json(EasyPayUser(token.Substring(4)))
                     : Reply.Json("{\"succ\":false,\"statusCode\":401,\"msg\":\"token invalid\",\"time\":0}");
@@ -73,8 +67,8 @@ namespace StubServer
             Route(api + "user/info/threePartiesLogin", req =>
             {
                 lock (EasyPayRequests) EasyPayRequests[req.Path] = req.BodyText;
-                var platform = EasyPayField(req.BodyText, "loginPlatform");
-                var id = platform == "ALI" ? EasyPayField(req.BodyText, "aliUserId") : EasyPayField(req.BodyText, "openId");
+                var platform = Field(req.BodyText, "loginPlatform");
+                var id = platform == "ALI" ? Field(req.BodyText, "aliUserId") : Field(req.BodyText, "openId");
                 return string.IsNullOrEmpty(id)
                     ? Reply.Json("{\"succ\":false,\"statusCode\":400,\"msg\":\"no id\",\"time\":0}")
                     : Reply.Json(EasyPayUser(id));
@@ -92,7 +86,7 @@ namespace StubServer
             Route(api + "alipay/order/getQrCode", req => EasyPayOrder(req, "ali"));
             Route(api + "user/info/getUserOrders", req =>
             {
-                var token = EasyPayField(req.BodyText, "accessToken") ?? "";
+                var token = Field(req.BodyText, "accessToken") ?? "";
                 var userId = token.StartsWith("tok-") ? token.Substring(4) : null;
                 lock (EasyPayOrders)
                 {
@@ -107,7 +101,7 @@ namespace StubServer
             {
                 lock (EasyPayRequests) EasyPayRequests[req.Path] = req.BodyText;
                 var token = req.Headers["token"];
-                return string.IsNullOrEmpty(token) || EasyPayField(req.BodyText, "sign") == null
+                return string.IsNullOrEmpty(token) || Field(req.BodyText, "sign") == null
                     ? new Reply { Status = 401, Body = "{\"code\":\"401\",\"message\":\"unsigned\"}" }
                     : Reply.Json("{\"code\":\"0000\",\"data\":\"ly-" + token + "\",\"message\":\"ok\"}");
             });
@@ -116,7 +110,7 @@ namespace StubServer
                 lock (EasyPayOrders)
                 {
                     var orderNo = "ly" + (EasyPayOrders.Count + 1).ToString("D6");
-                    EasyPayOrders.Add(new[] { orderNo, EasyPayField(req.BodyText, "userId"), EasyPayField(req.BodyText, "prices"), "ly" });
+                    EasyPayOrders.Add(new[] { orderNo, Field(req.BodyText, "userId"), Field(req.BodyText, "prices"), "ly" });
                     return Reply.Json("{\"succ\":\"true\",\"statusCode\":\"200\",\"time\":\"0\",\"data\":{\"tradeNo\":\"" + orderNo + "\",\"tradeUrl\":\"https://pay.ly.example/trade/" + orderNo + "\"}}");
                 }
             });

@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 
 namespace StubServer
@@ -116,6 +117,15 @@ namespace StubServer
             context.Response.ContentLength64 = bytes.Length;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
             context.Response.Close();
+        }
+
+        /// <summary>The first value of a key anywhere in a JSON text (string, number or literal); null when absent or null.</summary>
+        public static string Field(string json, string name)
+        {
+            var m = Regex.Match(json ?? "", "\"" + Regex.Escape(name) + "\"\\s*:\\s*(?:\"((?:[^\"\\\\]|\\\\.)*)\"|([^,}\\]\\s]+))");
+            if (!m.Success) return null;
+            if (m.Groups[1].Success) return Regex.Unescape(m.Groups[1].Value);
+            return m.Groups[2].Value == "null" ? null : m.Groups[2].Value;
         }
 
         public static void Main(string[] args)

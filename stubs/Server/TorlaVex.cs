@@ -39,17 +39,17 @@ namespace StubServer
         {
             TvRoute("/appPay/api/user/info/threePartiesLogin", req =>
             {
-                var platform = TvField(req.BodyText, "loginPlatform");
-                var id = platform == "ALI" ? TvField(req.BodyText, "aliUserId") : TvField(req.BodyText, "openId");
-                if (string.IsNullOrEmpty(id) || string.IsNullOrEmpty(TvField(req.BodyText, "sign")))
+                var platform = Field(req.BodyText, "loginPlatform");
+                var id = platform == "ALI" ? Field(req.BodyText, "aliUserId") : Field(req.BodyText, "openId");
+                if (string.IsNullOrEmpty(id) || string.IsNullOrEmpty(Field(req.BodyText, "sign")))
                     return TvFail("no id");
                 var userId = "tv-" + platform + "-" + id;
                 return TvAccount(userId, "token-" + userId);
             });
             TvRoute("/appPay/api/user/info/reduceUseNumber", req =>
             {
-                var token = TvField(req.BodyText, "accessToken");
-                var functionId = TvField(req.BodyText, "functionId");
+                var token = Field(req.BodyText, "accessToken");
+                var functionId = Field(req.BodyText, "functionId");
                 if (token == null || !token.StartsWith("token-") || string.IsNullOrEmpty(functionId))
                     return TvFail("invalid token");
                 lock (TorlaVexUses)
@@ -78,7 +78,7 @@ namespace StubServer
             });
             Func<Request, Reply> qrCode = req =>
             {
-                if (string.IsNullOrEmpty(TvField(req.BodyText, "userId")) || string.IsNullOrEmpty(TvField(req.BodyText, "sign")))
+                if (string.IsNullOrEmpty(Field(req.BodyText, "userId")) || string.IsNullOrEmpty(Field(req.BodyText, "sign")))
                     return TvFail("no user");
                 var tradeNo = TvNewOrder("TV");
                 return req.Path.Contains("/weixin/")
@@ -87,61 +87,61 @@ namespace StubServer
             };
             TvRoute("/appPay/api/weixin/order/getQrCode", qrCode);
             TvRoute("/appPay/api/alipay/order/getQrCode", qrCode);
-            Func<Request, Reply> passCheck = req => string.IsNullOrEmpty(TvField(req.BodyText, "out_trade_no"))
+            Func<Request, Reply> passCheck = req => string.IsNullOrEmpty(Field(req.BodyText, "out_trade_no"))
                 ? TvFail("no trade")
-                : Reply.Json("{\"succ\":true,\"statusCode\":200,\"msg\":\"STUBSIGN" + TvField(req.BodyText, "out_trade_no") + "\",\"time\":" + TvNow() + "}");
+                : Reply.Json("{\"succ\":true,\"statusCode\":200,\"msg\":\"STUBSIGN" + Field(req.BodyText, "out_trade_no") + "\",\"time\":" + TvNow() + "}");
             TvRoute("/appPay/api/weixin/common/getPassCheck", passCheck);
             TvRoute("/appPay/api/alipay/common/getPassCheck", passCheck);
             TvRoute("/appPay/api/evritra/order/trade", req =>
             {
-                if (string.IsNullOrEmpty(TvField(req.BodyText, "userId")) || string.IsNullOrEmpty(TvField(req.BodyText, "partnerOrder")))
+                if (string.IsNullOrEmpty(Field(req.BodyText, "userId")) || string.IsNullOrEmpty(Field(req.BodyText, "partnerOrder")))
                     return TvFail("no user");
                 var tradeNo = TvNewOrder("EV");
                 return TvOk("{\"tradeNo\":\"" + tradeNo + "\",\"tradeUrl\":\"" + BaseUrl + "/cashier/" + tradeNo + "\"}");
             });
             TvRoute("/appPay/api/evritra/order/uploadOrder", req =>
             {
-                var order = TvField(req.BodyText, "partnerOrder");
-                if (string.IsNullOrEmpty(TvField(req.BodyText, "userId")) || string.IsNullOrEmpty(order))
+                var order = Field(req.BodyText, "partnerOrder");
+                if (string.IsNullOrEmpty(Field(req.BodyText, "userId")) || string.IsNullOrEmpty(order))
                     return TvFail("no user");
                 lock (TorlaVexOrders) TorlaVexOrders.Add(order);
                 return TvOk("{\"tradeNo\":\"" + TvEsc(order) + "\",\"tradeUrl\":null}");
             });
             TvRoute("/appPay/api/joint360/order/uploadOrder", req =>
             {
-                var order = TvField(req.BodyText, "outTradeNo");
-                double.TryParse(TvField(req.BodyText, "totalAmount"), NumberStyles.Float, CultureInfo.InvariantCulture, out var amount);
-                if (string.IsNullOrEmpty(TvField(req.BodyText, "userId")) || string.IsNullOrEmpty(order) || amount <= 0)
+                var order = Field(req.BodyText, "outTradeNo");
+                double.TryParse(Field(req.BodyText, "totalAmount"), NumberStyles.Float, CultureInfo.InvariantCulture, out var amount);
+                if (string.IsNullOrEmpty(Field(req.BodyText, "userId")) || string.IsNullOrEmpty(order) || amount <= 0)
                     return TvFail("invalid order");
                 lock (TorlaVexOrders) TorlaVexOrders.Add(order);
                 return TvOk("null");
             });
             TvRoute("/appPay/api/user/info/evritraVipSyncCondition", req =>
             {
-                var token = TvField(req.BodyText, "accessToken");
+                var token = Field(req.BodyText, "accessToken");
                 if (string.IsNullOrEmpty(token)) return TvFail("no token");
                 lock (evritraSynced) return TvOk("{\"isSync\":" + (evritraSynced.Contains(token) ? "true" : "false") + "}");
             });
             TvRoute("/appPay/api/user/info/evritraVipSync", req =>
             {
-                var token = TvField(req.BodyText, "accessToken");
-                if (string.IsNullOrEmpty(token) || string.IsNullOrEmpty(TvField(req.BodyText, "evritraId"))) return TvFail("同步失败");
+                var token = Field(req.BodyText, "accessToken");
+                if (string.IsNullOrEmpty(token) || string.IsNullOrEmpty(Field(req.BodyText, "evritraId"))) return TvFail("同步失败");
                 lock (evritraSynced) evritraSynced.Add(token);
                 return Reply.Json("{\"succ\":true,\"statusCode\":200,\"msg\":\"同步成功\",\"data\":null,\"time\":" + TvNow() + "}");
             });
             TvRoute("/appOther/api/oss/secretKey", req =>
             {
-                var ossKey = TvField(req.BodyText, "ossKey");
+                var ossKey = Field(req.BodyText, "ossKey");
                 return string.IsNullOrEmpty(ossKey) ? TvFail("no key") : TvOk("{\"ossSecret\":\"secret-of-" + TvEsc(ossKey) + "\"}");
             });
             TvRoute("/account/api/wx/officialAccount/ticket", req =>
             {
-                var scene = TvField(req.BodyText, "sceneStr");
+                var scene = Field(req.BodyText, "sceneStr");
                 return string.IsNullOrEmpty(scene) ? TvFail("no scene") : TvOk("\"ticket-" + TvEsc(scene) + "\"");
             });
             TvRoute("/account/api/wx/officialAccount/scanStatus", req =>
             {
-                var scene = TvField(req.BodyText, "sceneStr");
+                var scene = Field(req.BodyText, "sceneStr");
                 if (string.IsNullOrEmpty(scene)) return TvFail("no scene");
                 bool scanned;
                 lock (TorlaVexScannedScenes) scanned = TorlaVexScannedScenes.Contains(scene);
@@ -153,14 +153,14 @@ namespace StubServer
                 var token = req.Headers["token"];
                 string id = null;
                 lock (EvritraTokens)
-                    if (token == null || string.IsNullOrEmpty(TvField(req.BodyText, "sign")) || !EvritraTokens.TryGetValue(token, out id))
+                    if (token == null || string.IsNullOrEmpty(Field(req.BodyText, "sign")) || !EvritraTokens.TryGetValue(token, out id))
                         return Reply.Json("{\"code\":\"2001\",\"data\":null,\"message\":\"invalid token\"}");
                 return Reply.Json("{\"code\":\"0000\",\"data\":\"" + TvEsc(id) + "\",\"message\":\"success\"}");
             });
             TvRoute("/cloud-intermodal-core/api/v1/pay/query/trade", req =>
             {
-                var tradeNo = TvField(req.BodyText, "tradeNo");
-                if (string.IsNullOrEmpty(tradeNo) || string.IsNullOrEmpty(TvField(req.BodyText, "sign")))
+                var tradeNo = Field(req.BodyText, "tradeNo");
+                if (string.IsNullOrEmpty(tradeNo) || string.IsNullOrEmpty(Field(req.BodyText, "sign")))
                     return Reply.Json("{\"code\":\"2001\",\"message\":\"sign error\",\"data\":null}");
                 return Reply.Json("{\"code\":\"0000\",\"message\":\"success\",\"data\":{\"tradeNo\":\"" + TvEsc(tradeNo) + "\",\"payStatus\":" + (TvPaid(tradeNo) ? 1 : 0) + "}}");
             });
@@ -172,7 +172,7 @@ namespace StubServer
             });
             TvRoute("/gateway.do", req =>
             {
-                var tradeNo = TvField(req.Query["biz_content"] ?? "", "out_trade_no");
+                var tradeNo = Field(req.Query["biz_content"] ?? "", "out_trade_no");
                 if (string.IsNullOrEmpty(tradeNo) || string.IsNullOrEmpty(req.Query["sign"]))
                     return Reply.Json("{\"alipay_trade_query_response\":{\"code\":\"40004\",\"msg\":\"Business Failed\",\"sub_code\":\"ACQ.TRADE_NOT_EXIST\"}}");
                 return Reply.Json("{\"alipay_trade_query_response\":{\"code\":\"10000\",\"msg\":\"Success\",\"out_trade_no\":\"" + TvEsc(tradeNo) + "\",\"trade_status\":\"" + (TvPaid(tradeNo) ? "TRADE_SUCCESS" : "WAIT_BUYER_PAY") + "\"}}");
@@ -225,15 +225,6 @@ namespace StubServer
         private static Reply TvFail(string msg) => Reply.Json("{\"succ\":false,\"statusCode\":400,\"msg\":\"" + TvEsc(msg) + "\",\"data\":null,\"time\":" + TvNow() + "}");
 
         private static long TvNow() => (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds;
-
-        /// <summary>The first value of a key anywhere in a JSON text (string, number or literal); null when absent or null.</summary>
-        private static string TvField(string json, string name)
-        {
-            var m = Regex.Match(json ?? "", "\"" + Regex.Escape(name) + "\"\\s*:\\s*(?:\"((?:[^\"\\\\]|\\\\.)*)\"|([^,}\\]\\s]+))");
-            if (!m.Success) return null;
-            if (m.Groups[1].Success) return Regex.Unescape(m.Groups[1].Value);
-            return m.Groups[2].Value == "null" ? null : m.Groups[2].Value;
-        }
 
         private static string TvEsc(string s)
         {
