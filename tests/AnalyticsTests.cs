@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -111,8 +112,12 @@ namespace Tests
             Assert.Equal(times + 2, saved.LaunchTimes);
             Assert.Equal(2, saved.LaunchDays);
 
-            long first = config.GetFirstInstallTime();
+            // A first run (nothing saved yet), then a later run that reads the saved setting.
+            var settings = (ApplicationSettingsBase)typeof(UserConfig).Assembly.GetType("NetPowAnalysis.Properties.Settings").GetProperty("Default").GetValue(null);
+            settings["FirstInstallTime"] = DateTime.MinValue;
+            long first = new UserConfig().GetFirstInstallTime();
             Assert.InRange(first, 1, DateTimeOffset.Now.ToUnixTimeMilliseconds());
+            settings.Reload();
             Assert.Equal(first, new UserConfig().GetFirstInstallTime());
         }
 

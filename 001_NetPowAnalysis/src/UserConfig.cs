@@ -120,6 +120,8 @@ namespace NetPowAnalysis
                     settings["FirstInstallTime"] = DateTime.Now;
 
                     settings.Save();
+                    // The store keeps whole seconds: read back what was saved, as later runs do.
+                    settings.Reload();
                 }
 
                 // A local DateTime gets the local offset, so the result is milliseconds since the

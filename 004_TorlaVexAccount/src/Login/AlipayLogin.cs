@@ -62,9 +62,8 @@ namespace TorlaVex.Account.Login
         }
 
         /// <summary>
-        /// The userId value is passed to the server exactly as it appears in the query. Token is
-        /// not copied here, unlike GetAccountById; Id takes the server's LoginId while UserName
-        /// takes its Id.
+        /// The userId value is passed to the server exactly as it appears in the query. As in
+        /// GetAccountById, Id takes the server's LoginId while UserName takes its Id.
         /// </summary>
         public override AccountInfo GetAccountByRedirectUrl(string url)
         {
@@ -79,6 +78,7 @@ namespace TorlaVex.Account.Login
                 LoginType = AccountCategory.Torlavex,
                 UserName = model.Id,
                 VipExpired = model.Expired,
+                Token = model.Token,
             };
         }
 

@@ -208,7 +208,7 @@ namespace TorlaVex.AccountPay.ViewModel
             if (await PaymentManager.Instance.BuyPrivileges(selectPrivilege))
             {
                 AccountHelper.Instance.RefreshAllVip();
-                AnalysisReportHelper.Report_VipBuy(selectPrivilege.Category, (int)(selectPrivilege.OriginalPrice * 100), selectPrivilege.Unit, AccountConfig.PackageChannel.ToString(), Guid.NewGuid().ToString(), true);
+                AnalysisReportHelper.Report_VipBuy(selectPrivilege.Category, (int)((decimal)selectPrivilege.OriginalPrice * 100), selectPrivilege.Unit, AccountConfig.PackageChannel.ToString(), Guid.NewGuid().ToString(), true);
                 Close(true);
             }
         }
@@ -351,7 +351,7 @@ namespace TorlaVex.AccountPay.ViewModel
             var _yearPrice = SelectedPurchaseItem.OriginalPrivilegeItem;
             if (await PaymentManager.Instance.BuyPrivileges(SelectedPurchaseItem.OriginalPrivilegeItem))
             {
-                AnalysisReportHelper.Report_VipBuy(_yearPrice.Category, (int)(_yearPrice.DiscountPrice * 100),
+                AnalysisReportHelper.Report_VipBuy(_yearPrice.Category, (int)((decimal)_yearPrice.DiscountPrice * 100),
                        _yearPrice.Unit, AccountConfig.PackageChannel.ToString(), "");
                 await AccountManager.Instance.RefreshCurrentAccount();
                 Close(true);
@@ -463,7 +463,7 @@ namespace TorlaVex.AccountPay.ViewModel
             if (paySuccess)
             {
                 AccountHelper.Instance.RefreshAllVip();
-                AnalysisReportHelper.Report_VipBuy(privilegeItem.Category, (int)(privilegeItem.DiscountPrice * 100),
+                AnalysisReportHelper.Report_VipBuy(privilegeItem.Category, (int)((decimal)privilegeItem.DiscountPrice * 100),
                        privilegeItem.Unit, AccountConfig.PackageChannel.ToString(), orderNo);
                 Close(true);
             }
@@ -520,7 +520,7 @@ namespace TorlaVex.AccountPay.ViewModel
 
                 PrivilegeItem privileg = GetPrivilegeItem(SelectedPurchaseItem);
                 //统计
-                AnalysisReportHelper.Report_VipBuy(privileg.Category, (int)(privileg.DiscountPrice * 100),
+                AnalysisReportHelper.Report_VipBuy(privileg.Category, (int)((decimal)privileg.DiscountPrice * 100),
                        privileg.Unit, AccountConfig.PackageChannel.ToString(), QRcodeModel?.TradeNo);
                 AccountHelper.Instance.RefreshAllVip();
                 Close(true);
@@ -545,7 +545,7 @@ namespace TorlaVex.AccountPay.ViewModel
                 Sdk360OrderResponse response = Sdk360PayHelper.CreateQrcodeOrder(new Sdk360OrderRequest
                 {
                     OrderId = orderid,
-                    Amount = (uint)(Double.Parse(SelectedPurchaseItem.RealPrice) * 100),
+                    Amount = (uint)((decimal)Double.Parse(SelectedPurchaseItem.RealPrice) * 100),
                     OrderCreateTime = new DateTimeOffset(DateTime.UtcNow).ToUnixTimeSeconds(),
                     UserId = AccountManager.Instance.CurrentAccount.Id,
                     ProductId = SelectedPurchaseItem.StoreID,
@@ -693,14 +693,14 @@ namespace TorlaVex.AccountPay.ViewModel
                             if (QRcodeModel?.TradeStatus == TradeStatus.Success)
                             {
                                 var privileg = GetPrivilegeItem(SelectedPurchaseItem);
-                                AnalysisReportHelper.Report_VipBuy(privileg.Category, (int)(privileg.DiscountPrice * 100),
+                                AnalysisReportHelper.Report_VipBuy(privileg.Category, (int)((decimal)privileg.DiscountPrice * 100),
                                         privileg.Unit, AccountConfig.PackageChannel.ToString(), QRcodeModel?.TradeNo);
 
                                 // These marketing reports are sent only when
                                 // AccountConfig.IsActive is set.
                                 if (AccountConfig.IsActive)
                                 {
-                                    SEMDataReport.SendNewUserPaymentMsg((int)(privileg.DiscountPrice * 100));
+                                    SEMDataReport.SendNewUserPaymentMsg((int)((decimal)privileg.DiscountPrice * 100));
                                     // 发送会员充值回传
                                     SEMDataReport.SendDownloaderMsg(Tool.Enums.SemConvertType.BuyVip, false, QRcodeModel?.TradeNo);
                                 }

@@ -965,7 +965,7 @@ namespace EasyPay.ViewModel
             {
                 BaseUserAccount account = UserAccountHelper.DefaultAccount as BaseUserAccount;
                 PrivilegeItem privilegeItem = UserAccountHelper.DefaultAccount.Privileges.FirstOrDefault(v => v.Key == purchaseItem.StoreID);
-                account.NotifyPurchased((int)(privilegeItem.DigitalPrice * 100), "CNY", privilegeItem.VIPType ?? 0, PayChannel, PurchaseOrder, true);
+                account.NotifyPurchased((int)((decimal)privilegeItem.DigitalPrice * 100), "CNY", privilegeItem.VIPType ?? 0, PayChannel, PurchaseOrder, true);
             }
         }
         /// <summary>
