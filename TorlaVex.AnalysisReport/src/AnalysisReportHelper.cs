@@ -1,11 +1,9 @@
 /*
  * The TorlaVex screens' analytics events, sent through 006's TorlaVexHelp (which queues them for
  * upload). The host starts 006 itself; a purchase reported before that is dropped by 006. The
- * source of the last opened VIP page is kept and sent as the purchase source. Reporting never
- * throws into the caller.
+ * source of the last opened VIP page is kept and sent as the purchase source.
  */
 using NetPowAnalysisMain.TorlaVexAnsay;
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using TorlaVex.Common.Enums;
@@ -25,7 +23,7 @@ namespace TorlaVex.AnalysisReport
         /// </summary>
         public static void Report_LoginState()
         {
-            Report(() => TorlaVexHelp.LoginStatueReport("登录成功"));
+            TorlaVexHelp.LoginStatueReport("登录成功");
         }
 
         /// <summary>
@@ -33,7 +31,7 @@ namespace TorlaVex.AnalysisReport
         /// </summary>
         public static void Report_ClickLogin()
         {
-            Report(() => TorlaVexHelp.LoginStatueReport("点击登录"));
+            TorlaVexHelp.LoginStatueReport("点击登录");
         }
 
         /// <summary>
@@ -41,7 +39,7 @@ namespace TorlaVex.AnalysisReport
         /// </summary>
         public static void Report_ClickLoginOut()
         {
-            Report(() => TorlaVexHelp.Instance.SendCustonPointsByButton("退出登录", "成功"));
+            TorlaVexHelp.Instance.SendCustonPointsByButton("退出登录", "成功");
         }
 
         /// <summary>
@@ -49,7 +47,7 @@ namespace TorlaVex.AnalysisReport
         /// </summary>
         public static void Report_RefreshCurrentAccount()
         {
-            Report(() => TorlaVexHelp.Instance.SendCustonPointsByButton("刷新账户信息", "成功"));
+            TorlaVexHelp.Instance.SendCustonPointsByButton("刷新账户信息", "成功");
         }
 
         /// <summary>
@@ -57,7 +55,7 @@ namespace TorlaVex.AnalysisReport
         /// </summary>
         public static void Report_UserInfoPopup()
         {
-            Report(() => TorlaVexHelp.Instance.SendCustonPointsByButton("个人信息弹窗", "成功"));
+            TorlaVexHelp.Instance.SendCustonPointsByButton("个人信息弹窗", "成功");
         }
 
         /// <summary>
@@ -67,7 +65,7 @@ namespace TorlaVex.AnalysisReport
         public static void Report_OpenVipPage(string source)
         {
             purchaseSource = source;
-            Report(() => TorlaVexHelp.SendFunctionCustonPointsReport("打开会员页", source));
+            TorlaVexHelp.SendFunctionCustonPointsReport("打开会员页", source);
         }
 
         /// <summary>
@@ -76,7 +74,7 @@ namespace TorlaVex.AnalysisReport
         public static void Report_CustomEvent(string eventName, params KeyValuePair<string, string>[] keyValues)
         {
             string Value(string key) => keyValues.LastOrDefault(v => v.Key == key).Value ?? "";
-            Report(() => TorlaVexHelp.SendFunctionCustonPointsReport(eventName, Value("Location"), Value("ActionType"), Value("EventStatus"), Value("FailReason")));
+            TorlaVexHelp.SendFunctionCustonPointsReport(eventName, Value("Location"), Value("ActionType"), Value("EventStatus"), Value("FailReason"));
         }
 
         public static KeyValuePair<string, string> AddKeyValue(string key, string value)
@@ -95,7 +93,7 @@ namespace TorlaVex.AnalysisReport
         /// <param name="suc">是否成功</param>
         public static void Report_VipBuy(PrivilegeCategory category, int amount, string unit, string channel, string orderNo, bool suc = true)
         {
-            Report(() => TorlaVexHelp.ReportPurchase(ToPurchaseCategory(category), amount, unit, channel, orderNo, suc, purchaseSource));
+            TorlaVexHelp.ReportPurchase(ToPurchaseCategory(category), amount, unit, channel, orderNo, suc, purchaseSource);
         }
 
         /// <summary>
@@ -115,17 +113,6 @@ namespace TorlaVex.AnalysisReport
             if (category == PrivilegeCategory.EasyGoForever)
                 return PurchaseCategory.permanent;
             return PurchaseCategory.unknow;
-        }
-
-        internal static void Report(Action report)
-        {
-            try
-            {
-                report();
-            }
-            catch (Exception)
-            {
-            }
         }
     }
 }

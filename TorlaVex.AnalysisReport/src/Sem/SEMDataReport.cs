@@ -15,7 +15,7 @@ namespace TorlaVex.AnalysisReport.Sem
         /// <param name="amount">金额（分）</param>
         public static void SendNewUserPaymentMsg(int amount)
         {
-            AnalysisReportHelper.Report(() => TorlaVexHelp.SendFunctionCustonPointsReport("SEM新用户付费", "", amount.ToString()));
+            TorlaVexHelp.SendFunctionCustonPointsReport("SEM新用户付费", "", amount.ToString());
         }
 
         /// <summary>
@@ -26,7 +26,7 @@ namespace TorlaVex.AnalysisReport.Sem
         /// <param name="orderNo">订单号</param>
         public static void SendDownloaderMsg(SemConvertType convertType, bool status, string orderNo)
         {
-            AnalysisReportHelper.Report(() => TorlaVexHelp.SendFunctionCustonPointsReport("SEM转化回传", convertType.ToString(), orderNo ?? "", status.ToString()));
+            TorlaVexHelp.SendFunctionCustonPointsReport("SEM转化回传", convertType.ToString(), orderNo ?? "", status.ToString());
         }
     }
 }
