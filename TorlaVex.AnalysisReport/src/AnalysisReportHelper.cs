@@ -93,26 +93,7 @@ namespace TorlaVex.AnalysisReport
         /// <param name="suc">是否成功</param>
         public static void Report_VipBuy(PrivilegeCategory category, int amount, string unit, string channel, string orderNo, bool suc = true)
         {
-            TorlaVexHelp.ReportPurchase(ToPurchaseCategory(category), amount, unit, channel, orderNo, suc, purchaseSource);
-        }
-
-        /// <summary>
-        /// 会员时长转为 006 的购买类型；时长不明的为 unknow
-        /// </summary>
-        internal static PurchaseCategory ToPurchaseCategory(PrivilegeCategory category)
-        {
-            // One value per plan length, whichever of its names (_1month, Month, MonthlyVip, Vip, ...) is used.
-            if (category == PrivilegeCategory._1week)
-                return PurchaseCategory.one_week;
-            if (category == PrivilegeCategory._1month)
-                return PurchaseCategory.one_month;
-            if (category == PrivilegeCategory._3month)
-                return PurchaseCategory.three_month;
-            if (category == PrivilegeCategory._12month)
-                return PurchaseCategory.one_year;
-            if (category == PrivilegeCategory.EasyGoForever)
-                return PurchaseCategory.permanent;
-            return PurchaseCategory.unknow;
+            TorlaVexHelp.ReportPurchase((PurchaseCategory)PrivilegeCategoryHelper.GetVipLength(category), amount, unit, channel, orderNo, suc, purchaseSource);
         }
     }
 }

@@ -78,8 +78,8 @@ namespace TorlaVex.Payment
             string time = GetOrderTime(firstInstallDateTime, updateDateTime);
             string title = GetOrderTitle(item, channel);
             return Task.Run(() => category == AccountCategory.Evritra
-                ? scm.PurchaseEvritraAccount(accountId, token, item.FunctionId, item.DiscountPrice, item.OriginalPrice.ToString(), title, GetVipLength(item.Category), time)
-                : scm.PurchaseTorlavexAccount(accountId, item.DiscountPrice, title, GetVipLength(item.Category), time, category));
+                ? scm.PurchaseEvritraAccount(accountId, token, item.FunctionId, item.DiscountPrice, item.OriginalPrice.ToString(), title, PrivilegeCategoryHelper.GetVipLength(item.Category), time)
+                : scm.PurchaseTorlavexAccount(accountId, item.DiscountPrice, title, PrivilegeCategoryHelper.GetVipLength(item.Category), time, category));
         }
 
         /// <summary>
@@ -100,7 +100,7 @@ namespace TorlaVex.Payment
         {
             string orderNo = NewOrderNo();
             return scm.PopUpLyPay(orderNo, evritraId, evritraToken, item.FunctionId, item.DiscountPrice, item.OriginalPrice.ToString(), GetOrderTitle(item, channel),
-                GetVipLength(item.Category), GetOrderTime(firstInstallDateTime, updateDateTime), hwnd, GetLyPayCallback(orderNo, item, callback));
+                PrivilegeCategoryHelper.GetVipLength(item.Category), GetOrderTime(firstInstallDateTime, updateDateTime), hwnd, GetLyPayCallback(orderNo, item, callback));
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace TorlaVex.Payment
         {
             string orderNo = NewOrderNo();
             return scm.PopUpLyPayNoAccountSigning(orderNo, accountId, token, item.FunctionId, item.DiscountPrice, item.OriginalPrice.ToString(), GetOrderTitle(item, channel),
-                GetVipLength(item.Category), GetOrderTime(firstInstallDateTime, updateDateTime), hwnd, GetLyPayCallback(orderNo, item, callback));
+                PrivilegeCategoryHelper.GetVipLength(item.Category), GetOrderTime(firstInstallDateTime, updateDateTime), hwnd, GetLyPayCallback(orderNo, item, callback));
         }
 
         /// <summary>
@@ -156,25 +156,6 @@ namespace TorlaVex.Payment
         private static string GetOrderTime(DateTime firstInstallDateTime, DateTime updateDateTime)
         {
             return firstInstallDateTime.ToString("yyyy-MM-dd HH:mm:ss") + "-" + updateDateTime.ToString("yyyy-MM-dd HH:mm:ss");
-        }
-
-        /// <summary>
-        /// 会员时长码（服务端 buyCount）：周 7、月 1、季 3、年 12、永久 13，其余 0（同 360 订单的 Vip 1、ToolAdvanced 12、ProHD4k 13）
-        /// </summary>
-        private static int GetVipLength(PrivilegeCategory category)
-        {
-            // One value per plan length, whichever of its names (_1month, Month, MonthlyVip, Vip, ...) is used.
-            if (category == PrivilegeCategory._1week)
-                return 7;
-            if (category == PrivilegeCategory._1month)
-                return 1;
-            if (category == PrivilegeCategory._3month)
-                return 3;
-            if (category == PrivilegeCategory._12month)
-                return 12;
-            if (category == PrivilegeCategory.EasyGoForever)
-                return 13;
-            return 0;
         }
     }
 }

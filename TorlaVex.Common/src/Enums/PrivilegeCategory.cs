@@ -1,7 +1,7 @@
 /*
  * The kind of a price item. Plan lengths are spelled in several ways (_1month / Month /
  * MonthlyVip / Vip, ...); the names of one length share one value. The server's buyCount codes map
- * through PrivilegeCategoryHelper.
+ * to and from them through PrivilegeCategoryHelper.
  */
 namespace TorlaVex.Common.Enums
 {
@@ -41,6 +41,24 @@ namespace TorlaVex.Common.Enums
                 case "12": return PrivilegeCategory._12month;
                 case "13": return PrivilegeCategory.EasyGoForever;
                 default: return PrivilegeCategory.None;
+            }
+        }
+
+        /// <summary>
+        /// The server's buyCount of a plan length: week 7, month 1, quarter 3, year 12, forever 13,
+        /// anything else 0 (the 360 order's Vip 1, ToolAdvanced 12, ProHD4k 13). 006's purchase
+        /// categories carry the same numbers.
+        /// </summary>
+        public static int GetVipLength(PrivilegeCategory category)
+        {
+            switch (category)
+            {
+                case PrivilegeCategory._1week: return 7;
+                case PrivilegeCategory._1month: return 1;
+                case PrivilegeCategory._3month: return 3;
+                case PrivilegeCategory._12month: return 12;
+                case PrivilegeCategory.EasyGoForever: return 13;
+                default: return 0;
             }
         }
     }
