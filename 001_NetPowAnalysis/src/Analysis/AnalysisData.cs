@@ -14,7 +14,7 @@ using System.Text;
 
 namespace NetPowAnalysis.Analysis
 {
-    class AnalysisData
+    public class AnalysisData
     {
         private static string _packageName;
         private static string _packageChannel;

@@ -11,8 +11,6 @@ using NetPowAnalysisMain.MsgModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Security.Cryptography;
-using System.Text;
 using System.Threading;
 using static NetPowAnalysisMain.MsgModels.PurchaseEventParamModel;
 
@@ -138,7 +136,8 @@ namespace NetPowAnalysisMain.Utils
                     InstallSource = channelName,
                     FirstActiveChannelName = channelName,
                     IsGenuine = true,
-                    SignMd5 = GetMD5WithString(appName),
+                    // As 001's "sm"; before Init there is no app name to hash.
+                    SignMd5 = appName == null ? null : AnalysisData.GetMD5WithString(appName),
                 },
                 ChannelName = channelName,
                 DeviceInfo = new NetPowAnalysisParamModel.DeviceInfoModel
@@ -183,21 +182,6 @@ namespace NetPowAnalysisMain.Utils
             catch (Exception)
             {
                 return LocalInfoReader.Instance;
-            }
-        }
-
-        /// <summary>
-        /// Lowercase hex MD5 of the UTF-8 text, as 001 sends "sm"; null for null.
-        /// </summary>
-        private static string GetMD5WithString(string source)
-        {
-            if (source == null)
-            {
-                return null;
-            }
-            using (MD5 md5 = MD5.Create())
-            {
-                return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(source)).Select(b => b.ToString("x2")));
             }
         }
     }
