@@ -73,8 +73,15 @@ namespace TorlaVex.AnalysisReport
         /// </summary>
         public static void Report_CustomEvent(string eventName, params KeyValuePair<string, string>[] keyValues)
         {
-            string Value(string key) => keyValues.LastOrDefault(v => v.Key == key).Value ?? "";
-            TorlaVexHelp.SendFunctionCustonPointsReport(eventName, Value("Location"), Value("ActionType"), Value("EventStatus"), Value("FailReason"));
+            TorlaVexHelp.SendFunctionCustonPointsReport(eventName, GetValue(keyValues, "Location"), GetValue(keyValues, "ActionType"), GetValue(keyValues, "EventStatus"), GetValue(keyValues, "FailReason"));
+        }
+
+        /// <summary>
+        /// 键的值，同一键取最后一个，没有时为空串
+        /// </summary>
+        private static string GetValue(KeyValuePair<string, string>[] keyValues, string key)
+        {
+            return keyValues.LastOrDefault(v => v.Key == key).Value ?? "";
         }
 
         public static KeyValuePair<string, string> AddKeyValue(string key, string value)

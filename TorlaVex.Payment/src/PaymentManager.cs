@@ -88,7 +88,9 @@ namespace TorlaVex.Payment
         public async Task<bool> BuyPrivileges(PrivilegeItem item)
         {
             if (item == null)
+            {
                 return false;
+            }
             StorePurchaseResult result = await StoreContext.GetDefault().RequestPurchaseAsync(item.FunctionId);
             return result.Status == StorePurchaseStatus.Succeeded || result.Status == StorePurchaseStatus.AlreadyPurchased;
         }

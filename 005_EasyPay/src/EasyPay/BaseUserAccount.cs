@@ -91,7 +91,9 @@ namespace EasyPay
         protected void SetUserCache()
         {
             if (User == null)
+            {
                 return;
+            }
             User.UpdateDate = DateTime.Now;
             LocalDataFactory.GetLocalDataByCurrentEnv().SetValue("UserInfo", JsonConvert.SerializeObject(User));
         }
@@ -127,7 +129,9 @@ namespace EasyPay
         public void AgainToPriceSort()
         {
             if (Privileges != null)
+            {
                 Privileges = Privileges.OrderBy(v => v).ToArray();
+            }
         }
 
         public void ShowLoginView(string purchaseSource)
@@ -139,7 +143,9 @@ namespace EasyPay
         public void ShowPurchaseView(string purchaseSource, bool isRenewal, string purchaseContent, string SuperWindow = "MainWindow")
         {
             if (IsHasShowVip)
+            {
                 return;
+            }
             IsHasShowVip = true;
             this.purchaseSource = purchaseSource;
             this.isRenewal = isRenewal;

@@ -13,29 +13,39 @@ namespace CommonLibrary.Categories
         protected override void ClearItems()
         {
             lock (sync)
+            {
                 base.ClearItems();
+            }
         }
 
         protected override void InsertItem(int index, T item)
         {
             lock (sync)
+            {
                 base.InsertItem(index, item);
+            }
         }
 
         protected override void RemoveItem(int index)
         {
             lock (sync)
+            {
                 base.RemoveItem(index);
+            }
         }
 
         public void AddRange(IEnumerable<T> items)
         {
             if (items == null)
+            {
                 return;
+            }
             lock (sync)
             {
                 foreach (var item in items)
+                {
                     Add(item);
+                }
             }
         }
     }

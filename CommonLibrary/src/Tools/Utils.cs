@@ -17,7 +17,9 @@ namespace CommonLibrary.Tools
         public static T DeepClone<T>(T obj)
         {
             if (obj == null)
+            {
                 return default(T);
+            }
             using (var stream = new MemoryStream())
             {
                 var formatter = new BinaryFormatter();
@@ -33,10 +35,14 @@ namespace CommonLibrary.Tools
         public static double GetDoubleFromString(string text)
         {
             if (string.IsNullOrEmpty(text))
+            {
                 return 0;
+            }
             var match = Regex.Match(text, @"-?\d+(\.\d+)?");
             if (match.Success && double.TryParse(match.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double value))
+            {
                 return value;
+            }
             return 0;
         }
     }

@@ -24,7 +24,9 @@ namespace EasyPay.Control
         {
             DependencyObject parent = this;
             while (parent != null && !(parent is HandyControl.Controls.Dialog))
+            {
                 parent = System.Windows.Media.VisualTreeHelper.GetParent(parent);
+            }
             (parent as HandyControl.Controls.Dialog)?.Close();
         }
     }

@@ -23,7 +23,9 @@ namespace EasyPay.Model
         public int CompareTo(PrivilegeItem other)
         {
             if (other == null)
+            {
                 return 1;
+            }
             var result = DigitalPrice.CompareTo(other.DigitalPrice);
             return result != 0 ? result : (VIPType ?? 0).CompareTo(other.VIPType ?? 0);
         }

@@ -44,7 +44,9 @@ namespace EasyPay.Model
         public int CompareTo(PurchaseItem other)
         {
             if (other == null)
+            {
                 return 1;
+            }
             return CommonLibrary.Tools.Utils.GetDoubleFromString(DisplayPrice).CompareTo(CommonLibrary.Tools.Utils.GetDoubleFromString(other.DisplayPrice));
         }
 

@@ -30,7 +30,9 @@ namespace EasyPay.Tool
                 {
                     var loaded = JsonConvert.DeserializeObject<T>(File.ReadAllText(file));
                     if (loaded != null)
+                    {
                         config = loaded;
+                    }
                 }
                 return new Result { SuccessFlag = true };
             }

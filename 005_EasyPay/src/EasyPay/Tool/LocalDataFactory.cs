@@ -26,7 +26,9 @@ namespace EasyPay.Tool
             public string GetValue(string key)
             {
                 lock (locker)
+                {
                     return Load().TryGetValue(key, out var value) ? value : null;
+                }
             }
 
             public void SetValue(string key, string value)
@@ -35,9 +37,13 @@ namespace EasyPay.Tool
                 {
                     var values = Load();
                     if (value == null)
+                    {
                         values.Remove(key);
+                    }
                     else
+                    {
                         values[key] = value;
+                    }
                     Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
                     File.WriteAllText(FilePath, JsonConvert.SerializeObject(values));
                 }
@@ -53,7 +59,9 @@ namespace EasyPay.Tool
                 try
                 {
                     if (File.Exists(FilePath))
+                    {
                         return JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(FilePath)) ?? new Dictionary<string, string>();
+                    }
                 }
                 catch (Exception)
                 {

@@ -32,7 +32,9 @@ namespace EasyPay.Tool
             {
                 var hwnd = FindWindow(null, windowTitle);
                 if (hwnd == IntPtr.Zero)
+                {
                     return false;
+                }
                 var data = new COPYDATASTRUCT { dwData = IntPtr.Zero, cbData = (message.Length + 1) * 2, lpData = message };
                 SendMessage(hwnd, WM_COPYDATA, IntPtr.Zero, ref data);
                 return true;

@@ -1170,7 +1170,10 @@ namespace EasyPay.ViewModel
             while (!string.IsNullOrEmpty(order))
             {
                 await System.Threading.Tasks.Task.Delay(3000);
-                if (watch != purchaseWatch || order != PurchaseOrder || !(account.IsHasShowVip || keepPopup != null)) return;
+                if (watch != purchaseWatch || order != PurchaseOrder || !(account.IsHasShowVip || keepPopup != null))
+                {
+                    return;
+                }
                 if (await account.GetUserInfo(false) && watch == purchaseWatch && order == PurchaseOrder
                     && account.User.IsVIP && (!wasVip || account.User.ExpiredDate != expiredDate))
                 {

@@ -18,7 +18,9 @@ namespace TorlaVex.Tool.Utils
         public static ImageSource Base64ToImageSource(string base64)
         {
             if (string.IsNullOrEmpty(base64))
+            {
                 return null;
+            }
             try
             {
                 return BytesToImageSource(Convert.FromBase64String(base64));
@@ -45,7 +47,9 @@ namespace TorlaVex.Tool.Utils
         public static ImageSource QRcodeStrToImageSource(string text)
         {
             if (string.IsNullOrEmpty(text))
+            {
                 return null;
+            }
             using (var generator = new QRCodeGenerator())
             using (var data = generator.CreateQrCode(text, QRCodeGenerator.ECCLevel.M))
             {
