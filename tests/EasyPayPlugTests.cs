@@ -110,10 +110,13 @@ namespace Tests
             try
             {
                 // The native stand-in is one library for the whole run: 005's own (live) callbacks
-                // go in first, so the sign-out AutoLogin starts with never calls an earlier
-                // caller's collected one.
-                UserAccountHelper.DefaultAccount.LYAutoLoginAsync(true).Wait();
-                AutoLogin("unused");
+                // go in first, so it never calls an earlier caller's collected one; an earlier LY
+                // sign-out holds until the SDK's login window (LidLogin), which this opens as the
+                // buy page's login button does. The plug-in's auto sign-in then finds that session.
+                UserAccountHelper.DefaultAccount.LYAutoLoginAsync(false).Wait();
+                lock (logins) logins.Clear();
+                AccountHelper.LoginRelated.AutoLogin();
+                WaitUntil(() => { lock (logins) return logins.Contains(true); }, "LoginStatusChanged(true) for the vendor's user");
                 Assert.StartsWith("ly-", LyUserInfo.Instance.EvritraID);
                 Assert.Equal(LoginStatus.Suc, AccountHelper.LoginRelated.LoginState);
             }

@@ -128,7 +128,9 @@ namespace Tests
             try
             {
                 Assert.True(UserAccountHelper.IsEvritraLYMode);
-                Assert.True(await Account.LYAutoLoginAsync(true));
+                // An earlier LY sign-out holds in the SDK until its login window (LidLogin), so this
+                // signs in as the buy page's login button does; a returning user needs no window.
+                Assert.True(await Account.LYAutoLoginAsync(false));
                 Assert.Equal(LoginStatus.Suc, Account.CurrentLoginStatus);
                 Assert.StartsWith("ly-", LyUserInfo.Instance.EvritraID);
                 Assert.Equal(LyUserInfo.Instance.EvritraID, Account.User.ShowName);

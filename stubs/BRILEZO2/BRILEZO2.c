@@ -2,8 +2,9 @@
  * Stand-in for the vendor's native sign-in / pay library BRILEZO2.dll (built here as
  * libBRILEZO2.so; Mono finds it through the dllmap in each calling assembly's .dll.config).
  * It holds the exports that 003 (pay), 004 and 005 (sign-in, device id) declare:
- * - one local user, signed in from BRILEZO_LidInit on (a returning user), out after
- *   BRILEZO_LidLogout, in again after BRILEZO_LidLogin (which stands for the login window);
+ * - one local user, signed in when the library loads (a returning user), out after
+ *   BRILEZO_LidLogout until BRILEZO_LidLogin (which stands for the login window) signs it in
+ *   again; BRILEZO_LidInit only takes the callbacks and leaves the session as it is;
  *   its token is what the stub server's vendor-cloud oauth/token exchanges for an id;
  * - a fixed device id;
  * - the pay calls open no cashier: each reports the order as not paid (-1) through the callback
@@ -21,7 +22,7 @@ typedef void (*paystatus_cb)(int nRetCode, const char *orderNum);
 
 static login_cb on_login;
 static logout_cb on_logout;
-static int signed_in;
+static int signed_in = 1;
 
 static void put(char *buf, int len, const char *text)
 {
@@ -45,7 +46,6 @@ int BRILEZO_LidInit(const char *appInfo, login_cb login_listener, logout_cb logo
         return -1;
     on_login = login_listener;
     on_logout = logout_listener;
-    signed_in = 1;
     return 0;
 }
 
