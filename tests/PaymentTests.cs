@@ -44,8 +44,8 @@ namespace Tests
             var plans = await Start().GetPrivileges(new[] { "0610", "0611", "0612" });
             Assert.Equal(new[] { "0610", "0611", "0612" }, plans.Select(p => p.FunctionId).ToArray());
             Assert.Equal(new[] { PrivilegeCategory._1month, PrivilegeCategory._3month, PrivilegeCategory._12month }, plans.Select(p => p.Category).ToArray());
-            // The server's discount is a multiplier: 19.9 at 0.8 is 15.92.
-            Assert.Equal(15.92, plans[0].DiscountPrice, 6);
+            // The server's discount is a multiplier: 79 at 0.8 is 63.2.
+            Assert.Equal(63.2, plans[1].DiscountPrice, 6);
             Assert.Equal("CNY", plans[0].Unit);
         }
 

@@ -16,21 +16,21 @@ namespace StubServer
     {
         /// <summary>User ids test code has marked as paid members (expiry 2099 = forever).</summary>
         public readonly HashSet<string> EasyPayPaidUsers = new HashSet<string>();
-        /// <summary>Every order made, as (order number, user id, price, channel); none is ever paid.</summary>
+        /// <summary>Every order made, as (order number, user id, price, channel, plan length, subject, time made); none is ever paid.</summary>
         public readonly List<string[]> EasyPayOrders = new List<string[]>();
         /// <summary>The last request body seen per path.</summary>
         public readonly Dictionary<string, string> EasyPayRequests = new Dictionary<string, string>();
 
         private static readonly string[][] EasyPayPrices =
         {
-            // functionId, buyCount (VIPType), price, subject
-            new[] { "0408", "1", "29", "月度会员" },
-            new[] { "0409", "12", "69", "年度会员" },
-            new[] { "0410", "13", "99", "永久会员" },
-            new[] { "0406", "36", "199", "三年会员" },
-            new[] { "0365", "36", "599", "企业会员30人" },
-            new[] { "0376", "1", "9.9", "单次购买" },
-            new[] { "0403", "1", "6.9", "单次购买" },
+            // functionId, buyCount (VIPType), price, subject, in the full list (asked with no ids)
+            new[] { "0408", "1", "29", "月度会员", "1" },
+            new[] { "0409", "12", "69", "年度会员", "1" },
+            new[] { "0410", "13", "99", "永久会员", "1" },
+            new[] { "0406", "36", "199", "三年会员", "0" },
+            new[] { "0365", "36", "599", "企业会员30人", "0" },
+            new[] { "0376", "1", "9.9", "单次购买", "0" },
+            new[] { "0403", "1", "6.9", "单次购买", "0" },
         };
 
         private string EasyPayUser(string userId)
@@ -47,7 +47,7 @@ namespace StubServer
             {
                 var orderNo = channel + (EasyPayOrders.Count + 1).ToString("D6");
                 var userId = Field(req.BodyText, "userId");
-                EasyPayOrders.Add(new[] { orderNo, userId, Field(req.BodyText, "total_fee"), channel });
+                EasyPayOrders.Add(new[] { orderNo, userId, Field(req.BodyText, "total_fee"), channel, Field(req.BodyText, "vipType"), Field(req.BodyText, "subject"), EasyPayTime(Field(req.BodyText, "timestamp")) });
                 return Reply.Json(channel == "wx"
                     ? "{\"succ\":true,\"statusCode\":200,\"time\":0,\"data\":{\"outTradeId\":\"" + orderNo + "\",\"code_url\":\"weixin://wxpay/bizpayurl?pr=" + orderNo + "\",\"trade_type\":\"NATIVE\"}}"
                     : "{\"succ\":true,\"statusCode\":200,\"time\":0,\"data\":{\"out_trade_no\":\"" + orderNo + "\",\"qr_code\":\"https://qr.alipay.example/" + orderNo + "\"}}");
@@ -77,7 +77,7 @@ namespace StubServer
             {
                 var ids = Regex.Matches(Regex.Match(req.BodyText, "\"functionIds\"\\s*:\\s*\\[([^\\]]*)\\]").Groups[1].Value, "\"([^\"]+)\"")
                     .Cast<Match>().Select(m => m.Groups[1].Value).ToList();
-                var items = EasyPayPrices.Where(p => ids.Count == 0 ? p[0].StartsWith("04") && p[0] != "0403" && p[0] != "0406" : ids.Contains(p[0]))
+                var items = EasyPayPrices.Where(p => ids.Count == 0 ? p[4] == "1" : ids.Contains(p[0]))
                     .Select(p => "{\"purchasingType\":\"subscrible\",\"functionId\":\"" + p[0] + "\",\"buyCount\":" + p[1] + ",\"price\":" + p[2]
                         + ",\"subject\":\"" + p[3] + "\",\"discount\":1,\"recommended\":\"0\"}");
                 return Reply.Json("{\"succ\":true,\"statusCode\":200,\"time\":0,\"data\":[" + string.Join(",", items) + "]}");
@@ -91,8 +91,8 @@ namespace StubServer
                 lock (EasyPayOrders)
                 {
                     var orders = EasyPayOrders.Where(o => o[1] == userId)
-                        .Select(o => "{\"vipLength\":1,\"orderNo\":\"" + o[0] + "\",\"orderAmount\":" + o[2] + ",\"subject\":\"VIP\",\"datasource\":\"" + o[3]
-                            + "\",\"outTradeNo\":\"" + o[0] + "\",\"state\":\"NOTPAY\",\"createDate\":\"\"}");
+                        .Select(o => "{\"vipLength\":" + (o[4] ?? "0") + ",\"orderNo\":\"" + o[0] + "\",\"orderAmount\":" + o[2] + ",\"subject\":\"" + TvEsc(o[5]) + "\",\"datasource\":\"" + o[3]
+                            + "\",\"outTradeNo\":\"" + o[0] + "\",\"state\":\"NOTPAY\",\"createDate\":\"" + o[6] + "\"}");
                     return Reply.Json("{\"succ\":true,\"statusCode\":200,\"time\":0,\"data\":[" + string.Join(",", orders) + "]}");
                 }
             });
@@ -110,17 +110,28 @@ namespace StubServer
                 lock (EasyPayOrders)
                 {
                     var orderNo = "ly" + (EasyPayOrders.Count + 1).ToString("D6");
-                    EasyPayOrders.Add(new[] { orderNo, Field(req.BodyText, "userId"), Field(req.BodyText, "prices"), "ly" });
+                    EasyPayOrders.Add(new[] { orderNo, Field(req.BodyText, "userId"), Field(req.BodyText, "prices"), "ly", Field(req.BodyText, "vipLength"), Field(req.BodyText, "productName"), EasyPayTime(null) });
                     return Reply.Json("{\"succ\":\"true\",\"statusCode\":\"200\",\"time\":\"0\",\"data\":{\"tradeNo\":\"" + orderNo + "\",\"tradeUrl\":\"https://pay.ly.example/trade/" + orderNo + "\"}}");
                 }
             });
             Route("/easypay/sns/oauth2/access_token", req =>
-                Reply.Json("{\"access_token\":\"at\",\"expires_in\":7200,\"refresh_token\":\"rt\",\"openid\":\"" + req.Query["code"] + "\",\"scope\":\"snsapi_login\",\"unionid\":\"u\"}"));
+            {
+                var code = req.Query["code"] ?? "";
+                return Reply.Json("{\"access_token\":\"at-" + code + "\",\"expires_in\":7200,\"refresh_token\":\"rt-" + code + "\",\"openid\":\"" + code
+                    + "\",\"scope\":\"snsapi_login\",\"unionid\":\"un-" + code + "\"}");
+            });
             Route("/easypay/PdfScanner/PdfScanner-VipPrice.json", req =>
                 Reply.Json("{\"Tencent\":{\"Vip\":{\"3\":\"38\",\"12\":\"68\",\"13\":\"88\"}}}"));
             Route("/easypay/coupons/PDFConvert-Coupon-Other.xml", req => Reply.Xml(EasyPayCoupons("PersonalVIPCoupon", 50, 15)));
             Route("/easypay/coupons/PDFConvert-Coupon-EvritraIntermodal.xml", req => Reply.Xml(EasyPayCoupons("PersonalVIPCoupon", 50, 10)));
             Route("/easypay/coupons/PDFConvert-EnterpriseVip-Coupon_V5_0.xml", req => Reply.Xml(EasyPayCoupons("CorporateVIPCoupon", 300, 100)));
+        }
+
+        /// <summary>When an order was made: the request's timestamp (seconds, as 005 counts them from its local clock), else now.</summary>
+        private static string EasyPayTime(string timestamp)
+        {
+            var time = long.TryParse(timestamp, out var seconds) ? new System.DateTime(1970, 1, 1).AddSeconds(seconds) : System.DateTime.Now;
+            return time.ToString("yyyy-MM-dd HH:mm:ss");
         }
 
         /// <summary>One campaign coupon (full reduction) open for pick-up now, as the coupon XML file.</summary>

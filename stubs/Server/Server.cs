@@ -17,7 +17,6 @@ namespace StubServer
     /// <summary>What a handler sees of one request.</summary>
     public class Request
     {
-        public string Method;
         public string Path;
         public System.Collections.Specialized.NameValueCollection Query;
         public System.Collections.Specialized.NameValueCollection Headers;
@@ -32,6 +31,8 @@ namespace StubServer
         public int Status = 200;
         public string ContentType = "application/json";
         public string Body = "{}";
+        /// <summary>Raw bytes (an image) to answer instead of Body.</summary>
+        public byte[] Data;
 
         public static Reply Json(string body) => new Reply { Body = body };
         public static Reply Xml(string body) => new Reply { Body = body, ContentType = "text/xml" };
@@ -74,8 +75,6 @@ namespace StubServer
             return this;
         }
 
-        public void Stop() => listener.Close();
-
         private void Loop()
         {
             while (listener.IsListening)
@@ -96,7 +95,6 @@ namespace StubServer
                 context.Request.InputStream.CopyTo(body);
                 var request = new Request
                 {
-                    Method = context.Request.HttpMethod,
                     Path = context.Request.Url.AbsolutePath,
                     Query = System.Web.HttpUtility.ParseQueryString(context.Request.Url.Query),
                     Headers = context.Request.Headers,
@@ -111,9 +109,9 @@ namespace StubServer
             {
                 reply = new Reply { Status = 500, ContentType = "text/plain", Body = ex.ToString() };
             }
-            var bytes = Encoding.UTF8.GetBytes(reply.Body);
+            var bytes = reply.Data ?? Encoding.UTF8.GetBytes(reply.Body);
             context.Response.StatusCode = reply.Status;
-            context.Response.ContentType = reply.ContentType + "; charset=utf-8";
+            context.Response.ContentType = reply.Data != null ? reply.ContentType : reply.ContentType + "; charset=utf-8";
             context.Response.ContentLength64 = bytes.Length;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
             context.Response.Close();

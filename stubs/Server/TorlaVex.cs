@@ -2,7 +2,8 @@
  * Stand-in for the servers 003 (TorlaVex.ServerCommunicate) calls: the pay/account back end
  * (/appPay/api/..., /appOther/api/oss/secretKey, /account/api/wx/officialAccount/...), the vendor
  * cloud (oauth/token, pay/query/trade), WeChat Pay's order query (XML) and Alipay's gateway.
- * Sign-in answers per id; counted uses go down by one per call; every order stays unpaid
+ * Sign-in answers per id; the price list answers the plans it holds by id (TorlaVexPlans); counted
+ * uses go down by one per call; every order stays unpaid
  * (NOTPAY / WAIT_BUYER_PAY / payStatus 0, isR false) unless test code puts it into the state below.
  */
 using System;
@@ -30,10 +31,16 @@ namespace StubServer
         public readonly List<string> TorlaVexOrders = new List<string>();
         /// <summary>The last request body per path, for tests to read.</summary>
         public readonly Dictionary<string, string> TorlaVexLastBody = new Dictionary<string, string>();
-        /// <summary>Requests per path.</summary>
-        public readonly Dictionary<string, int> TorlaVexHits = new Dictionary<string, int>();
         private readonly HashSet<string> evritraSynced = new HashSet<string>();
         private int tvOrderNo;
+
+        private static readonly string[][] TorlaVexPlans =
+        {
+            // functionId, buyCount (plan length: 1 month, 3 months, 12 months), price, discount (a multiplier), subject, recommended
+            new[] { "0610", "1", "29.9", "1", "月度会员增值服务", "false" },
+            new[] { "0611", "3", "79", "0.8", "季度会员增值服务", "false" },
+            new[] { "0612", "12", "199", "0.6", "年度会员增值服务", "true" },
+        };
 
         partial void RegisterTorlaVex()
         {
@@ -65,14 +72,17 @@ namespace StubServer
             {
                 var ids = Regex.Match(req.BodyText, "\"functionIds\"\\s*:\\s*\\[([^\\]]*)\\]");
                 if (!ids.Success) return TvFail("no functionIds");
-                int[] buyCounts = { 1, 3, 12, 13, 7 };
-                double[] prices = { 19.9, 49.9, 99, 199, 9.9 };
                 var items = new List<string>();
                 foreach (Match m in Regex.Matches(ids.Groups[1].Value, "\"([^\"]*)\""))
                 {
-                    int i = items.Count % 5;
-                    items.Add("{\"purchasingType\":\"subscribe\",\"functionId\":\"" + TvEsc(m.Groups[1].Value) + "\",\"buyCount\":" + buyCounts[i]
-                        + ",\"price\":" + prices[i].ToString(CultureInfo.InvariantCulture) + ",\"subject\":\"plan " + (i + 1) + "\",\"discount\":0.8,\"recommended\":" + (i == 2 ? "true" : "false") + "}");
+                    foreach (var p in TorlaVexPlans)
+                    {
+                        if (p[0] == m.Groups[1].Value)
+                        {
+                            items.Add("{\"purchasingType\":\"subscribe\",\"functionId\":\"" + p[0] + "\",\"buyCount\":" + p[1] + ",\"price\":" + p[2]
+                                + ",\"subject\":\"" + p[4] + "\",\"discount\":" + p[3] + ",\"recommended\":" + p[5] + "}");
+                        }
+                    }
                 }
                 return TvOk("[" + string.Join(",", items) + "]");
             });
@@ -186,8 +196,6 @@ namespace StubServer
                 lock (TorlaVexLastBody)
                 {
                     TorlaVexLastBody[path] = req.BodyText;
-                    TorlaVexHits.TryGetValue(path, out var n);
-                    TorlaVexHits[path] = n + 1;
                 }
                 return handler(req);
             });

@@ -1,7 +1,8 @@
 /*
  * Stand-in for the WeChat addresses TorlaVex.Account (004) calls itself: the OAuth code exchange
  * (sns/oauth2/access_token), the user profile (sns/userinfo) and the head image the profile points
- * to. A code "X" gives the openid "wx-X"; the profile names the user after the openid.
+ * to. A code "X" gives the openid "wx-X"; the profile names the user after the openid; the head
+ * image is a small blank PNG (a format WPF's BitmapImage decodes).
  */
 namespace StubServer
 {
@@ -23,8 +24,9 @@ namespace StubServer
             });
             Route("/wx/headimg", req => new Reply
             {
-                ContentType = "image/svg+xml",
-                Body = "<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"8\" height=\"8\"><rect width=\"8\" height=\"8\" fill=\"#07c160\"/></svg>",
+                ContentType = "image/png",
+                // 8 x 8, white, 8-bit grayscale.
+                Data = System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAgAAAAICAAAAADhZOFXAAAADklEQVR42mP4DwUMlDEA98A/wa9cD80AAAAASUVORK5CYII="),
             });
         }
     }

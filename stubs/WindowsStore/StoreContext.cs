@@ -12,9 +12,7 @@ namespace Windows.Services.Store
 {
     public partial class StoreContext
     {
-        public User User { get; private set; }
-
-        public static StoreContext GetForUser(User user) => new StoreContext { User = user };
+        public static StoreContext GetForUser(User user) => new StoreContext();
 
         public Task<StoreAppLicense> GetAppLicenseAsync() => Task.FromResult(new StoreAppLicense());
     }

@@ -4,7 +4,6 @@
  * TorlaVex.Payment's PaymentManager calls them. No purchase is ever made: every request answers
  * NotPurchased.
  */
-using System;
 using System.Threading.Tasks;
 
 namespace Windows.Services.Store
@@ -19,8 +18,6 @@ namespace Windows.Services.Store
     public class StorePurchaseResult
     {
         public StorePurchaseStatus Status { get; internal set; }
-
-        public Exception ExtendedError { get; internal set; }
     }
 
     public enum StorePurchaseStatus
@@ -28,7 +25,5 @@ namespace Windows.Services.Store
         Succeeded,
         AlreadyPurchased,
         NotPurchased,
-        NetworkError,
-        ServerError,
     }
 }

@@ -12,16 +12,11 @@ namespace Windows.System
     public enum UserType
     {
         LocalUser,
-        RemoteUser,
-        LocalGuest,
-        RemoteGuest,
     }
 
     public enum UserAuthenticationStatus
     {
-        Unauthenticated,
         LocallyAuthenticated,
-        RemotelyAuthenticated,
     }
 
     public static class KnownUserProperties

@@ -31,7 +31,6 @@ namespace SDK360Pay.Models
 
     public enum Sdk360PayStatus
     {
-        PAY_STATUS_NOTPAY = 0,
         PAY_STATUS_SUCCESS = 1
     }
 
