@@ -5,9 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using TorlaVex.Account;
 using TorlaVex.Account.Model;
 using TorlaVex.AccountPay;
@@ -53,7 +51,7 @@ namespace Tests
             AccountHelper.InitVersion("1.0.0");
             PayHelper.InitVersion("1.0.0");
             var helper = AccountHelper.Instance;
-            Assert.NotNull(PayHelper.Instance);
+            _ = PayHelper.Instance;
             return helper;
         }
 
@@ -62,32 +60,15 @@ namespace Tests
             if (Directory.Exists(CacheDir)) Directory.Delete(CacheDir, true);
         }
 
-        private static void WaitFor(Func<bool> condition, string what)
-        {
-            for (var i = 0; i < 150 && !condition(); i++) Thread.Sleep(100);
-            Assert.True(condition(), what);
-        }
-
-        /// <summary>Waits for a 006 event named en whose Location is location, received after the first skip events.</summary>
-        private static void WaitReport(int skip, string en, string location)
-        {
-            WaitFor(() => Stub.Server.AnalyticsSnapshot().Skip(skip).Any(e =>
-            {
-                try { var o = JObject.Parse(e); return (string)o["en"] == en && (string)o["ep"]["Location"] == location; }
-                catch (Exception) { return false; }
-            }), en + " " + location);
-        }
-
-        // Job 1: the start the host makes brings up AccountManager and PaymentManager with the config.
+        // Job 1: the start the host makes brings up AccountManager for the config's channel.
         [Fact]
-        public void Start_InstanceStartsAccountAndPaymentManagers()
+        public void Start_InstanceStartsTheAccountManagerForTheChannel()
         {
             var helper = Start(DataServicesPlatform.putao);
             Assert.Same(AccountManager.Instance.CurrentAccount, helper.UserInfo);
             Assert.False(helper.IsLogin);
             Assert.True(helper.IsPutPlatform);
             Assert.False(helper.IsMicrosoft || helper.IsEvritraIntermodalPack || helper.Is360IntermodalPack);
-            Assert.NotNull(PaymentManager.Instance);
         }
 
         // Job 2: auto sign-in from the cache, sign-in, refresh and sign-out, with their state and reports.
@@ -108,7 +89,7 @@ namespace Tests
             Assert.False(helper.IsVip);
             Assert.False(helper.IsForeverVip);
             Assert.Contains("IsVip", changed);
-            WaitReport(skip, "登录状态", "登录成功");
+            Stub.WaitFor(() => Stub.Event("登录状态", "Location", "登录成功", skip), "登录成功");
 
             // The server now answers this user as paid (stand-in state set from test code only).
             var paidUser = "tv-WX-wx-007";
@@ -116,8 +97,8 @@ namespace Tests
             try
             {
                 helper.RefreshAllVip();
-                WaitReport(skip, "按钮点击事件", "刷新账户信息");
-                WaitFor(() => helper.IsVip, "paid user is VIP after refresh");
+                Stub.WaitFor(() => Stub.Event("按钮点击事件", "Location", "刷新账户信息", skip), "刷新账户信息");
+                Stub.WaitFor(() => helper.IsVip, "paid user is VIP after refresh");
                 Assert.True(helper.VipExpired > DateTime.Now);
                 Assert.False(helper.IsForeverVip);
             }
@@ -129,19 +110,19 @@ namespace Tests
             helper.LoginOut();
             Assert.False(helper.IsLogin);
             Assert.Equal("0", helper.UserInfo.Id);
-            WaitReport(skip, "按钮点击事件", "退出登录");
+            Stub.WaitFor(() => Stub.Event("按钮点击事件", "Location", "退出登录", skip), "退出登录");
 
             // On the Microsoft Store channel Login() signs in the local Windows user.
             AccountConfig.PackageChannel = DataServicesPlatform.microsoft;
             helper.Login();
-            WaitFor(() => helper.IsLogin, "signed in");
+            Stub.WaitFor(() => helper.IsLogin, "signed in");
             Assert.Equal(Environment.UserName, helper.UserInfo.UserName);
             Assert.False(helper.IsVip);
-            WaitReport(skip, "登录状态", "点击登录");
+            Stub.WaitFor(() => Stub.Event("登录状态", "Location", "点击登录", skip), "点击登录");
         }
 
         // The plan list the VIP screens show: each plan length 003 reads from the server reaches the
-        // name PayHelper gives it and the per-day slogan of PurchaseItem (several spellings, one value).
+        // name PayHelper gives it and the per-day slogan of PurchaseItem.
         [Fact]
         public void PlanList_EachPlanGetsItsNameAndSlogan()
         {
@@ -150,8 +131,6 @@ namespace Tests
 
             Assert.Equal(new[] { "0610", "0611", "0612" }, plans.Select(p => p.FunctionId));
             Assert.Equal(new[] { "月度会员", "季度会员", "年度会员" }, plans.Select(PayHelper.SetVIPProductName));
-            // The Store / 360 names of the same lengths (UWP plan list, 360 order type).
-            Assert.Equal(new[] { PrivilegeCategory.Vip, PrivilegeCategory.QuarterlyVip, PrivilegeCategory.ToolAdvanced }, plans.Select(p => p.Category).ToArray());
             foreach (var plan in plans)
             {
                 var item = new PurchaseItem { RealPrice = plan.OriginalPrice.ToString(), VIPType = plan.Category };

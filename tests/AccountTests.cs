@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
-using System.Threading;
 using Newtonsoft.Json;
 using TorlaVex.Account;
 using TorlaVex.Account.Model;
@@ -52,12 +52,6 @@ namespace Tests
         private AccountInfo ReadCache() =>
             JsonConvert.DeserializeObject<AccountInfo>(Encoding.UTF8.GetString(Convert.FromBase64String(File.ReadAllText(CacheFile))));
 
-        private static void WaitFor(Func<bool> condition)
-        {
-            for (var i = 0; i < 100 && !condition(); i++) Thread.Sleep(100);
-            Assert.True(condition());
-        }
-
         public void Dispose()
         {
             var dir = Path.GetDirectoryName(CacheFile);
@@ -65,7 +59,7 @@ namespace Tests
         }
 
         [Fact]
-        public void AutoSignInTakesTheCachedAccountThenRefreshesItFromTheServer()
+        public void AutoSignIn_TakesTheCachedAccountThenRefreshesItFromTheServer()
         {
             WriteCache(AccountCategory.Wechat, DateTime.Now.AddDays(-2));
             var manager = Start();
@@ -73,14 +67,14 @@ namespace Tests
             Assert.True(manager.LoginByAuto());
             Assert.Equal(LoginStatus.LoginSuccess, manager.LoginStatus);
             Assert.Equal(CachedId, manager.CurrentAccount.Id);
-            WaitFor(() => manager.CurrentAccount.Token != "cached-token");
-            WaitFor(() => ReadCache().Token == manager.CurrentAccount.Token);
+            Stub.WaitFor(() => manager.CurrentAccount.Token != "cached-token", "the refreshed token");
+            Stub.WaitFor(() => ReadCache().Token == manager.CurrentAccount.Token, "the token cached");
             Assert.False(manager.CurrentAccount.IsVip);
             Assert.Equal("LoginSuccess", string.Join(",", statuses));
         }
 
         [Fact]
-        public void AutoSignInWithoutAUsableCacheFails()
+        public void AutoSignIn_FailsWithoutAUsableCache()
         {
             var manager = Start();
             Assert.False(manager.LoginByAuto());
@@ -92,7 +86,21 @@ namespace Tests
         }
 
         [Fact]
-        public void MicrosoftStoreSignInIsTheLocalUserWithoutVipAndIsNotCached()
+        public void AlipaySignIn_TheRedirectsAccountCarriesItsTokenForACountedUse()
+        {
+            var manager = Start();
+            // The web window (WPF) hands the Alipay provider the redirect it reached.
+            var providers = (System.Collections.IDictionary)typeof(AccountManager).GetField("LoginoutDic", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+            var alipay = providers[AccountCategory.Alipay];
+            var account = (AccountInfo)alipay.GetType().GetMethod("GetAccountByRedirectUrl").Invoke(alipay,
+                new object[] { "https://pay.payportal.example/appPay/api/authorize/callback/alipay?userId=ali-" + package });
+
+            Assert.Equal("tv-ALI-ali-" + package, account.UserName);
+            Assert.True(manager.ReduceFunctionUseNumber("0610", account.Token).Result);
+        }
+
+        [Fact]
+        public void MicrosoftStoreSignIn_IsTheLocalUserWithoutVipAndIsNotCached()
         {
             var manager = Start();
 
@@ -105,7 +113,7 @@ namespace Tests
         }
 
         [Fact]
-        public void DeviceIdSignInUsesTheSdkDeviceId()
+        public void DeviceIdSignIn_UsesTheSdkDeviceId()
         {
             var manager = Start();
             var deviceId = manager.GetDeviceId(AccountCategory.Evritra);
@@ -119,7 +127,7 @@ namespace Tests
         }
 
         [Fact]
-        public void RefusedDeviceIdSignInEndsInLoginError()
+        public void DeviceIdSignIn_RefusedEndsInLoginError()
         {
             var manager = Start();
             ServerCommunicateManager.Release_Lantanex_GetUserInfo_URL = Stub.Url + "/refused";
@@ -136,12 +144,12 @@ namespace Tests
         }
 
         [Fact]
-        public void RefreshAsksTheServerAgainAndKeepsTheCache()
+        public void Refresh_AsksTheServerAgainAndKeepsTheCache()
         {
             WriteCache(AccountCategory.Wechat, DateTime.Now);
             var manager = Start();
             manager.LoginByAuto();
-            WaitFor(() => manager.CurrentAccount.Token != "cached-token");
+            Stub.WaitFor(() => manager.CurrentAccount.Token != "cached-token", "the refreshed token");
             statuses.Clear();
             File.Delete(CacheFile);
             lock (Stub.Server.TorlaVexPaidUsers) Stub.Server.TorlaVexPaidUsers.Add("tv-WX-" + CachedId);
@@ -154,14 +162,14 @@ namespace Tests
         }
 
         [Fact]
-        public void EveryCachedLoginTypeFindsItsProviderForRefreshAndLogout()
+        public void CachedLoginType_FindsItsProviderForRefreshAndLogout()
         {
             foreach (var loginType in new[] { AccountCategory.Torlavex, AccountCategory.WechatOfficial })
             {
                 WriteCache(loginType, DateTime.Now);
                 var manager = Start();
                 manager.LoginByAuto();
-                WaitFor(() => manager.CurrentAccount.Token != "cached-token");
+                Stub.WaitFor(() => manager.CurrentAccount.Token != "cached-token", "the refreshed token");
 
                 Assert.True(manager.RefreshCurrentAccount().Result, loginType.ToString());
                 manager.Logout();
@@ -170,12 +178,12 @@ namespace Tests
         }
 
         [Fact]
-        public void LogoutForgetsTheAccountAndItsCache()
+        public void Logout_ForgetsTheAccountAndItsCache()
         {
             WriteCache(AccountCategory.Wechat, DateTime.Now);
             var manager = Start();
             manager.LoginByAuto();
-            WaitFor(() => manager.CurrentAccount.Token != "cached-token");
+            Stub.WaitFor(() => manager.CurrentAccount.Token != "cached-token", "the refreshed token");
 
             manager.Logout();
             Assert.Equal(LoginStatus.LoginError, manager.LoginStatus);
@@ -185,12 +193,12 @@ namespace Tests
         }
 
         [Fact]
-        public void ReduceFunctionUseNumberTakesTheServersNewCounts()
+        public void ReduceFunctionUseNumber_TakesTheServersNewCounts()
         {
             WriteCache(AccountCategory.Wechat, DateTime.Now);
             var manager = Start();
             manager.LoginByAuto();
-            WaitFor(() => manager.CurrentAccount.Token != "cached-token");
+            Stub.WaitFor(() => manager.CurrentAccount.Token != "cached-token", "the refreshed token");
 
             Assert.True(manager.ReduceFunctionUseNumber("0610", manager.CurrentAccount.Token).Result);
             Assert.True(manager.ReduceFunctionUseNumber("0610", manager.CurrentAccount.Token).Result);

@@ -4,13 +4,11 @@ using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading;
 using CommonLibrary.Enums;
 using NetPowAnalysis;
 using NetPowAnalysisMain;
 using NetPowAnalysisMain.TorlaVexAnsay;
 using NetPowAnalysisMain.Utils;
-using Newtonsoft.Json.Linq;
 using Xunit;
 using static NetPowAnalysisMain.MsgModels.PurchaseEventParamModel;
 
@@ -26,39 +24,9 @@ namespace Tests
             Stub.Server.AnalyticsRefuse = false;
         }
 
-        /// <summary>Waits for a received event whose text contains marker.</summary>
-        private static string WaitText(string marker)
-        {
-            for (int i = 0; i < 300; i++)
-            {
-                var hit = Stub.Server.AnalyticsSnapshot().FirstOrDefault(e => e.Contains(marker));
-                if (hit != null) return hit;
-                Thread.Sleep(100);
-            }
-            throw new TimeoutException("no event with " + marker);
-        }
-
-        /// <summary>Waits for a received 006 (strict JSON) event that matches.</summary>
-        private static JObject Wait006(Func<JObject, bool> match)
-        {
-            for (int i = 0; i < 300; i++)
-            {
-                foreach (var e in Stub.Server.AnalyticsSnapshot())
-                {
-                    JObject o;
-                    try { o = JObject.Parse(e); } catch (Exception) { continue; }
-                    if (match(o)) return o;
-                }
-                Thread.Sleep(100);
-            }
-            throw new TimeoutException("no matching 006 event");
-        }
-
-        private static void WaitUntil(Func<bool> done, string what)
-        {
-            for (int i = 0; i < 300 && !done(); i++) Thread.Sleep(100);
-            Assert.True(done(), what);
-        }
+        /// <summary>The first received event whose text contains marker.</summary>
+        private static string WaitText(string marker) =>
+            Stub.WaitFor(() => Stub.Server.AnalyticsSnapshot().FirstOrDefault(e => e.Contains(marker)), "an event with " + marker);
 
         // Job 1: Init, then a purchase report reaches the receiver as "Notification" with its envelope.
         [Fact]
@@ -127,6 +95,7 @@ namespace Tests
         {
             NetPowAnalysisManager.Init("test.app", "WMS", new Version(2, 0, 0));
             var m = Guid.NewGuid().ToString("N");
+            var since = Stub.Server.AnalyticsSnapshot().Count;
 
             TorlaVexHelp.SendInstallReport(m);
             TorlaVexHelp.Instance.SendCustonPointsByButton("btn-" + m, "成功");
@@ -135,24 +104,22 @@ namespace Tests
             TorlaVexHelp.LoginStatueReport("login-" + m);
             TorlaVexHelp.ReportPurchase(PurchaseCategory.one_year, 99, "CNY", "alipay", "order-" + m, true, null, "content");
 
-            Func<JObject, string, string, string, bool> ev = (o, en, key, value) =>
-                (string)o["en"] == en && (string)o["ep"][key] == value;
-            var callback = Wait006(o => ev(o, "np_callback_event", "customProperty", m));
+            var callback = Stub.WaitFor(() => Stub.Event("np_callback_event", "customProperty", m), "callback");
             Assert.Equal("test.app", (string)callback["a"]["ad"]);
             Assert.Equal("WMS", (string)callback["c"]);
             Assert.Equal("b", (string)callback["u"]["type"]);
             foreach (var key in new[] { "id", "u", "a", "d", "s", "et", "g" })
                 Assert.NotNull(callback.Property(key));
-            Wait006(o => ev(o, "按钮点击事件", "Location", "btn-" + m));
-            Wait006(o => ev(o, "evt-" + m, "Location", "act-" + m));
-            Assert.Equal("why", (string)Wait006(o => ev(o, "fn-" + m, "Location", "loc-" + m))["ep"]["FailReason"]);
-            Wait006(o => ev(o, "登录状态", "Location", "login-" + m));
-            var purchase = Wait006(o => ev(o, "Notification", "purchase_order", "order-" + m));
+            Stub.WaitFor(() => Stub.Event("按钮点击事件", "Location", "btn-" + m), "button");
+            Stub.WaitFor(() => Stub.Event("evt-" + m, "Location", "act-" + m), "custom");
+            Assert.Equal("why", (string)Stub.WaitFor(() => Stub.Event("fn-" + m, "Location", "loc-" + m), "function")["ep"]["FailReason"]);
+            Stub.WaitFor(() => Stub.Event("登录状态", "Location", "login-" + m), "login");
+            var purchase = Stub.WaitFor(() => Stub.Event("Notification", "purchase_order", "order-" + m), "purchase");
             Assert.Equal("直接购买", (string)purchase["ep"]["purchase_source"]);
             Assert.Equal("one_year", (string)purchase["ep"]["purchase_length"]);
-            // The three install steps, besides the callback above.
+            // The three install steps of the same session, besides the callback above.
             foreach (var step in new[] { "安装成功", "点击启动按钮", "成功启动软件" })
-                Wait006(o => ev(o, "安装过程", "Location", step) && (string)o["s"] == (string)callback["s"]);
+                Assert.Equal((string)callback["s"], (string)Stub.WaitFor(() => Stub.Event("安装过程", "Location", step, since), step)["s"]);
         }
 
         // Job 5: a first send that fails is stored; a later start on the same day resends it and deletes it.
@@ -168,7 +135,7 @@ namespace Tests
             {
                 // A page event also sends its derived click message: two messages carry the marker.
                 TorlaVexHelp.SendFunctionCustonPointsReport("fail-" + m, "loc-" + m, "act", "1", "");
-                WaitUntil(() => stored() == 2, "both failed messages stored");
+                Stub.WaitFor(() => stored() == 2, "both failed messages stored");
             }
             finally
             {
@@ -178,9 +145,9 @@ namespace Tests
 
             new NetPowAnalysisMain.Utils.PostClient();
 
-            Wait006(o => (string)o["en"] == "fail-" + m);
-            Wait006(o => (string)o["en"] == "按钮点击事件" && (string)o["ep"]["Location"] == "loc-" + m);
-            WaitUntil(() => stored() == 0, "resent messages deleted");
+            Stub.WaitFor(() => Stub.Event("fail-" + m, null, null), "the stored page event resent");
+            Stub.WaitFor(() => Stub.Event("按钮点击事件", "Location", "loc-" + m), "the stored click resent");
+            Stub.WaitFor(() => stored() == 0, "resent messages deleted");
         }
     }
 }

@@ -1,19 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
-using System.Threading.Tasks;
 using CommonLibrary.Enums;
-using CouponsMg.Coupons;
 using EasyPay;
 using EasyPay.BrileZo;
 using EasyPay.Config;
 using EasyPay.Enums;
-using EasyPay.Utils;
+using EasyPay.Model;
+using EasyPay.ViewModel;
 using EasyPayPlug;
 using NetPowAnalysis;
 using NetPowAnalysisMain;
-using Newtonsoft.Json.Linq;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Generators;
 using Org.BouncyCastle.Pkcs;
@@ -45,12 +44,6 @@ namespace Tests
         private static void Init(DataServicesPlatform platform) =>
             AccountHelper.Init("com.example.pdf", platform, DateTime.Now.AddDays(-3).ToString());
 
-        private static void WaitUntil(Func<bool> done, string what)
-        {
-            for (int i = 0; i < 150 && !done(); i++) Thread.Sleep(100);
-            Assert.True(done(), what);
-        }
-
         /// <summary>Signs out, leaves user's token as a past session would, and lets the plug-in sign in.</summary>
         private static void AutoLogin(string user)
         {
@@ -60,7 +53,7 @@ namespace Tests
             lock (logins) logins.Clear();
             lock (vips) vips.Clear();
             AccountHelper.LoginRelated.AutoLogin();
-            WaitUntil(() => { lock (logins) return logins.Contains(true); }, "LoginStatusChanged(true) for " + user);
+            Stub.WaitFor(() => { lock (logins) return logins.Contains(true); }, "LoginStatusChanged(true) for " + user);
         }
 
         // Job 1: the key (sign salt) and channel follow the platform, 005 is started, the handlers are attached.
@@ -116,7 +109,7 @@ namespace Tests
                 UserAccountHelper.DefaultAccount.LYAutoLoginAsync(false).Wait();
                 lock (logins) logins.Clear();
                 AccountHelper.LoginRelated.AutoLogin();
-                WaitUntil(() => { lock (logins) return logins.Contains(true); }, "LoginStatusChanged(true) for the vendor's user");
+                Stub.WaitFor(() => { lock (logins) return logins.Contains(true); }, "LoginStatusChanged(true) for the vendor's user");
                 Assert.StartsWith("ly-", LyUserInfo.Instance.EvritraID);
                 Assert.Equal(LoginStatus.Suc, AccountHelper.LoginRelated.LoginState);
             }
@@ -146,40 +139,62 @@ namespace Tests
             }
         }
 
-        // Job 6: an order made and then paid (set in the stand-in); the page sees the user become a
-        // member and reports the order: 002 reports it to 001 and 006 as its plan length, raises
-        // VipStatusChanged(true), then shows the toast (needs WPF, so it throws here).
+        // Job 6: the purchase page watches its order; once the user is paid (set in the stand-in),
+        // it reports the order: 002 reports it to 001 and 006 as its plan length and amount in cents,
+        // raises VipStatusChanged(true), then shows the toast (needs WPF, so it throws here).
         [Fact]
-        public async Task FinishedPurchase_ReportedTo001And006_VipStatusRaised()
+        public void PurchasePage_PaidOrderReportedTo001And006_VipStatusRaised()
         {
             var user = "plug-buyer-" + Guid.NewGuid().ToString("N");
             AutoLogin(user);
             var account = (BaseUserAccount)UserAccountHelper.DefaultAccount;
-            Assert.True(await account.GetAllPrivilegeItem());
-            var item = account.Privileges.First(p => p.VIPType == 12);
+            Assert.True(account.GetAllPrivilegeItem().Result);
             account.SetWin32PayType(() => LoginType.Wechat);
-            var order = (await account.Purchase(item)).PurchaseOrder;
+            var order = account.Purchase(account.Privileges.Single(p => p.Key == "0408")).Result.PurchaseOrder;
             Assert.False(string.IsNullOrEmpty(order));
+            lock (vips) vips.Clear();
+
+            // The open page as OnWechat leaves it. Its ProcessResult starts the watch once the QR
+            // image is drawn, which Mono's WindowsBase cannot do (Freezable.Freeze), so it is started here.
+            var page = new PageThread();
+            var vm = new UserBuyVipViewModel { PayChannel = "wechat", PurchaseOrder = order };
+            account.IsHasShowVip = true;
+            page.Post(_ => typeof(UserBuyVipViewModel).GetMethod("WatchPurchaseOrder", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(vm, new object[] { new PurchaseItem { StoreID = "0408" }, order }), null);
+            Thread.Sleep(4000);
+            lock (vips) Assert.Empty(vips);
 
             Stub.Server.EasyPayPaidUsers.Add(user);
-            Assert.True(await account.GetUserInfo(false));
-            Assert.True(account.User.IsVIP);
-            lock (vips) vips.Clear();
-            // A purchase reported as failed is no membership.
-            account.NotifyPurchased((int)(item.DigitalPrice * 100), "CNY", item.VIPType ?? 0, "wechat", order + "-cancel", false);
-            lock (vips) Assert.DoesNotContain(true, vips);
-            Assert.NotNull(Record.Exception(() =>
-                account.NotifyPurchased((int)(item.DigitalPrice * 100), "CNY", item.VIPType ?? 0, "wechat", order, true)));
+            Stub.WaitFor(() => { lock (vips) return vips.Contains(true); }, "VipStatusChanged(true)");
+            account.IsHasShowVip = false;
+            Stub.WaitFor(() => Stub.Server.AnalyticsSnapshot().Any(e => e.Contains(order + "\"") && e.Contains("\"purchase_length\": \"one_month\"") && e.Contains("\"purchase_amount\": 1990")), "001 report");
+            var report006 = Stub.WaitFor(() => Stub.Event("Notification", "purchase_order", order), "006 report");
+            Assert.Equal(("one_month", 1990), ((string)report006["ep"]["purchase_length"], (int)report006["ep"]["purchase_amount"]));
+        }
 
-            lock (vips) Assert.Contains(true, vips);
-            Func<string, bool> report001 = e => e.Contains(order + "\"") && e.Contains("\"purchase_length\": \"one_year\"") && e.Contains("\"purchase_state\": \"success\"");
-            Func<string, bool> report006 = e =>
+        /// <summary>
+        /// The purchase page's UI thread: runs what is posted to it, one at a time. What that throws
+        /// is dropped (the toast needs WPF); on WPF the dispatcher would show it.
+        /// </summary>
+        private class PageThread : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state)
             {
-                try { var o = JObject.Parse(e); return (string)o["ep"]["purchase_order"] == order && (string)o["ep"]["purchase_length"] == "one_year"; }
-                catch (Exception) { return false; }
-            };
-            WaitUntil(() => Stub.Server.AnalyticsSnapshot().Any(report001), "001 report");
-            WaitUntil(() => Stub.Server.AnalyticsSnapshot().Any(report006), "006 report");
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    lock (this)
+                    {
+                        SetSynchronizationContext(this);
+                        try
+                        {
+                            d(state);
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    }
+                });
+            }
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Threading;
 using System.Threading.Tasks;
 using CommonLibrary.Enums;
 using CouponsMg.Coupons;
@@ -204,9 +203,7 @@ namespace Tests
 
             UserAccountHelper.OnceDaysPrices = null;
             UserAccountHelper.GetDaysOncePrice();
-            for (var i = 0; i < 100 && UserAccountHelper.OnceDaysPrices == null; i++)
-                Thread.Sleep(50);
-            Assert.Equal("0403", UserAccountHelper.OnceDaysPrices.Single().Key);
+            Assert.Equal("0403", Stub.WaitFor(() => UserAccountHelper.OnceDaysPrices, "once price").Single().Key);
         }
 
         [Fact]
@@ -290,13 +287,11 @@ namespace Tests
             Assert.True(changed > 0);
             Assert.InRange((campaign.ExpireDate - campaign.EffectiveDate).TotalHours, 47.99, 48.01);
             // The pick-up is saved (encrypted) to the coupon file by the background save.
-            string saved = null;
-            for (var i = 0; i < 50 && saved?.Contains("<IsPickedUp>true</IsPickedUp>") != true; i++)
+            Stub.WaitFor(() =>
             {
-                Thread.Sleep(100);
-                try { saved = MD5EncryptEx.Decrypt(System.IO.File.ReadAllText(CouponsConfig.ConfigFilePath)); } catch (Exception) { }
-            }
-            Assert.Contains("<IsPickedUp>true</IsPickedUp>", saved);
+                try { return MD5EncryptEx.Decrypt(System.IO.File.ReadAllText(CouponsConfig.ConfigFilePath)).Contains("<IsPickedUp>true</IsPickedUp>"); }
+                catch (Exception) { return false; }
+            }, "the pick-up saved");
             Assert.Equal(54, vm.CaculateBestDiscountPrice(personal, 69));
             Assert.Equal(54, vm.CaculateBestDiscountPrice(config.GetCoupons(69, 12, "0409"), 69));
 

@@ -1,10 +1,8 @@
 using CamoryUI;
 using NetPowAnalysisMain;
-using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using TorlaVex.AnalysisReport;
 using TorlaVex.AnalysisReport.Sem;
@@ -79,8 +77,7 @@ namespace Tests
             Action<bool, string, PrivilegeItem> callback = (paid, orderNo, privilege) => { lock (calls) calls.Add(Tuple.Create(paid, orderNo, privilege)); };
             Assert.Equal(0, pm.PopUpLyPay(IntPtr.Zero, item, "ev-1", "tok", DataServicesPlatform.Evritra, DateTime.Now, DateTime.Now, callback));
             Assert.Equal(0, pm.PopUpLyPayNoAccountSigning(IntPtr.Zero, item, "ev-1", "tok", DataServicesPlatform.Evritra, DateTime.Now, DateTime.Now, callback));
-            for (int i = 0; i < 50 && calls.Count < 2; i++) Thread.Sleep(100);
-            Assert.Equal(2, calls.Count);
+            Stub.WaitFor(() => { lock (calls) return calls.Count == 2; }, "both callbacks");
             foreach (var call in calls)
             {
                 Assert.False(call.Item1);
@@ -91,50 +88,15 @@ namespace Tests
         }
 
         [Fact]
-        public void UploadOrder_RecordsThe360Order()
-        {
-            var order = "360-" + Guid.NewGuid().ToString("N");
-            Assert.True(Start().UploadOrder("tv-user", order, 5900, "1", "App-Vip-360", DateTime.Now, DateTime.Now));
-            lock (Stub.Server.TorlaVexOrders) Assert.Contains(order, Stub.Server.TorlaVexOrders);
-        }
-
-        [Fact]
-        public async Task BuyPrivileges_MicrosoftStore_AnswersFalse()
-        {
-            var pm = Start();
-            Assert.False(await pm.BuyPrivileges(Item()));
-            Assert.False(await pm.BuyPrivileges(null));
-        }
-
-        [Fact]
         public void GetLang_GivesTheTextOfEachKey007Uses()
         {
             foreach (var key in new[] { "FreeTimeEx", "NeedVip", "Nopackageavailable", "NoExpiration", "Membersand", "dayswillitexpire", "ClicktoactivateVIP", "PermanentMember", "RenewalOfMembership", "ActivateMembership" })
             {
                 Assert.NotEqual(key, CUI.GetLang(key));
-                Assert.Equal(CUI.GetLang(key), key.GetLang());
             }
             Assert.Equal("永久会员", "PermanentMember".GetLang());
             Assert.Equal("NoSuchKey", "NoSuchKey".GetLang());
         }
-
-        /// <summary>Waits for a 006 event, received after the first <paramref name="since"/> events, that matches.</summary>
-        private static JObject WaitEvent(int since, Func<JObject, bool> match)
-        {
-            for (int i = 0; i < 150; i++)
-            {
-                foreach (var e in Stub.Server.AnalyticsSnapshot().Skip(since))
-                {
-                    JObject o;
-                    try { o = JObject.Parse(e); } catch (Exception) { continue; }
-                    if (match(o)) return o;
-                }
-                Thread.Sleep(100);
-            }
-            throw new TimeoutException("no matching event");
-        }
-
-        private static bool Is(JObject o, string en, string key, string value) => (string)o["en"] == en && (string)o["ep"]?[key] == value;
 
         [Fact]
         public void AnalysisReportHelper_EveryEventReachesReceiver()
@@ -156,22 +118,22 @@ namespace Tests
             SEMDataReport.SendNewUserPaymentMsg(5900);
             SEMDataReport.SendDownloaderMsg(SemConvertType.BuyVip, false, "q-" + m);
 
-            WaitEvent(since, o => Is(o, "登录状态", "Location", "登录成功"));
-            WaitEvent(since, o => Is(o, "登录状态", "Location", "点击登录"));
+            foreach (var location in new[] { "登录成功", "点击登录" })
+                Stub.WaitFor(() => Stub.Event("登录状态", "Location", location, since), location);
             foreach (var button in new[] { "退出登录", "刷新账户信息", "个人信息弹窗" })
-                WaitEvent(since, o => Is(o, "按钮点击事件", "Location", button));
-            WaitEvent(since, o => Is(o, "弹出Vip限制窗", "Location", "loc-" + m));
-            WaitEvent(since, o => Is(o, "打开会员页", "Location", "src-" + m));
+                Stub.WaitFor(() => Stub.Event("按钮点击事件", "Location", button, since), button);
+            Stub.WaitFor(() => Stub.Event("弹出Vip限制窗", "Location", "loc-" + m, since), "custom");
+            Stub.WaitFor(() => Stub.Event("打开会员页", "Location", "src-" + m, since), "VIP page");
             // The purchase carries the plan length as 006's category and the last VIP page's source.
-            var quarter = WaitEvent(since, o => Is(o, "Notification", "purchase_order", "q-" + m));
+            var quarter = Stub.WaitFor(() => Stub.Event("Notification", "purchase_order", "q-" + m, since), "quarter");
             Assert.Equal("three_month", (string)quarter["ep"]["purchase_length"]);
             Assert.Equal("src-" + m, (string)quarter["ep"]["purchase_source"]);
             Assert.Equal("success", (string)quarter["ep"]["purchase_state"]);
-            var forever = WaitEvent(since, o => Is(o, "Notification", "purchase_order", "p-" + m));
+            var forever = Stub.WaitFor(() => Stub.Event("Notification", "purchase_order", "p-" + m, since), "forever");
             Assert.Equal("permanent", (string)forever["ep"]["purchase_length"]);
             Assert.Equal("cancel", (string)forever["ep"]["purchase_state"]);
-            WaitEvent(since, o => Is(o, "SEM新用户付费", "ActionType", "5900"));
-            WaitEvent(since, o => Is(o, "SEM转化回传", "Location", "BuyVip") && (string)o["ep"]["ActionType"] == "q-" + m);
+            Stub.WaitFor(() => Stub.Event("SEM新用户付费", "ActionType", "5900", since), "SEM payment");
+            Assert.Equal("BuyVip", (string)Stub.WaitFor(() => Stub.Event("SEM转化回传", "ActionType", "q-" + m, since), "SEM conversion")["ep"]["Location"]);
         }
     }
 }

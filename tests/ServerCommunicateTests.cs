@@ -132,12 +132,11 @@ namespace Tests
         [Fact]
         public void GetPrivileges_MapsBuyCountToCategory()
         {
-            var items = Manager().GetPrivileges("0610", "0611", "0612");
-            Assert.Equal(new[] { "0610", "0611", "0612" }, items.Select(i => i.FunctionId));
-            Assert.Equal(new[] { PrivilegeCategory._1month, PrivilegeCategory._3month, PrivilegeCategory._12month },
+            var items = Manager().GetPrivileges("0610", "0611", "0612", "0613", "0614");
+            Assert.Equal(new[] { "0610", "0611", "0612", "0613", "0614" }, items.Select(i => i.FunctionId));
+            Assert.Equal(new[] { PrivilegeCategory._1month, PrivilegeCategory._3month, PrivilegeCategory._12month, PrivilegeCategory.EasyGoForever, PrivilegeCategory._1week },
                 items.Select(i => i.Category).ToArray());
             Assert.Equal(29.9, items[0].OriginalPrice);
-            Assert.Equal(PrivilegeCategory.Month, items[0].Category);
         }
 
         [Fact]

@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
+using Newtonsoft.Json.Linq;
 
 namespace Tests
 {
@@ -21,5 +25,40 @@ namespace Tests
         public static StubServer.Server Server => server.Value;
 
         public static string Url => Server.BaseUrl;
+
+        /// <summary>Waits up to 30 s for find to give a value (not null, not false) and gives it back.</summary>
+        public static T WaitFor<T>(Func<T> find, string what)
+        {
+            for (int i = 0; i < 300; i++)
+            {
+                var found = find();
+                if (!EqualityComparer<T>.Default.Equals(found, default(T)))
+                {
+                    return found;
+                }
+                Thread.Sleep(100);
+            }
+            throw new Xunit.Sdk.XunitException("Timed out waiting for " + what);
+        }
+
+        /// <summary>The received 006 event (strict JSON) named en whose ep[key] is value, after the first since events.</summary>
+        public static JObject Event(string en, string key, string value, int since = 0)
+        {
+            foreach (var text in Server.AnalyticsSnapshot().Skip(since))
+            {
+                try
+                {
+                    var o = JObject.Parse(text);
+                    if ((string)o["en"] == en && (key == null || (string)o["ep"]?[key] == value))
+                    {
+                        return o;
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }
+            return null;
+        }
     }
 }

@@ -24,7 +24,7 @@ namespace StubServer
         private static readonly string[][] EasyPayPrices =
         {
             // functionId, buyCount (VIPType), price, subject, in the full list (asked with no ids)
-            new[] { "0408", "1", "29", "月度会员", "1" },
+            new[] { "0408", "1", "19.9", "月度会员", "1" },
             new[] { "0409", "12", "69", "年度会员", "1" },
             new[] { "0410", "13", "99", "永久会员", "1" },
             new[] { "0406", "36", "199", "三年会员", "0" },

@@ -36,10 +36,12 @@ namespace StubServer
 
         private static readonly string[][] TorlaVexPlans =
         {
-            // functionId, buyCount (plan length: 1 month, 3 months, 12 months), price, discount (a multiplier), subject, recommended
+            // functionId, buyCount (plan length: 1, 3 or 12 months, 13 forever, 7 a week), price, discount (a multiplier), subject, recommended
             new[] { "0610", "1", "29.9", "1", "月度会员增值服务", "false" },
             new[] { "0611", "3", "79", "0.8", "季度会员增值服务", "false" },
             new[] { "0612", "12", "199", "0.6", "年度会员增值服务", "true" },
+            new[] { "0613", "13", "399", "1", "永久会员增值服务", "false" },
+            new[] { "0614", "7", "9.9", "1", "周会员增值服务", "false" },
         };
 
         partial void RegisterTorlaVex()
