@@ -162,7 +162,7 @@ namespace Example
             Console.WriteLine($"vendor account by id: id={scm.GetEvritraAccountById("evritra-1")?.Id}, by token: evritraId={scm.EvritraID} id={ev?.Id}");
             var used = scm.ReduceUseCount("fn-example", wx?.Token);
             Console.WriteLine($"use one: uses left={used?.Functions?.FirstOrDefault(f => f.FunctionId == "fn-example")?.UseNumber}");
-            foreach (var p in scm.GetPrivileges("vip-month", "vip-quarter", "vip-year", "vip-forever") ?? new PrivilegeModel[0])
+            foreach (var p in scm.GetPrivileges("0610", "0611", "0612", "0613", "0614") ?? new PrivilegeModel[0])
             {
                 Console.WriteLine($"price: {p.FunctionId} {p.Category} {p.FormatterPrice} -> {p.FormatterDiscountPrice}");
             }
@@ -258,7 +258,7 @@ namespace Example
             AnalysisReportHelper.Report_ClickLogin();
             AnalysisReportHelper.Report_LoginState();
             AnalysisReportHelper.Report_CustomEvent("弹出Vip限制窗", AnalysisReportHelper.AddKeyValue("Location", "example"));
-            AnalysisReportHelper.Report_VipBuy(item.Category, (int)(item.DiscountPrice * 100), item.Unit, AccountConfig.PackageChannel.ToString(), "example-order", false);
+            AnalysisReportHelper.Report_VipBuy(item.Category, (int)((decimal)item.DiscountPrice * 100), item.Unit, AccountConfig.PackageChannel.ToString(), "example-order", false);
             SEMDataReport.SendDownloaderMsg(SemConvertType.BuyVip, false, "example-order");
             var texts = new[] { "FreeTimeEx", "NeedVip", "Nopackageavailable", "NoExpiration", "Membersand", "dayswillitexpire", "ClicktoactivateVIP", "PermanentMember", "RenewalOfMembership", "ActivateMembership" };
             Console.WriteLine("texts: " + string.Join(" | ", texts.Select(CUI.GetLang)));
