@@ -161,7 +161,10 @@ namespace Tests
             account.IsHasShowVip = true;
             page.Post(_ => typeof(UserBuyVipViewModel).GetMethod("WatchPurchaseOrder", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(vm, new object[] { new PurchaseItem { StoreID = "0408" }, order }), null);
+            // Nothing is reported while the order is unpaid (one look), and a purchase reported as
+            // failed is no membership.
             Thread.Sleep(4000);
+            account.NotifyPurchased(1990, "CNY", 1, "wechat", order + "-cancel", false);
             lock (vips) Assert.Empty(vips);
 
             Stub.Server.EasyPayPaidUsers.Add(user);
