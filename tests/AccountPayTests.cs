@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using TorlaVex.Account;
 using TorlaVex.Account.Model;
@@ -12,9 +11,6 @@ using TorlaVex.AccountPay;
 using TorlaVex.AccountPay.Model;
 using TorlaVex.Common.Enums;
 using TorlaVex.Config;
-using TorlaVex.Payment;
-using TorlaVex.ServerCommunicate;
-using TorlaVex.ServerCommunicate.CommonModel;
 using Xunit;
 
 namespace Tests
@@ -37,11 +33,7 @@ namespace Tests
         /// </summary>
         private AccountHelper Start(DataServicesPlatform channel)
         {
-            foreach (var field in typeof(ServerCommunicateManager).GetFields().Concat(typeof(QRcodeModel).GetFields())
-                .Where(f => f.IsStatic && f.FieldType == typeof(string) && ((string)f.GetValue(null) ?? "").StartsWith("https://")))
-            {
-                field.SetValue(null, Regex.Replace((string)field.GetValue(null), "^https://[^/]+", Stub.Url));
-            }
+            ServerCommunicateTests.Manager();
             NetPowAnalysisMain.Utils.PostClient.url = Stub.Url;
             NetPowAnalysisMain.NetPowAnalysisManager.Init("test.accountpay", "WMS", new Version(1, 0, 0));
             typeof(AccountHelper).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
@@ -57,7 +49,10 @@ namespace Tests
 
         public void Dispose()
         {
-            if (Directory.Exists(CacheDir)) Directory.Delete(CacheDir, true);
+            if (Directory.Exists(CacheDir))
+            {
+                Directory.Delete(CacheDir, true);
+            }
         }
 
         // Job 1: the start the host makes brings up AccountManager for the config's channel.
@@ -80,7 +75,7 @@ namespace Tests
             File.WriteAllText(Path.Combine(CacheDir, "torlavex.dat"), Convert.ToBase64String(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(cached))));
             var helper = Start(DataServicesPlatform.putao);
             var changed = new List<string>();
-            helper.PropertyChanged += (s, e) => { lock (changed) changed.Add(e.PropertyName); };
+            helper.PropertyChanged += (s, e) => { lock (changed) { changed.Add(e.PropertyName); } };
             var skip = Stub.Server.AnalyticsSnapshot().Count;
 
             helper.LoginByAuto();
@@ -93,7 +88,10 @@ namespace Tests
 
             // The server now answers this user as paid (stand-in state set from test code only).
             var paidUser = "tv-WX-wx-007";
-            lock (Stub.Server.TorlaVexPaidUsers) Stub.Server.TorlaVexPaidUsers.Add(paidUser);
+            lock (Stub.Server.TorlaVexPaidUsers)
+            {
+                Stub.Server.TorlaVexPaidUsers.Add(paidUser);
+            }
             try
             {
                 helper.RefreshAllVip();
@@ -104,7 +102,10 @@ namespace Tests
             }
             finally
             {
-                lock (Stub.Server.TorlaVexPaidUsers) Stub.Server.TorlaVexPaidUsers.Remove(paidUser);
+                lock (Stub.Server.TorlaVexPaidUsers)
+                {
+                    Stub.Server.TorlaVexPaidUsers.Remove(paidUser);
+                }
             }
 
             helper.LoginOut();

@@ -55,7 +55,10 @@ namespace Tests
         public void Dispose()
         {
             var dir = Path.GetDirectoryName(CacheFile);
-            if (Directory.Exists(dir)) Directory.Delete(dir, true);
+            if (Directory.Exists(dir))
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
         [Fact]
@@ -152,7 +155,10 @@ namespace Tests
             Stub.WaitFor(() => manager.CurrentAccount.Token != "cached-token", "the refreshed token");
             statuses.Clear();
             File.Delete(CacheFile);
-            lock (Stub.Server.TorlaVexPaidUsers) Stub.Server.TorlaVexPaidUsers.Add("tv-WX-" + CachedId);
+            lock (Stub.Server.TorlaVexPaidUsers)
+            {
+                Stub.Server.TorlaVexPaidUsers.Add("tv-WX-" + CachedId);
+            }
 
             Assert.True(manager.RefreshCurrentAccount().Result);
             Assert.Equal("LogingIn,LoginSuccess", string.Join(",", statuses));

@@ -38,7 +38,9 @@ namespace Tests
 
             var text = WaitText(order);
             foreach (var key in new[] { "u", "a", "d", "id", "c", "g", "s", "en", "et", "ep" })
+            {
                 Assert.Contains("\"" + key + "\": ", text);
+            }
             Assert.Contains("\"en\": \"Notification\"", text);
             Assert.Contains("\"ns\": \"OB\"", text);
             Assert.Contains("\"purchase_amount\": 99", text);
@@ -109,7 +111,9 @@ namespace Tests
             Assert.Equal("WMS", (string)callback["c"]);
             Assert.Equal("b", (string)callback["u"]["type"]);
             foreach (var key in new[] { "id", "u", "a", "d", "s", "et", "g" })
+            {
                 Assert.NotNull(callback.Property(key));
+            }
             Stub.WaitFor(() => Stub.Event("按钮点击事件", "Location", "btn-" + m), "button");
             Stub.WaitFor(() => Stub.Event("evt-" + m, "Location", "act-" + m), "custom");
             Assert.Equal("why", (string)Stub.WaitFor(() => Stub.Event("fn-" + m, "Location", "loc-" + m), "function")["ep"]["FailReason"]);
@@ -119,7 +123,9 @@ namespace Tests
             Assert.Equal("one_year", (string)purchase["ep"]["purchase_length"]);
             // The three install steps of the same session, besides the callback above.
             foreach (var step in new[] { "安装成功", "点击启动按钮", "成功启动软件" })
+            {
                 Assert.Equal((string)callback["s"], (string)Stub.WaitFor(() => Stub.Event("安装过程", "Location", step, since), step)["s"]);
+            }
         }
 
         // Job 5: a first send that fails is stored; a later start on the same day resends it and deletes it.

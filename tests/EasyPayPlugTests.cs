@@ -36,8 +36,8 @@ namespace Tests
             NetPowAnalysisMain.Utils.PostClient.url = Stub.Url;
             TrackManager.Instance.Init("test.app", DataServicesPlatform.OB, new Version(1, 0, 0));
             NetPowAnalysisManager.Init("test.app", "WO", new Version(1, 0, 0));
-            AccountHelper.LoginStatusChanged += v => { lock (logins) logins.Add(v); };
-            AccountHelper.VipStatusChanged += v => { lock (vips) vips.Add(v); };
+            AccountHelper.LoginStatusChanged += v => { lock (logins) { logins.Add(v); } };
+            AccountHelper.VipStatusChanged += v => { lock (vips) { vips.Add(v); } };
             Init(DataServicesPlatform.OB);
         }
 
@@ -50,10 +50,16 @@ namespace Tests
             UserAccountHelper.DefaultAccount.UserLogoutAsync();
             UserInfoConfig.Instance.token = "tok-" + user;
             UserInfoConfig.SaveConfig();
-            lock (logins) logins.Clear();
-            lock (vips) vips.Clear();
+            lock (logins)
+            {
+                logins.Clear();
+            }
+            lock (vips)
+            {
+                vips.Clear();
+            }
             AccountHelper.LoginRelated.AutoLogin();
-            Stub.WaitFor(() => { lock (logins) return logins.Contains(true); }, "LoginStatusChanged(true) for " + user);
+            Stub.WaitFor(() => { lock (logins) { return logins.Contains(true); } }, "LoginStatusChanged(true) for " + user);
         }
 
         // Job 1: the key (sign salt) and channel follow the platform, 005 is started, the handlers are attached.
@@ -72,9 +78,15 @@ namespace Tests
                 Assert.Equal(typeof(AccountHelper).Assembly.GetName().Version.ToString(), AccountConfig.Lantanex_AUTH_PackageVersionCode);
                 Assert.Equal(DataServicesPlatform.BaiduSEM, UserAccountHelper.CurrentPlatform);
 
-                lock (logins) logins.Clear();
+                lock (logins)
+                {
+                    logins.Clear();
+                }
                 UserAccountHelper.DefaultAccount.UserLogoutAsync();
-                lock (logins) Assert.Contains(false, logins);
+                lock (logins)
+                {
+                    Assert.Contains(false, logins);
+                }
             }
             finally
             {
@@ -91,7 +103,10 @@ namespace Tests
             AutoLogin(user);
             Assert.Equal(LoginStatus.Suc, AccountHelper.LoginRelated.LoginState);
             Assert.Equal(user, AccountHelper.LoginRelated.UserInfo.UserName);
-            lock (vips) Assert.Equal(new[] { false }, vips.Distinct());
+            lock (vips)
+            {
+                Assert.Equal(new[] { false }, vips.Distinct());
+            }
             Assert.False(TrackManager.Instance.IsVip);
 
             // On the vendor's platform the plug-in signs in through the vendor SDK (native stand-in);
@@ -107,9 +122,12 @@ namespace Tests
                 // sign-out holds until the SDK's login window (LidLogin), which this opens as the
                 // buy page's login button does. The plug-in's auto sign-in then finds that session.
                 UserAccountHelper.DefaultAccount.LYAutoLoginAsync(false).Wait();
-                lock (logins) logins.Clear();
+                lock (logins)
+                {
+                    logins.Clear();
+                }
                 AccountHelper.LoginRelated.AutoLogin();
-                Stub.WaitFor(() => { lock (logins) return logins.Contains(true); }, "LoginStatusChanged(true) for the vendor's user");
+                Stub.WaitFor(() => { lock (logins) { return logins.Contains(true); } }, "LoginStatusChanged(true) for the vendor's user");
                 Assert.StartsWith("ly-", LyUserInfo.Instance.EvritraID);
                 Assert.Equal(LoginStatus.Suc, AccountHelper.LoginRelated.LoginState);
             }
@@ -152,7 +170,10 @@ namespace Tests
             account.SetWin32PayType(() => LoginType.Wechat);
             var order = account.Purchase(account.Privileges.Single(p => p.Key == "0408")).Result.PurchaseOrder;
             Assert.False(string.IsNullOrEmpty(order));
-            lock (vips) vips.Clear();
+            lock (vips)
+            {
+                vips.Clear();
+            }
 
             // The open page as OnWechat leaves it. Its ProcessResult starts the watch once the QR
             // image is drawn, which Mono's WindowsBase cannot do (Freezable.Freeze), so it is started here.
@@ -165,10 +186,13 @@ namespace Tests
             // failed is no membership.
             Thread.Sleep(4000);
             account.NotifyPurchased(1990, "CNY", 1, "wechat", order + "-cancel", false);
-            lock (vips) Assert.Empty(vips);
+            lock (vips)
+            {
+                Assert.Empty(vips);
+            }
 
             Stub.Server.EasyPayPaidUsers.Add(user);
-            Stub.WaitFor(() => { lock (vips) return vips.Contains(true); }, "VipStatusChanged(true)");
+            Stub.WaitFor(() => { lock (vips) { return vips.Contains(true); } }, "VipStatusChanged(true)");
             account.IsHasShowVip = false;
             Stub.WaitFor(() => Stub.Server.AnalyticsSnapshot().Any(e => e.Contains(order + "\"") && e.Contains("\"purchase_length\": \"one_month\"") && e.Contains("\"purchase_amount\": 1990")), "001 report");
             var report006 = Stub.WaitFor(() => Stub.Event("Notification", "purchase_order", order), "006 report");

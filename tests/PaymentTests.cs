@@ -74,15 +74,18 @@ namespace Tests
             var pm = Start();
             var item = Item();
             var calls = new List<Tuple<bool, string, PrivilegeItem>>();
-            Action<bool, string, PrivilegeItem> callback = (paid, orderNo, privilege) => { lock (calls) calls.Add(Tuple.Create(paid, orderNo, privilege)); };
+            Action<bool, string, PrivilegeItem> callback = (paid, orderNo, privilege) => { lock (calls) { calls.Add(Tuple.Create(paid, orderNo, privilege)); } };
             Assert.Equal(0, pm.PopUpLyPay(IntPtr.Zero, item, "ev-1", "tok", DataServicesPlatform.Evritra, DateTime.Now, DateTime.Now, callback));
             Assert.Equal(0, pm.PopUpLyPayNoAccountSigning(IntPtr.Zero, item, "ev-1", "tok", DataServicesPlatform.Evritra, DateTime.Now, DateTime.Now, callback));
-            Stub.WaitFor(() => { lock (calls) return calls.Count == 2; }, "both callbacks");
+            Stub.WaitFor(() => { lock (calls) { return calls.Count == 2; } }, "both callbacks");
             foreach (var call in calls)
             {
                 Assert.False(call.Item1);
                 Assert.Matches("^\\d{21}$", call.Item2);
-                lock (Stub.Server.TorlaVexOrders) Assert.Contains(call.Item2, Stub.Server.TorlaVexOrders);
+                lock (Stub.Server.TorlaVexOrders)
+                {
+                    Assert.Contains(call.Item2, Stub.Server.TorlaVexOrders);
+                }
                 Assert.Same(item, call.Item3);
             }
         }
@@ -119,9 +122,13 @@ namespace Tests
             SEMDataReport.SendDownloaderMsg(SemConvertType.BuyVip, false, "q-" + m);
 
             foreach (var location in new[] { "登录成功", "点击登录" })
+            {
                 Stub.WaitFor(() => Stub.Event("登录状态", "Location", location, since), location);
+            }
             foreach (var button in new[] { "退出登录", "刷新账户信息", "个人信息弹窗" })
+            {
                 Stub.WaitFor(() => Stub.Event("按钮点击事件", "Location", button, since), button);
+            }
             Stub.WaitFor(() => Stub.Event("弹出Vip限制窗", "Location", "loc-" + m, since), "custom");
             Stub.WaitFor(() => Stub.Event("打开会员页", "Location", "src-" + m, since), "VIP page");
             // The purchase carries the plan length as 006's category and the last VIP page's source.

@@ -31,15 +31,19 @@ namespace Tests
         /// <summary>Every https address 003 names, pointed at the stub server; then the host's constructor call.</summary>
         internal static ServerCommunicateManager Manager()
         {
-            foreach (var type in new[] { typeof(ServerCommunicateManager), typeof(QRcodeModel) })
-                foreach (var m in type.GetMembers(BindingFlags.Public | BindingFlags.Static))
+            var flags = BindingFlags.Public | BindingFlags.Static;
+            foreach (var member in typeof(ServerCommunicateManager).GetMembers(flags).Concat(typeof(QRcodeModel).GetMembers(flags)))
+            {
+                var field = member as FieldInfo;
+                var property = member as PropertyInfo;
+                var value = (field?.GetValue(null) ?? (property?.CanWrite == true ? property.GetValue(null) : null)) as string;
+                if (value != null && value.StartsWith("https://"))
                 {
-                    var f = m as FieldInfo; var p = m as PropertyInfo;
-                    var value = (f?.GetValue(null) ?? (p != null && p.CanWrite ? p.GetValue(null) : null)) as string;
-                    if (value == null || !value.StartsWith("https://")) continue;
                     var url = Stub.Url + value.Substring(value.IndexOf('/', 8));
-                    if (f != null) f.SetValue(null, url); else p.SetValue(null, url);
+                    field?.SetValue(null, url);
+                    property?.SetValue(null, url);
                 }
+            }
             var privateKey = Convert.ToBase64String(PrivateKeyInfoFactory.CreatePrivateKeyInfo(key.Value).GetDerEncoded());
             var scm = new ServerCommunicateManager("ali-app", "com.torlavex.test", Salt, "1001", "2002", privateKey, "3.1.4");
             scm.SetPublishStatus(true);

@@ -34,12 +34,20 @@ namespace HandyControl.Controls
 
         private static void OnTokenChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (!(d is FrameworkElement host)) return;
+            if (!(d is FrameworkElement host))
+            {
+                return;
+            }
             if (e.OldValue is string oldToken && Hosts.TryGetValue(oldToken, out var old) && old == host)
+            {
                 Hosts.Remove(oldToken);
+            }
             host.Loaded -= Host_Loaded;
             host.Unloaded -= Host_Unloaded;
-            if (!(e.NewValue is string token) || token.Length == 0) return;
+            if (!(e.NewValue is string token) || token.Length == 0)
+            {
+                return;
+            }
             Hosts[token] = host;
             host.Loaded += Host_Loaded;
             host.Unloaded += Host_Unloaded;
@@ -56,7 +64,9 @@ namespace HandyControl.Controls
             var host = (FrameworkElement)sender;
             var token = GetToken(host);
             if (Hosts.TryGetValue(token, out var current) && current == host)
+            {
                 Hosts.Remove(token);
+            }
         }
 
         public Dialog()
@@ -79,10 +89,14 @@ namespace HandyControl.Controls
         {
             UIElement target = FindHost(token);
             if (target is Window window)
+            {
                 target = window.Content as UIElement;
+            }
             var layer = target == null ? null : AdornerLayer.GetAdornerLayer(target);
             if (layer == null)
+            {
                 throw new InvalidOperationException($"No dialog host for token '{token}'.");
+            }
 
             var dialog = new Dialog { Content = content };
             dialog._layer = layer;
@@ -94,7 +108,10 @@ namespace HandyControl.Controls
         /// <summary>Removes the dialog from its host.</summary>
         public void Close()
         {
-            if (_adorner == null) return;
+            if (_adorner == null)
+            {
+                return;
+            }
             _layer.Remove(_adorner);
             _adorner = null;
         }
@@ -102,9 +119,14 @@ namespace HandyControl.Controls
         private static FrameworkElement FindHost(string token)
         {
             if (!string.IsNullOrEmpty(token) && Hosts.TryGetValue(token, out var host))
+            {
                 return host;
+            }
             var app = Application.Current;
-            if (app == null) return null;
+            if (app == null)
+            {
+                return null;
+            }
             return app.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive) ?? app.MainWindow;
         }
 

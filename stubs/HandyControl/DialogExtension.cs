@@ -44,7 +44,9 @@ namespace HandyControl.Tools.Extension
         private static TViewModel GetViewModel<TViewModel>(Dialog dialog)
         {
             if (dialog.Content is FrameworkElement element && element.DataContext is TViewModel vm)
+            {
                 return vm;
+            }
             throw new InvalidOperationException($"The dialog content's DataContext is not a {typeof(TViewModel).Name}.");
         }
     }

@@ -26,7 +26,9 @@ namespace SDK360Pay
         public static Sdk360OrderResponse CreateQrcodeOrder(Sdk360OrderRequest request)
         {
             if (env == null)
+            {
                 throw new InvalidOperationException("Sdk360PayHelper.Init must be called first");
+            }
             return new Sdk360OrderResponse
             {
                 Amount = request.Amount,

@@ -66,7 +66,10 @@ namespace StubServer
             });
             Route(api + "user/info/threePartiesLogin", req =>
             {
-                lock (EasyPayRequests) EasyPayRequests[req.Path] = req.BodyText;
+                lock (EasyPayRequests)
+                {
+                    EasyPayRequests[req.Path] = req.BodyText;
+                }
                 var platform = Field(req.BodyText, "loginPlatform");
                 var id = platform == "ALI" ? Field(req.BodyText, "aliUserId") : Field(req.BodyText, "openId");
                 return string.IsNullOrEmpty(id)
@@ -99,7 +102,10 @@ namespace StubServer
             // Vendor cloud (LyHelper.DomainUrl = <stub>/easypay/): the SDK token becomes an id.
             Route("/easypay/cloud-intermodal-core/api/v1/oauth/token", req =>
             {
-                lock (EasyPayRequests) EasyPayRequests[req.Path] = req.BodyText;
+                lock (EasyPayRequests)
+                {
+                    EasyPayRequests[req.Path] = req.BodyText;
+                }
                 var token = req.Headers["token"];
                 return string.IsNullOrEmpty(token) || Field(req.BodyText, "sign") == null
                     ? new Reply { Status = 401, Body = "{\"code\":\"401\",\"message\":\"unsigned\"}" }

@@ -121,8 +121,14 @@ namespace StubServer
         public static string Field(string json, string name)
         {
             var m = Regex.Match(json ?? "", "\"" + Regex.Escape(name) + "\"\\s*:\\s*(?:\"((?:[^\"\\\\]|\\\\.)*)\"|([^,}\\]\\s]+))");
-            if (!m.Success) return null;
-            if (m.Groups[1].Success) return Regex.Unescape(m.Groups[1].Value);
+            if (!m.Success)
+            {
+                return null;
+            }
+            if (m.Groups[1].Success)
+            {
+                return Regex.Unescape(m.Groups[1].Value);
+            }
             return m.Groups[2].Value == "null" ? null : m.Groups[2].Value;
         }
 

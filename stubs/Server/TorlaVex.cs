@@ -51,7 +51,9 @@ namespace StubServer
                 var platform = Field(req.BodyText, "loginPlatform");
                 var id = platform == "ALI" ? Field(req.BodyText, "aliUserId") : Field(req.BodyText, "openId");
                 if (string.IsNullOrEmpty(id) || string.IsNullOrEmpty(Field(req.BodyText, "sign")))
+                {
                     return TvFail("no id");
+                }
                 var userId = "tv-" + platform + "-" + id;
                 return TvAccount(userId, "token-" + userId);
             });
@@ -60,12 +62,20 @@ namespace StubServer
                 var token = Field(req.BodyText, "accessToken");
                 var functionId = Field(req.BodyText, "functionId");
                 if (token == null || !token.StartsWith("token-") || string.IsNullOrEmpty(functionId))
+                {
                     return TvFail("invalid token");
+                }
                 lock (TorlaVexUses)
                 {
                     var key = token + "/" + functionId;
-                    if (!TorlaVexUses.TryGetValue(key, out var left)) left = TorlaVexStartUses;
-                    if (left <= 0) return TvFail("no uses left");
+                    if (!TorlaVexUses.TryGetValue(key, out var left))
+                    {
+                        left = TorlaVexStartUses;
+                    }
+                    if (left <= 0)
+                    {
+                        return TvFail("no uses left");
+                    }
                     TorlaVexUses[key] = left - 1;
                 }
                 return TvAccount(token.Substring("token-".Length), token);
@@ -73,7 +83,10 @@ namespace StubServer
             TvRoute("/appPay/api/pay/price/getPrice", req =>
             {
                 var ids = Regex.Match(req.BodyText, "\"functionIds\"\\s*:\\s*\\[([^\\]]*)\\]");
-                if (!ids.Success) return TvFail("no functionIds");
+                if (!ids.Success)
+                {
+                    return TvFail("no functionIds");
+                }
                 var items = new List<string>();
                 foreach (Match m in Regex.Matches(ids.Groups[1].Value, "\"([^\"]*)\""))
                 {
@@ -91,7 +104,9 @@ namespace StubServer
             Func<Request, Reply> qrCode = req =>
             {
                 if (string.IsNullOrEmpty(Field(req.BodyText, "userId")) || string.IsNullOrEmpty(Field(req.BodyText, "sign")))
+                {
                     return TvFail("no user");
+                }
                 var tradeNo = TvNewOrder("TV");
                 return req.Path.Contains("/weixin/")
                     ? TvOk("{\"outTradeId\":\"" + tradeNo + "\",\"code_url\":\"" + BaseUrl + "/qr/wx/" + tradeNo + "\",\"trade_type\":\"NATIVE\",\"prepay_id\":\"wx" + tradeNo + "\"}")
@@ -107,7 +122,9 @@ namespace StubServer
             TvRoute("/appPay/api/evritra/order/trade", req =>
             {
                 if (string.IsNullOrEmpty(Field(req.BodyText, "userId")) || string.IsNullOrEmpty(Field(req.BodyText, "partnerOrder")))
+                {
                     return TvFail("no user");
+                }
                 var tradeNo = TvNewOrder("EV");
                 return TvOk("{\"tradeNo\":\"" + tradeNo + "\",\"tradeUrl\":\"" + BaseUrl + "/cashier/" + tradeNo + "\"}");
             });
@@ -115,8 +132,13 @@ namespace StubServer
             {
                 var order = Field(req.BodyText, "partnerOrder");
                 if (string.IsNullOrEmpty(Field(req.BodyText, "userId")) || string.IsNullOrEmpty(order))
+                {
                     return TvFail("no user");
-                lock (TorlaVexOrders) TorlaVexOrders.Add(order);
+                }
+                lock (TorlaVexOrders)
+                {
+                    TorlaVexOrders.Add(order);
+                }
                 return TvOk("{\"tradeNo\":\"" + TvEsc(order) + "\",\"tradeUrl\":null}");
             });
             TvRoute("/appPay/api/joint360/order/uploadOrder", req =>
@@ -124,21 +146,38 @@ namespace StubServer
                 var order = Field(req.BodyText, "outTradeNo");
                 double.TryParse(Field(req.BodyText, "totalAmount"), NumberStyles.Float, CultureInfo.InvariantCulture, out var amount);
                 if (string.IsNullOrEmpty(Field(req.BodyText, "userId")) || string.IsNullOrEmpty(order) || amount <= 0)
+                {
                     return TvFail("invalid order");
-                lock (TorlaVexOrders) TorlaVexOrders.Add(order);
+                }
+                lock (TorlaVexOrders)
+                {
+                    TorlaVexOrders.Add(order);
+                }
                 return TvOk("null");
             });
             TvRoute("/appPay/api/user/info/evritraVipSyncCondition", req =>
             {
                 var token = Field(req.BodyText, "accessToken");
-                if (string.IsNullOrEmpty(token)) return TvFail("no token");
-                lock (evritraSynced) return TvOk("{\"isSync\":" + (evritraSynced.Contains(token) ? "true" : "false") + "}");
+                if (string.IsNullOrEmpty(token))
+                {
+                    return TvFail("no token");
+                }
+                lock (evritraSynced)
+                {
+                    return TvOk("{\"isSync\":" + (evritraSynced.Contains(token) ? "true" : "false") + "}");
+                }
             });
             TvRoute("/appPay/api/user/info/evritraVipSync", req =>
             {
                 var token = Field(req.BodyText, "accessToken");
-                if (string.IsNullOrEmpty(token) || string.IsNullOrEmpty(Field(req.BodyText, "evritraId"))) return TvFail("同步失败");
-                lock (evritraSynced) evritraSynced.Add(token);
+                if (string.IsNullOrEmpty(token) || string.IsNullOrEmpty(Field(req.BodyText, "evritraId")))
+                {
+                    return TvFail("同步失败");
+                }
+                lock (evritraSynced)
+                {
+                    evritraSynced.Add(token);
+                }
                 return Reply.Json("{\"succ\":true,\"statusCode\":200,\"msg\":\"同步成功\",\"data\":null,\"time\":" + TvNow() + "}");
             });
             TvRoute("/appOther/api/oss/secretKey", req =>
@@ -154,9 +193,15 @@ namespace StubServer
             TvRoute("/account/api/wx/officialAccount/scanStatus", req =>
             {
                 var scene = Field(req.BodyText, "sceneStr");
-                if (string.IsNullOrEmpty(scene)) return TvFail("no scene");
+                if (string.IsNullOrEmpty(scene))
+                {
+                    return TvFail("no scene");
+                }
                 bool scanned;
-                lock (TorlaVexScannedScenes) scanned = TorlaVexScannedScenes.Contains(scene);
+                lock (TorlaVexScannedScenes)
+                {
+                    scanned = TorlaVexScannedScenes.Contains(scene);
+                }
                 var userId = "tv-WXOA-" + scene;
                 return TvOk(scanned ? "{\"userId\":\"" + TvEsc(userId) + "\",\"openId\":\"oa-" + TvEsc(scene) + "\",\"accessToken\":\"token-" + TvEsc(userId) + "\"}" : "null");
             });
@@ -165,15 +210,21 @@ namespace StubServer
                 var token = req.Headers["token"];
                 string id = null;
                 lock (EvritraTokens)
+                {
                     if (token == null || string.IsNullOrEmpty(Field(req.BodyText, "sign")) || !EvritraTokens.TryGetValue(token, out id))
+                    {
                         return Reply.Json("{\"code\":\"2001\",\"data\":null,\"message\":\"invalid token\"}");
+                    }
+                }
                 return Reply.Json("{\"code\":\"0000\",\"data\":\"" + TvEsc(id) + "\",\"message\":\"success\"}");
             });
             TvRoute("/cloud-intermodal-core/api/v1/pay/query/trade", req =>
             {
                 var tradeNo = Field(req.BodyText, "tradeNo");
                 if (string.IsNullOrEmpty(tradeNo) || string.IsNullOrEmpty(Field(req.BodyText, "sign")))
+                {
                     return Reply.Json("{\"code\":\"2001\",\"message\":\"sign error\",\"data\":null}");
+                }
                 return Reply.Json("{\"code\":\"0000\",\"message\":\"success\",\"data\":{\"tradeNo\":\"" + TvEsc(tradeNo) + "\",\"payStatus\":" + (TvPaid(tradeNo) ? 1 : 0) + "}}");
             });
             TvRoute("/pay/orderquery", req =>
@@ -186,7 +237,9 @@ namespace StubServer
             {
                 var tradeNo = Field(req.Query["biz_content"] ?? "", "out_trade_no");
                 if (string.IsNullOrEmpty(tradeNo) || string.IsNullOrEmpty(req.Query["sign"]))
+                {
                     return Reply.Json("{\"alipay_trade_query_response\":{\"code\":\"40004\",\"msg\":\"Business Failed\",\"sub_code\":\"ACQ.TRADE_NOT_EXIST\"}}");
+                }
                 return Reply.Json("{\"alipay_trade_query_response\":{\"code\":\"10000\",\"msg\":\"Success\",\"out_trade_no\":\"" + TvEsc(tradeNo) + "\",\"trade_status\":\"" + (TvPaid(tradeNo) ? "TRADE_SUCCESS" : "WAIT_BUYER_PAY") + "\"}}");
             });
         }
@@ -205,13 +258,19 @@ namespace StubServer
 
         private bool TvPaid(string tradeNo)
         {
-            lock (TorlaVexPaidOrders) return TorlaVexPaidOrders.Contains(tradeNo);
+            lock (TorlaVexPaidOrders)
+            {
+                return TorlaVexPaidOrders.Contains(tradeNo);
+            }
         }
 
         private string TvNewOrder(string prefix)
         {
             var no = prefix + DateTime.Now.ToString("yyyyMMdd") + System.Threading.Interlocked.Increment(ref tvOrderNo).ToString("D6");
-            lock (TorlaVexOrders) TorlaVexOrders.Add(no);
+            lock (TorlaVexOrders)
+            {
+                TorlaVexOrders.Add(no);
+            }
             return no;
         }
 
@@ -219,12 +278,21 @@ namespace StubServer
         private Reply TvAccount(string userId, string accessToken)
         {
             bool vip;
-            lock (TorlaVexPaidUsers) vip = TorlaVexPaidUsers.Contains(userId);
+            lock (TorlaVexPaidUsers)
+            {
+                vip = TorlaVexPaidUsers.Contains(userId);
+            }
             var functions = new List<string>();
             lock (TorlaVexUses)
+            {
                 foreach (var item in TorlaVexUses)
+                {
                     if (item.Key.StartsWith(accessToken + "/"))
+                    {
                         functions.Add("{\"purchaseType\":\"times\",\"timeExpired\":null,\"useNumber\":" + item.Value + ",\"functionId\":\"" + TvEsc(item.Key.Substring(accessToken.Length + 1)) + "\",\"timeStart\":null}");
+                    }
+                }
+            }
             return TvOk("{\"timeExpire\":\"" + (vip ? DateTime.Now.AddDays(30).ToString("yyyy-MM-dd HH:mm:ss") : "") + "\",\"timeStart\":\"\",\"mobile\":null,\"isR\":" + (vip ? "true" : "false")
                 + ",\"accessToken\":\"" + TvEsc(accessToken) + "\",\"userId\":\"" + TvEsc(userId) + "\",\"isSync\":false,\"createDate\":\"" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")
                 + "\",\"functions\":[" + string.Join(",", functions) + "]}");
@@ -240,7 +308,9 @@ namespace StubServer
         {
             var sb = new StringBuilder();
             foreach (var c in s ?? "")
+            {
                 sb.Append(c == '"' || c == '\\' ? "\\" + c : c < ' ' ? "\\u" + ((int)c).ToString("x4") : c.ToString());
+            }
             return sb.ToString();
         }
     }
