@@ -219,6 +219,10 @@ namespace Tests
                         catch (Exception)
                         {
                         }
+                        finally
+                        {
+                            SetSynchronizationContext(null);
+                        }
                     }
                 });
             }
