@@ -42,8 +42,8 @@ namespace Tests
             var plans = await Start().GetPrivileges(new[] { "0610", "0611", "0612" });
             Assert.Equal(new[] { "0610", "0611", "0612" }, plans.Select(p => p.FunctionId).ToArray());
             Assert.Equal(new[] { PrivilegeCategory._1month, PrivilegeCategory._3month, PrivilegeCategory._12month }, plans.Select(p => p.Category).ToArray());
-            // The server's discount is a multiplier: 79 at 0.8 is 63.2.
-            Assert.Equal(63.2, plans[1].DiscountPrice, 6);
+            // The server's discount is a multiplier: 199 at 0.6 is exactly 119.4.
+            Assert.Equal(119.4, plans[2].DiscountPrice);
             Assert.Equal("CNY", plans[0].Unit);
         }
 

@@ -10,6 +10,6 @@ namespace TorlaVex.Payment.Model
         /// <summary>
         /// 折后价：Discount 是乘数，原价 30、折扣 0.8 得 24
         /// </summary>
-        public double DiscountPrice => OriginalPrice * Discount;
+        public double DiscountPrice => (double)((decimal)OriginalPrice * (decimal)Discount);
     }
 }
