@@ -103,6 +103,29 @@ namespace Tests
         }
 
         [Fact]
+        public void WechatSignIn_TheRedirectsCodeGivesTheUserWithTheirProfile_EvenWithoutAHeadImage()
+        {
+            var manager = Start();
+            // The web window (WPF) hands the WeChat provider the redirect it reached.
+            var providers = (System.Collections.IDictionary)typeof(AccountManager).GetField("LoginoutDic", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+            var wechat = providers[AccountCategory.Wechat];
+            Func<string, AccountInfo> signIn = code => (AccountInfo)wechat.GetType().GetMethod("GetAccountByRedirectUrl").Invoke(wechat,
+                new object[] { "https://www.login-redirect.example/?code=" + code + "&state=STATE" });
+
+            var account = signIn(package);
+            Assert.Equal(("wx-" + package, "tv-WX-wx-" + package, "user-wx-" + package), (account.Id, account.UserName, account.NickName));
+            Assert.False(string.IsNullOrEmpty(account.HeadImage));
+
+            lock (Stub.Server.WeChatWithoutHeadImage)
+            {
+                Stub.Server.WeChatWithoutHeadImage.Add("wx-plain-" + package);
+            }
+            var plain = signIn("plain-" + package);
+            Assert.Equal("user-wx-plain-" + package, plain.NickName);
+            Assert.Null(plain.HeadImage);
+        }
+
+        [Fact]
         public void MicrosoftStoreSignIn_IsTheLocalUserWithoutVipAndIsNotCached()
         {
             var manager = Start();

@@ -9,6 +9,7 @@ using NetPowAnalysis;
 using NetPowAnalysisMain;
 using NetPowAnalysisMain.TorlaVexAnsay;
 using NetPowAnalysisMain.Utils;
+using Newtonsoft.Json.Linq;
 using Xunit;
 using static NetPowAnalysisMain.MsgModels.PurchaseEventParamModel;
 
@@ -28,7 +29,8 @@ namespace Tests
         private static string WaitText(string marker) =>
             Stub.WaitFor(() => Stub.Server.AnalyticsSnapshot().FirstOrDefault(e => e.Contains(marker)), "an event with " + marker);
 
-        // Job 1: Init, then a purchase report reaches the receiver as "Notification" with its envelope.
+        // Job 1: Init, then a purchase report reaches the receiver as "Notification" with its envelope,
+        // as strict JSON whatever its text holds; the device part carries the stored install times.
         [Fact]
         public void VipPurchaseReport_SendsNotificationWithEnvelope()
         {
@@ -47,6 +49,15 @@ namespace Tests
             Assert.Contains("\"purchase_state\": \"success\"", text);
             Assert.Contains("\"Purchase_Content\": \"vip-year\"", text);
             Assert.True(long.Parse(Regex.Match(text, "\"install_time\": (-?\\d+)").Groups[1].Value) > 0);
+
+            var order2 = "order-" + Guid.NewGuid().ToString("N");
+            TrackManager.Instance.VipPurchaseReport("one_year", 99, "CNY", "wechat", order2, true, null, "vip \"year\" C:\\pdf");
+            var second = JObject.Parse(WaitText(order2));
+            Assert.Equal("vip \"year\" C:\\pdf", (string)second["ep"]["Purchase_Content"]);
+            Assert.Equal(JTokenType.Null, second["ep"]["purchase_source"].Type);
+            Assert.Equal(JTokenType.Boolean, second["u"]["v"].Type);
+            Assert.Equal((long)second["ep"]["install_time"], (long)second["d"]["fi"]);
+            Assert.Equal((long)second["ep"]["last_update_time"], (long)second["d"]["lu"]);
         }
 
         // Job 2: a load/error report is a "WindowsEventLog" event; backslashes become "-".
@@ -121,6 +132,7 @@ namespace Tests
             var purchase = Stub.WaitFor(() => Stub.Event("Notification", "purchase_order", "order-" + m), "purchase");
             Assert.Equal("直接购买", (string)purchase["ep"]["purchase_source"]);
             Assert.Equal("one_year", (string)purchase["ep"]["purchase_length"]);
+            Assert.Equal(("content", 99), ((string)purchase["ep"]["Purchase_Content"], (int)purchase["ep"]["SerialNo"]));
             // The three install steps of the same session, besides the callback above.
             foreach (var step in new[] { "安装成功", "点击启动按钮", "成功启动软件" })
             {
@@ -128,7 +140,8 @@ namespace Tests
             }
         }
 
-        // Job 5: a first send that fails is stored; a later start on the same day resends it and deletes it.
+        // Job 5: a first send that fails is stored; a later start on the same day resends it and deletes it,
+        // also when the VIP flag it is sent with has changed since.
         [Fact]
         public void PostClient_StoresFailedSendAndResendsAtNextStart()
         {
@@ -137,6 +150,7 @@ namespace Tests
             Func<int> stored = () => DBHelper.GetUploadFailStringForToday().Count(s => s.Contains(m));
 
             Stub.Server.AnalyticsRefuse = true;
+            NetPowAnalysisMain.Utils.PostClient.Instance.ChangeVip = true;
             try
             {
                 // A page event also sends its derived click message: two messages carry the marker.
@@ -146,6 +160,7 @@ namespace Tests
             finally
             {
                 Stub.Server.AnalyticsRefuse = false;
+                NetPowAnalysisMain.Utils.PostClient.Instance.ChangeVip = false;
             }
             Assert.DoesNotContain(Stub.Server.AnalyticsSnapshot(), e => e.Contains(m));
 

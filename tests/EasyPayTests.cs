@@ -148,6 +148,43 @@ namespace Tests
         }
 
         [Fact]
+        public void WechatSignIn_TheRedirectsCodeGivesTheUser_ARefusedCodeLooksNobodyUp()
+        {
+            const string lookup = "/easypay/appPay/api/user/info/threePartiesLogin";
+            Account.UserLogoutAsync();
+            // The login window (WPF) hands the account the redirect it reached.
+            var byRedirect = typeof(NationUserAccount).GetMethod("GetUserInfoByRedirectURL", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            Func<string, bool> signIn = code => (bool)byRedirect.Invoke(Account, new object[] { new Uri("https://redirect.example/?code=" + code + "&state=STATE") });
+            try
+            {
+                Stub.InUtcPlus8(() => Assert.True(signIn("frank")));
+                Assert.Equal(("frank", "frank"), (Account.User.UserName, Account.User.ShowName));
+                Assert.Equal("tok-frank", UserInfoConfig.Instance.token);
+                Assert.True(Stub.IsUnixNow(StubServer.Server.Field(Stub.Server.EasyPayRequests[lookup], "timestamp")));
+
+                var wechatApi = AccountConfig.WeChatApiUrl;
+                AccountConfig.WeChatApiUrl = Stub.Url + "/refused/";
+                lock (Stub.Server.EasyPayRequests)
+                {
+                    Stub.Server.EasyPayRequests.Remove(lookup);
+                }
+                try
+                {
+                    Assert.False(signIn("grace"));
+                }
+                finally
+                {
+                    AccountConfig.WeChatApiUrl = wechatApi;
+                }
+                Assert.False(Stub.Server.EasyPayRequests.ContainsKey(lookup));
+            }
+            finally
+            {
+                Account.UserLogoutAsync();
+            }
+        }
+
+        [Fact]
         public async Task SignOut_EverySignOutForgetsTokenAndCache()
         {
             for (var i = 0; i < 2; i++)
@@ -172,7 +209,7 @@ namespace Tests
             {
                 Assert.True(await Account.GetUserInfo(true));
                 Assert.Contains("\"loginPlatform\":\"LX\"", Stub.Server.EasyPayRequests["/easypay/appPay/api/user/info/threePartiesLogin"]);
-                Assert.Equal("ly-dave", Account.User.ShowName);
+                Assert.Equal(("ly-dave", "ly-dave"), (Account.User.ShowName, Account.User.UserName));
                 Assert.True(Account.User.IsVIP);
                 Assert.True(Account.User.IsForeverVIP);
                 Assert.Equal(LoginStatus.Suc, Account.CurrentLoginStatus);
@@ -297,6 +334,9 @@ namespace Tests
 
             campaign.EffectiveDate = new DateTime(2030, 1, 1);
             Assert.Equal(new DateTime(2030, 1, 3), campaign.ExpireDate);
+            campaign.EffectivePeriodType = CouponsPeriod.TenHours;
+            campaign.EffectiveDate = new DateTime(2030, 1, 1);
+            Assert.Equal(new DateTime(2030, 1, 1, 10, 0, 0), campaign.ExpireDate);
         }
     }
 }

@@ -189,6 +189,7 @@ namespace Tests
             await link.UpdateStatusAsync();
             Assert.Equal(TradeStatus.Success, link.TradeStatus);
             Assert.Null(scm.PurchaseEvritraAccount("", "tok", "fn-v", 1, "1", "Vip", 1, "t"));
+            Assert.Null(scm.PurchaseEvritraAccountWithLogin("", "fn-v", 1, "1", "Vip", 1, "t"));
         }
 
         [Fact]
@@ -230,6 +231,22 @@ namespace Tests
             Assert.Equal((LoginQrcodeState.Scanned, "oa-" + qr.SignData.sceneStr), (state.State, state.OpenId));
             qr.SignData.sceneStr = null;
             Assert.Equal(LoginQrcodeState.Expired, scm.GetWxOfficialAccountQrcodeState(qr.SignData).State);
+        }
+
+        // The signed sign-in, pass-check and OSS key bodies carry Unix seconds on a machine outside UTC too.
+        [Fact]
+        public void SignedBodies_TimestampIsUnixTimeInAnyZone()
+        {
+            var scm = Manager();
+            Stub.InUtcPlus8(() =>
+            {
+                scm.GetTorlavexAccountById("wx-zone", AccountCategory.WeChat);
+                scm.PurchaseTorlavexAccount("user-zone", 19.9, "Month", 1, "2026-01-01", AccountCategory.WeChat);
+                ServerCommunicateManager.GetOssAccessSecretKey("k1", "com.torlavex.test", "oss-salt");
+            });
+            Assert.True(Stub.IsUnixNow((string)LastBody("/appPay/api/user/info/threePartiesLogin")["timestamp"]));
+            Assert.True(Stub.IsUnixNow((string)LastBody("/appPay/api/weixin/common/getPassCheck")["verifyParams"]["timestamp"]));
+            Assert.True(Stub.IsUnixNow((string)LastBody("/appOther/api/oss/secretKey")["timestamp"]));
         }
 
         [Fact]

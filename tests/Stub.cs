@@ -41,6 +41,26 @@ namespace Tests
             throw new Xunit.Sdk.XunitException("Timed out waiting for " + what);
         }
 
+        /// <summary>Runs act with the machine's zone at UTC+8 (Mono reads TZ), then puts the zone back.</summary>
+        public static void InUtcPlus8(Action act)
+        {
+            var tz = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Asia/Shanghai");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                act();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", tz);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
+        /// <summary>Whether a Unix-seconds timestamp text is the current time, within a minute.</summary>
+        public static bool IsUnixNow(string timestamp) => Math.Abs(long.Parse(timestamp) - DateTimeOffset.UtcNow.ToUnixTimeSeconds()) < 60;
+
         /// <summary>The received 006 event (strict JSON) named en whose ep[key] is value, after the first since events.</summary>
         public static JObject Event(string en, string key, string value, int since = 0)
         {

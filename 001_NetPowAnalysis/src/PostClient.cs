@@ -1,5 +1,5 @@
 /*
- * Turns a dictionary of event data into a JSON-like string by hand, gzips it as UTF-8 and posts it
+ * Turns a dictionary of event data into a JSON string by hand, gzips it as UTF-8 and posts it
  * as the single part of a multipart form to WMAPI. The response body comes back as
  * text. SendEventToWM is the entry point. ToJson recurses through DictionaryToJson and ListToJson,
  * then HttpPostMultipartFormData wraps the compressed bytes and sends them. One boundary string,
@@ -9,6 +9,7 @@
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -87,9 +88,9 @@ namespace NetPowAnalysis
                     // for an interim reply before sending the body.
                     client.Headers.ExpectContinue = false;
                     client.Content = content;
-                    HttpClient httpClientRes = new HttpClient(httpClientHandler);
+                    using HttpClient httpClientRes = new HttpClient(httpClientHandler);
                     var taskWhoReturn = httpClientRes.SendAsync(client);
-                    HttpResponseMessage wasReturn = await taskWhoReturn;
+                    using HttpResponseMessage wasReturn = await taskWhoReturn;
                     // The body is read whatever the status code, so an error response is returned
                     // like any other text.
                     string asToRes = await wasReturn.Content.ReadAsStringAsync();
@@ -105,9 +106,8 @@ namespace NetPowAnalysis
         }
 
         /// <summary>
-        /// Strings are put between quotes as they are, with nothing escaped. Null becomes an empty
-        /// string and anything else uses ToString(). For example, true becomes True and 3 becomes
-        /// 3.
+        /// Strings are quoted and escaped as JSON strings. Null becomes null, a bool true or false,
+        /// and anything else uses its invariant-culture text, so 2.5 stays 2.5 in any locale.
         /// </summary>
         private static string ToJson(object obj)
         {
@@ -116,7 +116,7 @@ namespace NetPowAnalysis
 
             if (obj is string)
             {
-                result = string.Format("\"{0}\"", obj);
+                result = JsonConvert.ToString((string)obj);
                 return result;
             }
 
@@ -136,21 +136,27 @@ namespace NetPowAnalysis
 
             if (obj == null)
             {
-                result = "";
+                result = "null";
                 return result;
             }
 
-            result = obj.ToString();
+            if (obj is bool)
+            {
+                result = (bool)obj ? "true" : "false";
+                return result;
+            }
+
+            result = Convert.ToString(obj, CultureInfo.InvariantCulture);
 
             return result;
         }
 
         private static string DictionaryToJson(Dictionary<string, object> dict)
         {
-            // Each pair becomes "key": value with the key unescaped. Joining a one-element array
-            // yields just ToJson(d.Value), so {a: 1} gives {"a": 1}.
+            // Each pair becomes "key": value with the key escaped as a JSON string. Joining a
+            // one-element array yields just ToJson(d.Value), so {a: 1} gives {"a": 1}.
             var jsonDict = from d in dict
-                           select string.Format("\"{0}\": {1}", d.Key, string.Join(",", new string[] { ToJson(d.Value) }));
+                           select string.Format("{0}: {1}", JsonConvert.ToString(d.Key), string.Join(",", new string[] { ToJson(d.Value) }));
 
             return "{" + string.Join(",", jsonDict) + "}";
         }

@@ -766,9 +766,9 @@ namespace TorlaVex.ServerCommunicate
             };
             restRequest.AddJsonBody(data);
             var response = restClient.Post<PurchaseResponseJsonModel>(restRequest);
-            // Unlike PurchaseEvritraAccount, succ is not checked here; a 2xx reply with a parsed
-            // body builds and caches the model.
-            if (response.IsSuccessful && response.Data != null)
+            // As in PurchaseEvritraAccount, a 2xx reply with a parsed body and succ True builds and
+            // caches the model.
+            if (response.IsSuccessful && response.Data != null && response.Data.succ == "True")
             {
                 string tradeNo = response.Data.data.tradeNo;
 

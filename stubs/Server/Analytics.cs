@@ -2,9 +2,8 @@
  * Stand-in for the analytics receiver that 001 (NetPowAnalysis.PostClient.WMAPI) and 006
  * (NetPowAnalysisMain.Utils.PostClient.url) upload to: POST /api/log/gzip/receive, multipart with
  * one part "body" holding one gzipped event. It unzips the event, keeps its text in
- * AnalyticsEvents, writes it to Output and answers {} as application/json. 001's text is not
- * strict JSON (bare True/False, empty values), so events are kept as text. While AnalyticsRefuse
- * is set, uploads are answered 503 and not kept.
+ * AnalyticsEvents, writes it to Output and answers {} as application/json. Events are kept as
+ * the text that arrived. While AnalyticsRefuse is set, uploads are answered 503 and not kept.
  */
 using System;
 using System.Collections.Generic;

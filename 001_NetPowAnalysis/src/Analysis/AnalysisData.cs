@@ -134,10 +134,6 @@ namespace NetPowAnalysis.Analysis
         private static Dictionary<string, object> GetDeviceInfoData()
         {
             Dictionary<string, object> deviceInfo = new Dictionary<string, object>();
-            // fi and lu both get the time this block is built, in seconds, not the stored install
-            // time.
-            long curTime = new DateTimeOffset(DateTime.Now).ToUnixTimeSeconds();
-
             // d, o and w all carry the same MACAddress value.
             deviceInfo.Add("d", LocalInfoReader.Instance.MACAddress);
             deviceInfo.Add("o", LocalInfoReader.Instance.MACAddress);
@@ -152,8 +148,9 @@ namespace NetPowAnalysis.Analysis
             deviceInfo.Add("sh", LocalInfoReader.Instance.ScreenHeight);
             deviceInfo.Add("sw", LocalInfoReader.Instance.ScreenWidth);
             deviceInfo.Add("s", "2");
-            deviceInfo.Add("fi", curTime);
-            deviceInfo.Add("lu", curTime);
+            // The stored install and update times from Init, in Unix milliseconds.
+            deviceInfo.Add("fi", _firstInstall);
+            deviceInfo.Add("lu", _lastUpdate);
             deviceInfo.Add("biosUuid", LocalInfoReader.Instance.Uuid);
             deviceInfo.Add("cpuId", LocalInfoReader.Instance.CpuId);
             deviceInfo.Add("machineGuid", LocalInfoReader.Instance.MachineGUID);

@@ -119,22 +119,24 @@ namespace NetPowAnalysis.Analysis
                             "Select " + wmiObjProperty + " FROM " + wmiObjName + " where " + condition;
             try
             {
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher(wmiScope, query);
-                ManagementObjectCollection results = searcher.Get();
-
-                T result = default(T);
-                foreach (ManagementObject mo in results)
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(wmiScope, query))
+                using (ManagementObjectCollection results = searcher.Get())
                 {
-                    object obj = mo[wmiObjProperty];
-                    if (null != obj)
+                    T result = default(T);
+                    foreach (ManagementObject mo in results)
                     {
-                        result = (T)obj;
-                        mo.Dispose();
+                        object obj = mo[wmiObjProperty];
+                        if (null != obj)
+                        {
+                            result = (T)obj;
+                            mo.Dispose();
 
-                        return result;
+                            return result;
+                        }
+                        mo.Dispose();
                     }
+                    return result;
                 }
-                return result;
             }
             catch (ManagementException)
             {
@@ -321,7 +323,7 @@ namespace NetPowAnalysis.Analysis
                 // of the formatted address.
                 string[] vmAddressMasks = new string[]
                 {
-                    "000569", "000C29", "005056", "001c14", "001C42", "0003FF", "000F4B", "00163E", "080027"
+                    "000569", "000C29", "005056", "001C14", "001C42", "0003FF", "000F4B", "00163E", "080027"
                 };
 
                 foreach (NetworkInterface adapter in nics)

@@ -41,13 +41,12 @@ namespace NetPowAnalysis.MsgModel
         /// <summary>
         /// 内购商品
         /// </summary>
-        [JsonProperty("SerialNo")]
+        [JsonProperty("Purchase_Content")]
         public string PurchaseContent { get; set; }
         /// <summary>
-        /// Keys come from the attribute, not the property name. This int is written as
-        /// Purchase_Content, while PurchaseContent above is written as SerialNo.
+        /// Keys come from the attribute, not the property name, as TrackManager writes them.
         /// </summary>
-        [JsonProperty("Purchase_Content")]
+        [JsonProperty("SerialNo")]
         public int SerialNo { get; set; }
         [JsonProperty("totalCount")]
         public long TotalCount { get; internal set; }

@@ -161,12 +161,12 @@ namespace TorlaVex.ServerCommunicate.JsonModel
             return result;
         }
         /// <summary>
-        /// Returns whole seconds from 1970-01-01 to DateTime.Now as a decimal string.
+        /// Returns whole seconds from 1970-01-01 to DateTime.UtcNow as a decimal string.
         /// Convert.ToInt64 rounds the fractional seconds to the nearest whole second.
         /// </summary>
         public string GetTimeStamp()
         {
-            return (Convert.ToInt64((DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds)).ToString();//时间戳          
+            return (Convert.ToInt64((DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds)).ToString();//时间戳          
         }
         public string GetNoncestr()
         {

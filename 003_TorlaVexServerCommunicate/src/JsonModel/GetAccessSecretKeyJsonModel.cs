@@ -99,9 +99,9 @@ namespace TorlaVex.ServerCommunicate.JsonModel
         public string GetTimeStamp()
         {
 
-            // Counts seconds since the Unix epoch from the local wall-clock time in DateTime.Now,
-            // and Convert.ToInt64 rounds the fractional part.
-            string str = Convert.ToInt64((DateTime.Now -new DateTime(1970,1,1,0,0,0,0)).TotalSeconds).ToString();
+            // Counts seconds since the Unix epoch from the UTC time in DateTime.UtcNow, and
+            // Convert.ToInt64 rounds the fractional part.
+            string str = Convert.ToInt64((DateTime.UtcNow -new DateTime(1970,1,1,0,0,0,0)).TotalSeconds).ToString();
             return str;
         }
     }

@@ -119,9 +119,9 @@ namespace TorlaVex.ServerCommunicate.JsonModel
 
         public static string GetTimeStamp()
         {
-            // Counts from DateTime.Now; Convert.ToInt64 rounds the fractional seconds to the
+            // Counts from DateTime.UtcNow; Convert.ToInt64 rounds the fractional seconds to the
             // nearest whole second rather than truncating them.
-            return Convert.ToInt64((DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds).ToString();
+            return Convert.ToInt64((DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds).ToString();
         }
     }
 }

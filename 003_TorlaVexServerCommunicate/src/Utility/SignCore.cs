@@ -73,14 +73,16 @@ namespace TorlaVex.ServerCommunicate.Utility
         /// <returns>签名</returns>
         public static string Sign(string contentForSign, string privateKey)
         {
-            var rsa = new RSACryptoServiceProvider();
-            //这里会将Java版的私钥转成xml
-            string privatekey = RSAPrivateKeyJava2DotNet(privateKey);
-            rsa.FromXmlString(privatekey);
+            using (var rsa = new RSACryptoServiceProvider())
+            {
+                //这里会将Java版的私钥转成xml
+                string privatekey = RSAPrivateKeyJava2DotNet(privateKey);
+                rsa.FromXmlString(privatekey);
 
-            //SHA256withRSA
-            var result = rsa.SignData(Encoding.UTF8.GetBytes(contentForSign), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-            return Convert.ToBase64String(result);
+                //SHA256withRSA
+                var result = rsa.SignData(Encoding.UTF8.GetBytes(contentForSign), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                return Convert.ToBase64String(result);
+            }
         }
 
         /// <summary>
@@ -94,10 +96,12 @@ namespace TorlaVex.ServerCommunicate.Utility
 
            // The cast throws if the decoded key is not an RSA private key with CRT parameters.
            var  bcRsa = (Org.BouncyCastle.Crypto.Parameters.RsaPrivateCrtKeyParameters)pkParameters;
-            var  rsa = Org.BouncyCastle.Security.DotNetUtilities.ToRSA(bcRsa);
+            using (var  rsa = Org.BouncyCastle.Security.DotNetUtilities.ToRSA(bcRsa))
+            {
                 // Passing true includes the private parameters, which Sign needs after
                 // FromXmlString.
                 return rsa.ToXmlString(true);
+            }
         }
     }
 

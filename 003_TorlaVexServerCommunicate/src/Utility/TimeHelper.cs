@@ -59,7 +59,7 @@ namespace TorlaVex.ServerCommunicate.Utility
             DateTimeOffset dtOffser = new DateTimeOffset(time);
             if (len == 10)
             {
-                longResult = (int)dtOffser.ToUnixTimeSeconds();
+                longResult = dtOffser.ToUnixTimeSeconds();
             }
             else
             {
@@ -80,7 +80,7 @@ namespace TorlaVex.ServerCommunicate.Utility
 
             if (len == 10)
             {
-                longResult = (int)DateTimeOffset.Now.ToUnixTimeSeconds();
+                longResult = DateTimeOffset.Now.ToUnixTimeSeconds();
             }
             else
             {
@@ -153,12 +153,20 @@ namespace TorlaVex.ServerCommunicate.Utility
             return Convert.ToInt64(dtInt);
         }
 
+        /// <summary>
+        /// One generator for every call, so two orders made in quick succession do not share a
+        /// seed and a suffix.
+        /// </summary>
+        private static readonly Random ran = new Random();
+
         public static string GenerateOrderNo()
         {
-            Random ran = new Random();
-            // Next(999) returns 0 to 998 with no zero padding, so the suffix is one to three
-            // digits and the whole string is 15 to 17 characters long.
-            return string.Format("{0}{1}", DateTime.Now.ToString("yyyyMMddHHmmss"), ran.Next(999));
+            // The local time to the millisecond and a four-digit suffix from 1000 to 9998, so the
+            // string is 21 characters long.
+            lock (ran)
+            {
+                return string.Format("{0}{1}", DateTime.Now.ToString("yyyyMMddHHmmssfff"), ran.Next(1000, 9999));
+            }
         }
 
     }

@@ -123,12 +123,17 @@ namespace TorlaVex.Account.Login
             try
             {
                 // 创建WMI查询
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_ComputerSystemProduct");
-                ManagementObjectCollection objects = searcher.Get();
-                // 遍历查询结果
-                foreach (ManagementObject obj in objects)
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_ComputerSystemProduct"))
+                using (ManagementObjectCollection objects = searcher.Get())
                 {
-                     return $"{obj["UUID"]}";
+                    // 遍历查询结果
+                    foreach (ManagementObject obj in objects)
+                    {
+                        using (obj)
+                        {
+                            return $"{obj["UUID"]}";
+                        }
+                    }
                 }
             }
             catch (Exception ex)

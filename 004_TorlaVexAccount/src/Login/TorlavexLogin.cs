@@ -378,11 +378,16 @@ namespace TorlaVex.Account.Login
         {
             try
             {
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_ComputerSystemProduct");
-                ManagementObjectCollection collection = searcher.Get();
-                foreach (ManagementObject obj in collection)
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_ComputerSystemProduct"))
+                using (ManagementObjectCollection collection = searcher.Get())
                 {
-                    return obj["UUID"].ToString();
+                    foreach (ManagementObject obj in collection)
+                    {
+                        using (obj)
+                        {
+                            return obj["UUID"].ToString();
+                        }
+                    }
                 }
             }
             catch (Exception)

@@ -207,12 +207,18 @@ namespace TorlaVex.Account.Login
 
         private string DownloadHeadImg(string url)
         {
+            // A profile without a head image has an empty address, and the account keeps no
+            // image, as when the download fails.
+            if (string.IsNullOrEmpty(url))
+            {
+                return null;
+            }
             var restclient = new RestClient();
             var request = new RestRequest(url,Method.GET);
             // The raw image bytes become a base64 string so the picture can be kept in
             // AccountInfo.HeadImage as text.
             byte[] result = restclient.DownloadData(request);
-            return BytesToBase64(result);
+            return result == null ? null : BytesToBase64(result);
         }
 
         private string BytesToBase64(byte[] data)

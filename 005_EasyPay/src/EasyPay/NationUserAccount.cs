@@ -87,8 +87,9 @@ namespace EasyPay
             var request = new RestRequest(AddParamToURL(AccountConfig.WeChatApiUrl + "sns/oauth2/access_token?grant_type=authorization_code", param, param2, param3), Method.GET);
             request.OnBeforeDeserialization = resp => { resp.ContentType = "application/json"; };
             var response = restClient.Get<WechatLoginJsonModel>(request);
-            UserKey = response.Data.openid;
-            return true;
+            // A failed exchange, or WeChat's error body, has no openid.
+            UserKey = response.Data?.openid;
+            return !string.IsNullOrEmpty(UserKey);
         }
 
         public override Task<bool> ThirdPartLoginAsync()
@@ -191,7 +192,12 @@ namespace EasyPay
             webBrowser.Navigated += WebBrowser_Navigated;
             window.Content = webBrowser;
             webBrowser.Navigate(url);
-            return window.ShowDialog();
+            var result = window.ShowDialog();
+            // Each login opens a new window and browser, so the closed one's are released.
+            webBrowser.Navigating -= WebBrowser_Navigating;
+            webBrowser.Navigated -= WebBrowser_Navigated;
+            webBrowser.Dispose();
+            return result;
         }
 
         private string UrlEncode(string str)
@@ -859,6 +865,9 @@ namespace EasyPay
                 var result = false;
                 if (!string.IsNullOrEmpty(LyUserInfo.Instance.EvritraID))
                 {
+                    // GetUserInfo names the user after UserKey, which a later LY start reads back
+                    // as the LY id.
+                    UserKey = LyUserInfo.Instance.EvritraID;
                     var lantanex = new LantanexJsonModel()
                     {
 

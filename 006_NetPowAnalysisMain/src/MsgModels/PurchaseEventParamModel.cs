@@ -56,10 +56,10 @@ namespace NetPowAnalysisMain.MsgModels
 
         [JsonProperty(PropertyName = "last_update_time")]
         public long LastUpdateTime { get; set; }
-        [JsonProperty(PropertyName = "SerialNo")]
+        [JsonProperty(PropertyName = "Purchase_Content")]
         public string PurchaseContent { get; set; }
 
-        [JsonProperty(PropertyName = "Purchase_Content")]
+        [JsonProperty(PropertyName = "SerialNo")]
         public int SerialNo { get; set; }
 
         /// <summary>

@@ -48,19 +48,23 @@ namespace NetPowAnalysisMain.Utils
         /// </summary>
         public bool ChangeVip { get; set; }
         private static PostClient instance;
+        private static readonly object instanceLock = new object();
         private Thread postThread;
         /// <summary>
-        /// Lazily creates the single instance on first access. Constructing it starts the post
-        /// thread and queues stored failures, so that work happens on whichever call first touches
-        /// Instance.
+        /// Lazily creates the single instance on first access, under a lock so that concurrent
+        /// first calls share one. Constructing it starts the post thread and queues stored
+        /// failures, so that work happens on whichever call first touches Instance.
         /// </summary>
         public static PostClient Instance
         {
             get
             {
-                if (instance == null)
+                lock (instanceLock)
                 {
-                    instance = new PostClient();
+                    if (instance == null)
+                    {
+                        instance = new PostClient();
+                    }
                 }
                 return instance;
 
@@ -104,6 +108,8 @@ namespace NetPowAnalysisMain.Utils
                     // server may differ from queue order.
                     Task.Run(() =>
                     {
+                        // The text as stored, taken before Send sets the VIP flag on the message.
+                        string storedJson = JsonConvert.SerializeObject(sendMsg);
                         bool sendSuc = false;
                         // Up to three attempts with no delay between them. Send catches its own
                         // exceptions and returns false, so a throw counts as one failed attempt.
@@ -116,10 +122,10 @@ namespace NetPowAnalysisMain.Utils
                             }
                         }
                         // A resent message that now succeeded is removed from the failure store,
-                        // identified by its JSON text.
+                        // identified by its JSON text as it was stored.
                         if (sendSuc && msgKind == MsgKind.ReSend)
                         {
-                            DBHelper.DeleteUploadFailString(JsonConvert.SerializeObject(sendMsg));
+                            DBHelper.DeleteUploadFailString(storedJson);
                         }
                         // Only first sends are stored on failure. A ReSend that fails again is
                         // neither stored again nor deleted, and a failed Health message is simply
@@ -153,8 +159,8 @@ namespace NetPowAnalysisMain.Utils
 
         /// <summary>
         /// Stored failures are queued before the thread starts, so they are the first messages
-        /// sent. An exception while loading them skips starting the thread and the messenger
-        /// registration, and the catch hides it.
+        /// sent. An exception while loading them ends the loading; the thread and the messenger
+        /// registration still start.
         /// </summary>
         public PostClient()
         {
@@ -172,13 +178,13 @@ namespace NetPowAnalysisMain.Utils
                         }
                     }
                 }
-                postThread = new Thread(PostJsonString) { IsBackground = true, Name = "PostThread" };
-                postThread.Start();
-                GalaSoft.MvvmLight.Messaging.Messenger.Default.Register<bool>(this, "TrackVip", ChangeUserInfoVip, false);
             }
             catch (Exception e)
             {
             }
+            postThread = new Thread(PostJsonString) { IsBackground = true, Name = "PostThread" };
+            postThread.Start();
+            GalaSoft.MvvmLight.Messaging.Messenger.Default.Register<bool>(this, "TrackVip", ChangeUserInfoVip, false);
         }
         public void ChangeUserInfoVip(bool isVip)
         {

@@ -78,12 +78,14 @@ namespace NetPowAnalysisMain.Utils
         {
             try
             {
-                FileStream fs1 = new FileStream(filePath, FileMode.Create);//文件覆盖写
-                                                                           //创建文件，如果文件存已存在，则将存档原内容标记为待删除，再新建文件
-                byte[] bytesArray = Encoding.Default.GetBytes(txtConteng);
-                fs1.Write(bytesArray, 0, bytesArray.Length);//文件覆盖写
-                fs1.Flush();
-                fs1.Close();
+                //创建文件，如果文件存已存在，则将存档原内容标记为待删除，再新建文件
+                using (FileStream fs1 = new FileStream(filePath, FileMode.Create))//文件覆盖写
+                {
+                    byte[] bytesArray = Encoding.Default.GetBytes(txtConteng);
+                    fs1.Write(bytesArray, 0, bytesArray.Length);//文件覆盖写
+                    fs1.Flush();
+                    fs1.Close();
+                }
             }
             catch (Exception e)
             {
@@ -100,9 +102,9 @@ namespace NetPowAnalysisMain.Utils
                 DirectoryInfo fileInfo = new DirectoryInfo(dirPath);
                 DirectorySecurity dirSecurity = fileInfo.GetAccessControl(AccessControlSections.Access);
                 InheritanceFlags inherits = InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit;//继承标志，这里的设置表示该规则由其子目录和文件继承
-                FileSystemAccessRule everyoneFileSystemAccessRule = new FileSystemAccessRule("Everyone", FileSystemRights.FullControl, inherits, PropagationFlags.None, AccessControlType.Allow);//添加访问规则，该规则表示所有用户对指定文件夹完全控制的权限
+                FileSystemAccessRule currentUserFileSystemAccessRule = new FileSystemAccessRule(WindowsIdentity.GetCurrent().User, FileSystemRights.FullControl, inherits, PropagationFlags.None, AccessControlType.Allow);//添加访问规则，该规则表示当前用户对指定文件夹完全控制的权限
                 bool addd;
-                dirSecurity.ModifyAccessRule(AccessControlModification.Add, everyoneFileSystemAccessRule, out addd);
+                dirSecurity.ModifyAccessRule(AccessControlModification.Add, currentUserFileSystemAccessRule, out addd);
                 fileInfo.SetAccessControl(dirSecurity);
                 return addd;
             }

@@ -21,21 +21,24 @@ namespace NetPowAnalysisMain.Utils
             string sqlStr = string.IsNullOrWhiteSpace(condition) ?
                 "Select " + wmiObjProperty + " FROM " + wmiObjName : "Select " + wmiObjProperty + " FROM " + wmiObjName + " where " + condition;
 
-            ManagementObjectSearcher sql = new ManagementObjectSearcher(wmiScope, sqlStr);
-            ManagementObjectCollection sqlCollection = sql.Get();
-            T result;
-            result = default(T);
-            foreach (ManagementObject mng in sqlCollection)
+            using (ManagementObjectSearcher sql = new ManagementObjectSearcher(wmiScope, sqlStr))
+            using (ManagementObjectCollection sqlCollection = sql.Get())
             {
-                object obj = mng[wmiObjProperty];
-                if (obj != null)
+                T result;
+                result = default(T);
+                foreach (ManagementObject mng in sqlCollection)
                 {
-                    result = (T)obj;
+                    object obj = mng[wmiObjProperty];
+                    if (obj != null)
+                    {
+                        result = (T)obj;
+                        mng.Dispose();
+                        return result;
+                    }
                     mng.Dispose();
-                    return result;
                 }
+                return result;
             }
-            return result;
         }
     }
 }

@@ -68,7 +68,7 @@ namespace TorlaVex.AccountPay.View
             if (e.ChangedButton == MouseButton.Left)
             {
                 isDragging = true;
-                startPoint = e.GetPosition(this);
+                startPoint = e.GetPosition(this.Parent as IInputElement);
             }
         }
 
@@ -76,11 +76,12 @@ namespace TorlaVex.AccountPay.View
         {
             if (isDragging)
             {
-                // Worked example: with a start of (10,10) and the pointer now at (15,12), the
+                // Positions are in the parent's coordinates, which moving this control does not
+                // shift. Worked example: with a start of (10,10) and the pointer now at (15,12), the
                 // offset is (5,2), so Margin left and top grow by 5 and 2 while right and bottom
                 // become 0; the end point then becomes the new start, so the next move adds only
                 // its own change.
-                Point endPoint = e.GetPosition(this);
+                Point endPoint = e.GetPosition(this.Parent as IInputElement);
                 double offsetX = endPoint.X - startPoint.X;
                 double offsetY = endPoint.Y - startPoint.Y;
 

@@ -235,6 +235,8 @@ namespace TorlaVex.AccountPay.ViewModel
                     Qid = 0
                 });
             }
+            // Loaded runs each time the view enters the tree, so the handler is attached once.
+            AccountManager.Instance.LoginStatusChanged -= UserLoginStatusChanged;
             AccountManager.Instance.LoginStatusChanged += UserLoginStatusChanged;
             await LoadPrivilege();
             SetPayQRCode(AccountCategory.WeChat);
@@ -688,8 +690,16 @@ namespace TorlaVex.AccountPay.ViewModel
                         lock (_QRcodeModelUpdateLocker)
                         {
                             // UpdateStatusAsync may return null, so the Wait is skipped in that
-                            // case.
-                            QRcodeModel.UpdateStatusAsync()?.Wait();
+                            // case. A failed query, or a model cleared meanwhile, is tried again
+                            // at the next pass.
+                            try
+                            {
+                                QRcodeModel.UpdateStatusAsync()?.Wait();
+                            }
+                            catch (Exception)
+                            {
+                                continue;
+                            }
                             if (QRcodeModel?.TradeStatus == TradeStatus.Success)
                             {
                                 var privileg = GetPrivilegeItem(SelectedPurchaseItem);
@@ -729,7 +739,7 @@ namespace TorlaVex.AccountPay.ViewModel
                         }
                     }
                     // Close cancels the token, so after any close the loop ends at its next check.
-                    // Any exception ends polling quietly.
+                    // Any other exception ends polling quietly.
                     if (cancellationTokenSource.Token.IsCancellationRequested)
                     {
                         break;

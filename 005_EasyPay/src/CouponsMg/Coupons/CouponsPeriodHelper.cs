@@ -47,8 +47,8 @@ namespace CouponsMg.Coupons
         SixHours = 6,
         [Description("8小时")]
         EightHours = 8,
-        [Description("9小时")]
-        TenHours = 9,
+        [Description("10小时")]
+        TenHours = 10,
         [Description("12小时")]
         TwelveHours = 12,
         [Description("1天")]

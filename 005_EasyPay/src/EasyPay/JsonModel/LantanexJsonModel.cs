@@ -262,9 +262,9 @@ namespace EasyPay.JsonModel
 
         public string GetTimeStamp()
         {
-            // Seconds from the epoch in this line to the current local clock reading.
+            // Seconds from the epoch in this line to the current UTC clock reading.
             // Convert.ToInt64 rounds rather than truncates, so 90.7 seconds becomes "91".
-            return Convert.ToInt64((DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds).ToString();
+            return Convert.ToInt64((DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds).ToString();
         }
 
         public string GetNoncestr()

@@ -16,14 +16,18 @@ namespace EasyPay.Utils
                 {
                     WebRequest request = WebRequest.Create(url);
                     request.Timeout = 10 * 1000;
-                    WebResponse response = request.GetResponse();
-                    Stream stream = response.GetResponseStream();
-                    Encoding utf8 = Encoding.UTF8;
-                    StreamReader reader = new StreamReader(stream, utf8);
-                    result = reader.ReadToEnd();
-                    reader.Close();
-                    stream.Close();
-                    response.Close();
+                    using (WebResponse response = request.GetResponse())
+                    using (Stream stream = response.GetResponseStream())
+                    {
+                        Encoding utf8 = Encoding.UTF8;
+                        using (StreamReader reader = new StreamReader(stream, utf8))
+                        {
+                            result = reader.ReadToEnd();
+                            reader.Close();
+                        }
+                        stream.Close();
+                        response.Close();
+                    }
 
                 }
             }

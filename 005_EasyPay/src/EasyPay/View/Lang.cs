@@ -99,16 +99,21 @@ namespace EasyPay.View
             {
                 var info = Application.GetResourceStream(new Uri($@"/EasyPay;component/Resources/Globalization/{name}.txt", UriKind.Relative));
                 regionDict = new Dictionary<string, string>();
-                var reader = new System.IO.StreamReader(info.Stream);
-                while (!reader.EndOfStream)
+                using (var reader = new System.IO.StreamReader(info.Stream))
                 {
-                    var items = reader.ReadLine();
-                    if (!string.IsNullOrEmpty(items) && items.Contains(","))
+                    while (!reader.EndOfStream)
                     {
-                        var item = items.Split(',').ToArray();
-                        // Example: "k,v,x" stores key k with value v; a repeated key throws, which
-                        // ends loading for that file but keeps the earlier lines.
-                        regionDict.Add(item[0], item[1]);
+                        var items = reader.ReadLine();
+                        if (!string.IsNullOrEmpty(items) && items.Contains(","))
+                        {
+                            var item = items.Split(',').ToArray();
+                            // Example: "k,v,x" stores key k with value v; a repeated key keeps its
+                            // first value, and loading goes on with the next line.
+                            if (!regionDict.ContainsKey(item[0]))
+                            {
+                                regionDict.Add(item[0], item[1]);
+                            }
+                        }
                     }
                 }
 

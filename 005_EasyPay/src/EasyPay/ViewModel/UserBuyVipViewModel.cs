@@ -488,13 +488,15 @@ namespace EasyPay.ViewModel
 
         /// <summary>
         /// None of the arguments are read, so any VipPurchased report closes the page without
-        /// setting Result. The handler detaches itself before closing, so it runs at most once per
-        /// subscription.
+        /// setting Result. The page's handlers detach before closing, as OnClose does, so this one
+        /// runs at most once per subscription.
         /// </summary>
         private void DefaultAccount_VipPurchased(int amount, string unit,
             int kind, string channel, string orderNo, bool suc, string source, bool isRenewal, string purchaseContent)
         {
             ((BaseUserAccount)UserAccountHelper.DefaultAccount).IsHasShowVip = false;
+            UserAccountHelper.DefaultAccount.CurrentLoginStatusChanged -= DefaultAccount_CurrentLoginStatusChanged;
+            UserAccountHelper.DefaultAccount.CurrentPrivilegeStatusChanged -= DefaultAccount_CurrentPrivilegeStatusChanged;
             UserAccountHelper.DefaultAccount.VipPurchased -= DefaultAccount_VipPurchased;
             this.CloseAction.Invoke();
         }
@@ -985,9 +987,13 @@ namespace EasyPay.ViewModel
                     return LoginType.ALI;
                 });
 
+                PurchaseItem purchaseItem = SelectedPurchaseItem;
                 PrivilegeItem privilegeItem = UserAccountHelper.DefaultAccount.Privileges.FirstOrDefault(v => v.Key == SelectedPurchaseItem.StoreID);
                 PayResult payResult = await UserAccountHelper.DefaultAccount.Purchase(privilegeItem);
 
+                // A result for a plan the user has left meanwhile is dropped; the newly selected
+                // plan has its own request.
+                if (purchaseItem != SelectedPurchaseItem) return;
                 ProcessResult(payResult);
                 PurchaseOrder = payResult.PurchaseOrder;
                 IsShowProgressBar = false;
@@ -1007,8 +1013,12 @@ namespace EasyPay.ViewModel
                 {
                     return LoginType.Wechat;
                 });
+                PurchaseItem purchaseItem = SelectedPurchaseItem;
                 PrivilegeItem privilegeItem = UserAccountHelper.DefaultAccount.Privileges.FirstOrDefault(v => v.Key == SelectedPurchaseItem.StoreID);
                 PayResult payResult = await UserAccountHelper.DefaultAccount.Purchase(privilegeItem);
+                // A result for a plan the user has left meanwhile is dropped; the newly selected
+                // plan has its own request.
+                if (purchaseItem != SelectedPurchaseItem) return;
                 ProcessResult(payResult);
                 PurchaseOrder = payResult.PurchaseOrder;
                 IsShowProgressBar = false;
@@ -1030,6 +1040,7 @@ namespace EasyPay.ViewModel
                 });
 
 
+                PurchaseItem purchaseItem = SelectedPurchaseItem;
                 PayResult result = null;
                 if (this.PayItemInfos.TryGetValue(this.SelectedPurchaseItem.StoreID, out PayResult payResult))
                 {
@@ -1059,6 +1070,9 @@ namespace EasyPay.ViewModel
 
                     result = await UserAccountHelper.DefaultAccount.Purchase(privilegeItem);
                 }
+                // A result for a plan the user has left meanwhile is dropped; the newly selected
+                // plan has its own request.
+                if (purchaseItem != SelectedPurchaseItem) return;
 
                 // A null result skips ProcessResult and leaves QRCode, PurchaseOrder and
                 // IsShowProgressBar as they were.
@@ -1088,6 +1102,7 @@ namespace EasyPay.ViewModel
                 {
                     return LoginType.Wechat;
                 });
+                PurchaseItem purchaseItem = SelectedPurchaseItem;
                 PayResult result = null;
                 if (this.PayItemInfos.TryGetValue(this.SelectedPurchaseItem.StoreID, out PayResult payResult))
                 {
@@ -1111,6 +1126,9 @@ namespace EasyPay.ViewModel
 
                     result = await UserAccountHelper.DefaultAccount.Purchase(privilegeItem);
                 }
+                // A result for a plan the user has left meanwhile is dropped; the newly selected
+                // plan has its own request.
+                if (purchaseItem != SelectedPurchaseItem) return;
 
                 if (result != null)
                 {

@@ -197,6 +197,7 @@ namespace EasyPay.ViewModel
             if (UserLoginStatus == LoginStatus.Suc)
             {
                 UserAccountHelper.DefaultAccount.UserLogoutAsync();
+                UserAccountHelper.DefaultAccount.CurrentLoginStatusChanged -= DefaultAccount_CurrentLoginStatusChanged;
                 CloseAction?.Invoke();
             }
 
@@ -212,6 +213,7 @@ namespace EasyPay.ViewModel
         private void Close()
         {
             Result = true;
+            UserAccountHelper.DefaultAccount.CurrentLoginStatusChanged -= DefaultAccount_CurrentLoginStatusChanged;
             CloseAction?.Invoke();
         }
     }

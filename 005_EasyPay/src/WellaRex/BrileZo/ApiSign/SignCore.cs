@@ -73,10 +73,12 @@ namespace WellaRex.BrileZo.ApiSign
         /// </summary>
         public static string Sign(string contentForSign, string privateKey)
         {
-            RSACryptoServiceProvider provider = new RSACryptoServiceProvider();
-            string privatekeys = RSAPrivateKeyJava2DotNet(privateKey);
-            provider.FromXmlString(privatekeys);
-            return Convert.ToBase64String(provider.SignData(Encoding.UTF8.GetBytes(contentForSign), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
+            using (RSACryptoServiceProvider provider = new RSACryptoServiceProvider())
+            {
+                string privatekeys = RSAPrivateKeyJava2DotNet(privateKey);
+                provider.FromXmlString(privatekeys);
+                return Convert.ToBase64String(provider.SignData(Encoding.UTF8.GetBytes(contentForSign), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
+            }
         }
 
         public static string RSAPrivateKeyJava2DotNet(string privateKey)

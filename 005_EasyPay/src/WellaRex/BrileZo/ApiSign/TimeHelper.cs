@@ -92,10 +92,19 @@ namespace WellaRex.BrileZo.ApiSign
             return Convert.ToInt64(resNum);
         }
 
+        /// <summary>
+        /// One generator for every call, so two orders made in quick succession do not share a
+        /// seed and a suffix.
+        /// </summary>
+        private static readonly Random rnd = new Random();
+
         public static string GenerateOrderNo()
         {
-            Random rnd = new Random();
-            return string.Format("{0}{1}", DateTime.Now.ToString("yyyyMMddHHmmss"), rnd.Next(999));
+            // The local time to the millisecond and a four-digit suffix from 1000 to 9998.
+            lock (rnd)
+            {
+                return string.Format("{0}{1}", DateTime.Now.ToString("yyyyMMddHHmmssfff"), rnd.Next(1000, 9999));
+            }
         }
     }
 }
