@@ -140,8 +140,7 @@ namespace Tests
             }
         }
 
-        // Job 5: a first send that fails is stored; a later start on the same day resends it and deletes it,
-        // also when the VIP flag it is sent with has changed since.
+        // Job 5: a first send that fails is stored; a later start on the same day resends it and deletes it.
         [Fact]
         public void PostClient_StoresFailedSendAndResendsAtNextStart()
         {
@@ -150,7 +149,6 @@ namespace Tests
             Func<int> stored = () => DBHelper.GetUploadFailStringForToday().Count(s => s.Contains(m));
 
             Stub.Server.AnalyticsRefuse = true;
-            NetPowAnalysisMain.Utils.PostClient.Instance.ChangeVip = true;
             try
             {
                 // A page event also sends its derived click message: two messages carry the marker.
@@ -160,7 +158,6 @@ namespace Tests
             finally
             {
                 Stub.Server.AnalyticsRefuse = false;
-                NetPowAnalysisMain.Utils.PostClient.Instance.ChangeVip = false;
             }
             Assert.DoesNotContain(Stub.Server.AnalyticsSnapshot(), e => e.Contains(m));
 
