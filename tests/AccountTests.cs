@@ -49,6 +49,10 @@ namespace Tests
             File.WriteAllText(CacheFile, Convert.ToBase64String(Encoding.UTF8.GetBytes(json)));
         }
 
+        /// <summary>The manager's sign-in provider for a category, to which the web window (WPF) hands its redirect.</summary>
+        private static object Provider(AccountManager manager, AccountCategory category) =>
+            ((System.Collections.IDictionary)typeof(AccountManager).GetField("LoginoutDic", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager))[category];
+
         private AccountInfo ReadCache() =>
             JsonConvert.DeserializeObject<AccountInfo>(Encoding.UTF8.GetString(Convert.FromBase64String(File.ReadAllText(CacheFile))));
 
@@ -93,8 +97,7 @@ namespace Tests
         {
             var manager = Start();
             // The web window (WPF) hands the Alipay provider the redirect it reached.
-            var providers = (System.Collections.IDictionary)typeof(AccountManager).GetField("LoginoutDic", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
-            var alipay = providers[AccountCategory.Alipay];
+            var alipay = Provider(manager, AccountCategory.Alipay);
             var account = (AccountInfo)alipay.GetType().GetMethod("GetAccountByRedirectUrl").Invoke(alipay,
                 new object[] { "https://pay.payportal.example/appPay/api/authorize/callback/alipay?userId=ali-" + package });
 
@@ -107,8 +110,7 @@ namespace Tests
         {
             var manager = Start();
             // The web window (WPF) hands the WeChat provider the redirect it reached.
-            var providers = (System.Collections.IDictionary)typeof(AccountManager).GetField("LoginoutDic", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
-            var wechat = providers[AccountCategory.Wechat];
+            var wechat = Provider(manager, AccountCategory.Wechat);
             Func<string, AccountInfo> signIn = code => (AccountInfo)wechat.GetType().GetMethod("GetAccountByRedirectUrl").Invoke(wechat,
                 new object[] { "https://www.login-redirect.example/?code=" + code + "&state=STATE" });
 
