@@ -1,6 +1,6 @@
 /*
- * Stand-in for HandyControl (not served on NuGet), written from its callers in 005_EasyPay and
- * 007_TorlaVexAccountPay: Dialog.Show / Show<T> put content over the dialog host registered under
+ * Stand-in for HandyControl (not served on NuGet), written from its callers in EasyPay and
+ * TorlaVex.AccountPay: Dialog.Show / Show<T> put content over the dialog host registered under
  * a token, Close takes it away again.
  *
  * A host registers itself in XAML with the attached property Token, e.g.

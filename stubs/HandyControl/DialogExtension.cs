@@ -1,6 +1,6 @@
 /*
- * Stand-in for HandyControl (not served on NuGet), written from its callers in 005_EasyPay and
- * 007_TorlaVexAccountPay: the view model of a shown Dialog is its content's DataContext.
+ * Stand-in for HandyControl (not served on NuGet), written from its callers in EasyPay and
+ * TorlaVex.AccountPay: the view model of a shown Dialog is its content's DataContext.
  * Initialize<TViewModel> lets the caller set it up; GetResultAsync<T> completes with its Result
  * when the view model calls CloseAction, which also closes the dialog.
  */

@@ -1,5 +1,5 @@
 /*
- * Stand-in for the servers 005_EasyPay (EasyPay) calls, all under the path prefix /easypay (the
+ * Stand-in for the servers EasyPay (EasyPay) calls, all under the path prefix /easypay (the
  * tests and the example set AccountConfig.PayServerUrl to <stub>/easypay/appPay/api/ and so on):
  * the pay/account back end (tokenLogin, threePartiesLogin, getPrice, WeChat/Alipay order QR,
  * getUserOrders), the vendor cloud token exchange and LY order, the WeChat OAuth token call, the
