@@ -2,8 +2,8 @@
  * The program's start. The host program is not in the tree: this does its part and no more. It
  * points every library's remote address at the stand-in (stubs/Server), fills the settings once,
  * starts each library as the host does, calls the jobs that need no window and prints what comes
- * back. Sign-in windows and purchase screens (with them the 360 pay order) need a window. 005 and
- * 002 start from a session a past sign-in left (the saved token of a stand-in user).
+ * back. Sign-in windows and purchase screens (with them the 360 pay order) need a window. EasyPay and
+ * EasyPayPlug start from a session a past sign-in left (the saved token of a stand-in user).
  * Run: mono example/bin/Debug/net48/Example.exe [stub server url]   (default http://127.0.0.1:5080)
  */
 using System;
@@ -61,7 +61,7 @@ namespace Example
             PaymentJobs();
             EasyPayJobs();
             EasyPayPlugJobs();
-            // 001 and 006 upload from background threads and give nothing to wait on.
+            // NetPowAnalysis and NetPowAnalysisMain upload from background threads and give nothing to wait on.
             Thread.Sleep(3000);
             Console.WriteLine("analytics events sent to " + url + " (the stub server prints each one)");
         }
@@ -69,7 +69,7 @@ namespace Example
         /// <summary>Points every remote address the libraries name at the stub server.</summary>
         private static void PointAddresses(string url)
         {
-            // 003: every https address (release and debug hosts, vendor cloud, WeChat, Alipay), path kept.
+            // TorlaVex.ServerCommunicate: every https address (release and debug hosts, vendor cloud, WeChat, Alipay), path kept.
             var flags = BindingFlags.Public | BindingFlags.Static;
             foreach (var member in typeof(ServerCommunicateManager).GetMembers(flags).Concat(typeof(QRcodeModel).GetMembers(flags)))
             {
@@ -83,9 +83,9 @@ namespace Example
                     property?.SetValue(null, local);
                 }
             }
-            // 004: WeChat OAuth and profile.
+            // TorlaVex.Account: WeChat OAuth and profile.
             TorlaVex.Account.StaticConfig.StaticConfig.WeChatApi_Host = url;
-            // 005: back end, vendor cloud, WeChat OAuth, price JSON and coupon XML, all under /easypay/.
+            // EasyPay: back end, vendor cloud, WeChat OAuth, price JSON and coupon XML, all under /easypay/.
             var easyPay = url + "/easypay/";
             EasyPay.AccountConfig.PayServerUrl = easyPay + "appPay/api/";
             EasyPay.AccountConfig.OncePriceServerUrl = easyPay + "appPay/api/";
@@ -96,15 +96,15 @@ namespace Example
             CouponsConfig.QiNiuYun_Coupon_EvritraIntermodal = easyPay + "coupons/PDFConvert-Coupon-EvritraIntermodal.xml";
             CouponsConfig.QiNiuYun_Coupon_EvritraIntermodal_V5_0 = easyPay + "coupons/PDFConvert-Coupon-EvritraIntermodal_V5_0.xml";
             CouponsConfig.QiNiuYun_EnterpriseVip_Coupon = easyPay + "coupons/PDFConvert-EnterpriseVip-Coupon_V5_0.xml";
-            // 001 and 006: the analytics receiver.
+            // NetPowAnalysis and NetPowAnalysisMain: the analytics receiver.
             NetPowAnalysis.PostClient.WMAPI = url + "/api/log/gzip/receive";
             NetPowAnalysisMain.Utils.PostClient.url = url;
         }
 
-        /// <summary>Fills the host's settings and starts 001, 006 and 007 (whose helpers start 004's AccountManager and PaymentManager).</summary>
+        /// <summary>Fills the host's settings and starts NetPowAnalysis, NetPowAnalysisMain and TorlaVex.AccountPay (whose helpers start TorlaVex.Account's AccountManager and PaymentManager).</summary>
         private static void Start()
         {
-            // The app's vendor private key (PKCS#8, base64), for 003, 004, PaymentManager and 005's LY channel; a fresh one here.
+            // The app's vendor private key (PKCS#8, base64), for TorlaVex.ServerCommunicate, TorlaVex.Account, PaymentManager and EasyPay's LY channel; a fresh one here.
             var keys = new Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator();
             keys.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(new Org.BouncyCastle.Security.SecureRandom(), 1024));
             var privateKey = Convert.ToBase64String(Org.BouncyCastle.Pkcs.PrivateKeyInfoFactory.CreatePrivateKeyInfo(keys.GenerateKeyPair().Private).GetDerEncoded());
@@ -121,10 +121,10 @@ namespace Example
             AccountConfig.UpdateDateTime = DateTime.Now;
             LyHelper.Key = privateKey;
 
-            // Under Mono each 006 upload on a pool thread waits on another pool thread for its reply;
+            // Under Mono each NetPowAnalysisMain upload on a pool thread waits on another pool thread for its reply;
             // with the default minimum the pool grows slowly and the uploads stall for seconds.
             ThreadPool.SetMinThreads(32, 32);
-            NetPowAnalysisManager.ExceptionAction = e => Console.WriteLine("006 upload failed: " + e.Message);
+            NetPowAnalysisManager.ExceptionAction = e => Console.WriteLine("NetPowAnalysisMain upload failed: " + e.Message);
             TrackManager.Instance.Init(PackageName, CommonLibrary.Enums.DataServicesPlatform.OB, AppVersion);
             NetPowAnalysisManager.Init(PackageName, AccountConfig.PackageChannel.ToString(), AppVersion);
             AccountHelper.InitVersion(AppVersion.ToString());
@@ -135,9 +135,9 @@ namespace Example
 
         private static void AnalyticsJobs()
         {
-            Console.WriteLine("== 001 NetPowAnalysis and 006 NetPowAnalysisMain");
+            Console.WriteLine("== NetPowAnalysis and NetPowAnalysisMain");
             UserConfig.Instance.UserLaunchedApp();
-            Console.WriteLine("001 launches: " + UserConfig.Instance.LaunchTimes + ", launch days: " + UserConfig.Instance.LaunchDays
+            Console.WriteLine("NetPowAnalysis launches: " + UserConfig.Instance.LaunchTimes + ", launch days: " + UserConfig.Instance.LaunchDays
                 + ", new user: " + UserConfig.Instance.IsNewUser() + ", installed (ms): " + UserConfig.Instance.GetFirstInstallTime());
             TrackManager.Instance.VipPurchaseReport("one_year", 99, "CNY", "wechat", "example-order-1", true, "直接购买", "vip");
             TrackManager.Instance.LoadedReport(PackageName, "no error");
@@ -151,7 +151,7 @@ namespace Example
 
         private static void ServerJobs()
         {
-            Console.WriteLine("== 003 TorlaVex.ServerCommunicate");
+            Console.WriteLine("== TorlaVex.ServerCommunicate");
             var scm = new ServerCommunicateManager(AccountConfig.AliAppId, AccountConfig.PackageName, AccountConfig.AuthKey,
                 AccountConfig.EvritraMchId, AccountConfig.EvritraAppId, AccountConfig.EvritraPrivateKey, AppVersion.ToString());
             scm.SetPublishStatus(true);
@@ -187,7 +187,7 @@ namespace Example
 
         private static void AccountJobs()
         {
-            Console.WriteLine("== 007 AccountHelper over 004 AccountManager");
+            Console.WriteLine("== TorlaVex.AccountPay's AccountHelper over TorlaVex.Account's AccountManager");
             var account = AccountHelper.Instance;
             var manager = AccountManager.Instance;
             var settled = new ManualResetEventSlim();
@@ -230,7 +230,7 @@ namespace Example
 
         private static void PaymentJobs()
         {
-            Console.WriteLine("== 007 PayHelper over TorlaVex.Payment, AnalysisReport and CamoryUI");
+            Console.WriteLine("== TorlaVex.AccountPay's PayHelper over TorlaVex.Payment, AnalysisReport and CamoryUI");
             var plans = PayHelper.Instance.GetPrivileges().Result;
             foreach (var plan in plans)
             {
@@ -266,7 +266,7 @@ namespace Example
 
         private static void EasyPayJobs()
         {
-            Console.WriteLine("== 005 EasyPay");
+            Console.WriteLine("== EasyPay");
             UserAccountHelper.Initialize("wx-app", "wx-secret", "ali-app", PackageName, "salt", "Tencent", AppVersion.ToString(), DateTime.Now.ToString(), CommonLibrary.Enums.DataServicesPlatform.Tencent);
             var account = (NationUserAccount)UserAccountHelper.DefaultAccount;
             Console.WriteLine("account " + account.AccountType + " on " + account.CurrentPlatform + ", countdown " + (UserAccountHelper.CouponCountDownTimer?.IsEnabled == true));
@@ -315,7 +315,7 @@ namespace Example
 
         private static void EasyPayPlugJobs()
         {
-            Console.WriteLine("== 002 EasyPayPlug");
+            Console.WriteLine("== EasyPayPlug");
             var signedIn = new ManualResetEventSlim();
             Plug.LoginStatusChanged += v =>
             {

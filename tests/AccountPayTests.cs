@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>007 TorlaVex.AccountPay as the host calls it (AccountHelper, PayHelper), against stubs/Server.</summary>
+    /// <summary>TorlaVex.AccountPay as the host calls it (AccountHelper, PayHelper), against stubs/Server.</summary>
     public class AccountPayTests : IDisposable
     {
         // Mono has no WPF; AccountHelper and AccountManager name WPF types (see stubs/WpfOnMono).
@@ -27,7 +27,7 @@ namespace Tests
             "TorlaVexCacheData", package);
 
         /// <summary>
-        /// Does the host's start: points 003's addresses and 006's receiver at the stub server, fills
+        /// Does the host's start: points TorlaVex.ServerCommunicate's addresses and NetPowAnalysisMain's receiver at the stub server, fills
         /// AccountConfig, sets the versions and reads both Instances. AccountHelper is a process-wide
         /// singleton that starts AccountManager once, so it is dropped first to start afresh here.
         /// </summary>
@@ -122,7 +122,7 @@ namespace Tests
             Stub.WaitFor(() => Stub.Event("登录状态", "Location", "点击登录", skip), "点击登录");
         }
 
-        // The plan list the VIP screens show: each plan length 003 reads from the server reaches the
+        // The plan list the VIP screens show: each plan length TorlaVex.ServerCommunicate reads from the server reaches the
         // name PayHelper gives it and the per-day slogan of PurchaseItem.
         [Fact]
         public void PlanList_EachPlanGetsItsNameAndSlogan()

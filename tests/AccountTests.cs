@@ -14,7 +14,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 004 AccountManager's jobs that need no window, through its public entry, against stubs/Server
+    /// TorlaVex.Account's AccountManager: the jobs that need no window, through its public entry, against stubs/Server
     /// and the BRILEZO2 stand-in. Each test starts the manager for a package name of its own, so
     /// each has its own cache file.
     /// </summary>

@@ -15,7 +15,7 @@ using static NetPowAnalysisMain.MsgModels.PurchaseEventParamModel;
 
 namespace Tests
 {
-    /// <summary>001 NetPowAnalysis and 006 NetPowAnalysisMain against the stub analytics receiver.</summary>
+    /// <summary>NetPowAnalysis and NetPowAnalysisMain against the stub analytics receiver.</summary>
     public class AnalyticsTests
     {
         public AnalyticsTests()

@@ -21,7 +21,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>002 EasyPayPlug as the host drives it (AccountHelper, LoginRelated), against stubs/Server.</summary>
+    /// <summary>EasyPayPlug as the host drives it (AccountHelper, LoginRelated), against stubs/Server.</summary>
     public class EasyPayPlugTests
     {
         private static readonly List<bool> logins = new List<bool>();
@@ -29,7 +29,7 @@ namespace Tests
 
         static EasyPayPlugTests()
         {
-            // Mono has no WPF; 005's account names WPF window types (see stubs/WpfOnMono).
+            // Mono has no WPF; EasyPay's account names WPF window types (see stubs/WpfOnMono).
             WpfOnMono.StandIn.Install();
             EasyPayAddresses.PointAtStub();
             NetPowAnalysis.PostClient.WMAPI = Stub.Url + "/api/log/gzip/receive";
@@ -62,7 +62,7 @@ namespace Tests
             Stub.WaitFor(() => { lock (logins) { return logins.Contains(true); } }, "LoginStatusChanged(true) for " + user);
         }
 
-        // Job 1: the key (sign salt) and channel follow the platform, 005 is started, the handlers are attached.
+        // Job 1: the key (sign salt) and channel follow the platform, EasyPay is started, the handlers are attached.
         [Fact]
         public void Init_KeyAndChannelPerPlatform_StartsEasyPayWithHandlers()
         {
@@ -94,7 +94,7 @@ namespace Tests
             }
         }
 
-        // Job 2: auto sign-in through the saved token; the plug-in's events, user and state follow 005.
+        // Job 2: auto sign-in through the saved token; the plug-in's events, user and state follow EasyPay.
         // A free user is signed in but not a member, also for the tracker (it was fed "signed in").
         [Fact]
         public void AutoLogin_SignsInAndRaisesLoginAndVipStatus()
@@ -117,7 +117,7 @@ namespace Tests
             Init(DataServicesPlatform.礼品中心);
             try
             {
-                // The native stand-in is one library for the whole run: 005's own (live) callbacks
+                // The native stand-in is one library for the whole run: EasyPay's own (live) callbacks
                 // go in first, so it never calls an earlier caller's collected one; an earlier LY
                 // sign-out holds until the SDK's login window (LidLogin), which this opens as the
                 // buy page's login button does. The plug-in's auto sign-in then finds that session.
@@ -158,10 +158,10 @@ namespace Tests
         }
 
         // Job 6: the purchase page watches its order; once the user is paid (set in the stand-in),
-        // it reports the order: 002 reports it to 001 and 006 as its plan length and amount in cents,
+        // it reports the order: EasyPayPlug reports it to NetPowAnalysis and NetPowAnalysisMain as its plan length and amount in cents,
         // raises VipStatusChanged(true), then shows the toast (needs WPF, so it throws here).
         [Fact]
-        public void PurchasePage_PaidOrderReportedTo001And006_VipStatusRaised()
+        public void PurchasePage_PaidOrderReportedToBothAnalytics_VipStatusRaised()
         {
             var user = "plug-buyer-" + Guid.NewGuid().ToString("N");
             AutoLogin(user);
@@ -194,9 +194,9 @@ namespace Tests
             Stub.Server.EasyPayPaidUsers.Add(user);
             Stub.WaitFor(() => { lock (vips) { return vips.Contains(true); } }, "VipStatusChanged(true)");
             account.IsHasShowVip = false;
-            Stub.WaitFor(() => Stub.Server.AnalyticsSnapshot().Any(e => e.Contains(order + "\"") && e.Contains("\"purchase_length\": \"one_month\"") && e.Contains("\"purchase_amount\": 1990")), "001 report");
-            var report006 = Stub.WaitFor(() => Stub.Event("Notification", "purchase_order", order), "006 report");
-            Assert.Equal(("one_month", 1990), ((string)report006["ep"]["purchase_length"], (int)report006["ep"]["purchase_amount"]));
+            Stub.WaitFor(() => Stub.Server.AnalyticsSnapshot().Any(e => e.Contains(order + "\"") && e.Contains("\"purchase_length\": \"one_month\"") && e.Contains("\"purchase_amount\": 1990")), "NetPowAnalysis report");
+            var reportMain = Stub.WaitFor(() => Stub.Event("Notification", "purchase_order", order), "NetPowAnalysisMain report");
+            Assert.Equal(("one_month", 1990), ((string)reportMain["ep"]["purchase_length"], (int)reportMain["ep"]["purchase_amount"]));
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Points every address 005 calls at stubs/Server (its /easypay paths).</summary>
+    /// <summary>Points every address EasyPay calls at stubs/Server (its /easypay paths).</summary>
     internal static class EasyPayAddresses
     {
         public static void PointAtStub()
@@ -39,7 +39,7 @@ namespace Tests
         }
     }
 
-    /// <summary>005 EasyPay through UserAccountHelper and its account, against stubs/Server.</summary>
+    /// <summary>EasyPay through UserAccountHelper and its account, against stubs/Server.</summary>
     public class EasyPayTests
     {
         static EasyPayTests()

@@ -18,12 +18,12 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// TorlaVex.Payment, TorlaVex.AnalysisReport, TorlaVex.Tool and CamoryUI as 007 calls them,
+    /// TorlaVex.Payment, TorlaVex.AnalysisReport, TorlaVex.Tool and CamoryUI as TorlaVex.AccountPay calls them,
     /// against stubs/Server and the native stand-in.
     /// </summary>
     public class PaymentTests
     {
-        /// <summary>Points every address 003 names at the stub server (as 003's tests do) and starts PaymentManager as PayHelper does.</summary>
+        /// <summary>Points every address TorlaVex.ServerCommunicate names at the stub server (as TorlaVex.ServerCommunicate's tests do) and starts PaymentManager as PayHelper does.</summary>
         private static PaymentManager Start()
         {
             ServerCommunicateTests.Manager();
@@ -131,7 +131,7 @@ namespace Tests
             }
             Stub.WaitFor(() => Stub.Event("弹出Vip限制窗", "Location", "loc-" + m, since), "custom");
             Stub.WaitFor(() => Stub.Event("打开会员页", "Location", "src-" + m, since), "VIP page");
-            // The purchase carries the plan length as 006's category and the last VIP page's source.
+            // The purchase carries the plan length as NetPowAnalysisMain's category and the last VIP page's source.
             var quarter = Stub.WaitFor(() => Stub.Event("Notification", "purchase_order", "q-" + m, since), "quarter");
             Assert.Equal("three_month", (string)quarter["ep"]["purchase_length"]);
             Assert.Equal("src-" + m, (string)quarter["ep"]["purchase_source"]);

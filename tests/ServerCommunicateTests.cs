@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>003 ServerCommunicateManager against stubs/Server (and the native stand-in stubs/BRILEZO2).</summary>
+    /// <summary>TorlaVex.ServerCommunicate ServerCommunicateManager against stubs/Server (and the native stand-in stubs/BRILEZO2).</summary>
     public class ServerCommunicateTests
     {
         const string Salt = "salt-003";
@@ -28,7 +28,7 @@ namespace Tests
             return (RsaPrivateCrtKeyParameters)gen.GenerateKeyPair().Private;
         });
 
-        /// <summary>Every https address 003 names, pointed at the stub server; then the host's constructor call.</summary>
+        /// <summary>Every https address TorlaVex.ServerCommunicate names, pointed at the stub server; then the host's constructor call.</summary>
         internal static ServerCommunicateManager Manager()
         {
             var flags = BindingFlags.Public | BindingFlags.Static;

@@ -13,7 +13,7 @@ namespace Tests
     {
         private static readonly Lazy<StubServer.Server> server = new Lazy<StubServer.Server>(() =>
         {
-            // As the example does: under Mono the pool grows slowly, and 006 blocks a pool thread per upload.
+            // As the example does: under Mono the pool grows slowly, and NetPowAnalysisMain blocks a pool thread per upload.
             System.Threading.ThreadPool.SetMinThreads(32, 32);
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -61,7 +61,7 @@ namespace Tests
         /// <summary>Whether a Unix-seconds timestamp text is the current time, within a minute.</summary>
         public static bool IsUnixNow(string timestamp) => Math.Abs(long.Parse(timestamp) - DateTimeOffset.UtcNow.ToUnixTimeSeconds()) < 60;
 
-        /// <summary>The received 006 event (strict JSON) named en whose ep[key] is value, after the first since events.</summary>
+        /// <summary>The received NetPowAnalysisMain event (strict JSON) named en whose ep[key] is value, after the first since events.</summary>
         public static JObject Event(string en, string key, string value, int since = 0)
         {
             foreach (var text in Server.AnalyticsSnapshot().Skip(since))

@@ -1,5 +1,5 @@
 /*
- * The host's start for 006. Init hands the app's name, channel and version to NetPowParamFactory,
+ * The host's start for NetPowAnalysisMain. Init hands the app's name, channel and version to NetPowParamFactory,
  * which fills every message with them (ReportPurchase drops calls until then), and starts
  * PostClient, which first resends today's stored failures. ExceptionAction, when the host sets it,
  * receives every failed upload attempt.

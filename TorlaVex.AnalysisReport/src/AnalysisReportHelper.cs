@@ -1,6 +1,6 @@
 /*
- * The TorlaVex screens' analytics events, sent through 006's TorlaVexHelp (which queues them for
- * upload). The host starts 006 itself; a purchase reported before that is dropped by 006. The
+ * The TorlaVex screens' analytics events, sent through NetPowAnalysisMain's TorlaVexHelp (which queues them for
+ * upload). The host starts NetPowAnalysisMain itself; a purchase reported before that is dropped by NetPowAnalysisMain. The
  * source of the last opened VIP page is kept and sent as the purchase source.
  */
 using NetPowAnalysisMain.TorlaVexAnsay;
@@ -14,7 +14,7 @@ namespace TorlaVex.AnalysisReport
     public static class AnalysisReportHelper
     {
         /// <summary>
-        /// 最近一次打开会员页的来源，作为购买来源上报（null 时 006 记为直接购买）
+        /// 最近一次打开会员页的来源，作为购买来源上报（null 时 NetPowAnalysisMain 记为直接购买）
         /// </summary>
         private static string purchaseSource;
 

@@ -1,5 +1,5 @@
 /*
- * The payment layer the purchase screens call, over 003's ServerCommunicateManager as 004's
+ * The payment layer the purchase screens call, over TorlaVex.ServerCommunicate's ServerCommunicateManager as TorlaVex.Account's
  * AccountManager is over it for sign-in: the plan list, the WeChat/Alipay/vendor QR orders, the
  * vendor's pay window, the 360 order record and the Microsoft Store purchase. Initialize must run
  * before Instance is read. The server calls block, so the Task members run them on the pool.

@@ -1,7 +1,7 @@
 /*
  * Stand-in for the vendor's native sign-in / pay library BRILEZO2.dll (built here as
  * libBRILEZO2.so; Mono finds it through the dllmap in each calling assembly's .dll.config).
- * It holds the exports that 003 (pay), 004 and 005 (sign-in, device id) declare:
+ * It holds the exports that TorlaVex.ServerCommunicate (pay), TorlaVex.Account and EasyPay (sign-in, device id) declare:
  * - one local user, signed in when the library loads (a returning user), out after
  *   BRILEZO_LidLogout until BRILEZO_LidLogin (which stands for the login window) signs it in
  *   again; BRILEZO_LidInit only takes the callbacks and leaves the session as it is;

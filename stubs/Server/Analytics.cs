@@ -1,5 +1,5 @@
 /*
- * Stand-in for the analytics receiver that 001 (NetPowAnalysis.PostClient.WMAPI) and 006
+ * Stand-in for the analytics receiver that NetPowAnalysis (PostClient.WMAPI) and NetPowAnalysisMain
  * (NetPowAnalysisMain.Utils.PostClient.url) upload to: POST /api/log/gzip/receive, multipart with
  * one part "body" holding one gzipped event. It unzips the event, keeps its text in
  * AnalyticsEvents, writes it to Output and answers {} as application/json. Events are kept as

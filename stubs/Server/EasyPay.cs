@@ -133,7 +133,7 @@ namespace StubServer
             Route("/easypay/coupons/PDFConvert-EnterpriseVip-Coupon_V5_0.xml", req => Reply.Xml(EasyPayCoupons("CorporateVIPCoupon", 300, 100)));
         }
 
-        /// <summary>When an order was made: the request's timestamp (seconds, as 005 counts them from its local clock), else now.</summary>
+        /// <summary>When an order was made: the request's timestamp (seconds, as EasyPay counts them from its local clock), else now.</summary>
         private static string EasyPayTime(string timestamp)
         {
             var time = long.TryParse(timestamp, out var seconds) ? new System.DateTime(1970, 1, 1).AddSeconds(seconds) : System.DateTime.Now;

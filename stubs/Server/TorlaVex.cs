@@ -1,5 +1,5 @@
 /*
- * Stand-in for the servers 003 (TorlaVex.ServerCommunicate) calls: the pay/account back end
+ * Stand-in for the servers TorlaVex.ServerCommunicate calls: the pay/account back end
  * (/appPay/api/..., /appOther/api/oss/secretKey, /account/api/wx/officialAccount/...), the vendor
  * cloud (oauth/token, pay/query/trade), WeChat Pay's order query (XML) and Alipay's gateway.
  * Sign-in answers per id; the price list answers the plans it holds by id (TorlaVexPlans); counted

@@ -1,5 +1,5 @@
 /*
- * Stand-in for the WeChat addresses TorlaVex.Account (004) calls itself: the OAuth code exchange
+ * Stand-in for the WeChat addresses TorlaVex.Account calls itself: the OAuth code exchange
  * (sns/oauth2/access_token), the user profile (sns/userinfo) and the head image the profile points
  * to. A code "X" gives the openid "wx-X"; the profile names the user after the openid; the head
  * image is a small blank PNG (a format WPF's BitmapImage decodes), and a user test code puts in

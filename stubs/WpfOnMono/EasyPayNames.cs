@@ -1,5 +1,5 @@
 /*
- * Stand-in (with WpfOnMono.cs) for the WPF members 005's LY sign-in (NationUserAccount.LYAutoLoginAsync)
+ * Stand-in (with WpfOnMono.cs) for the WPF members EasyPay's LY sign-in (NationUserAccount.LYAutoLoginAsync)
  * names in a method that must run without a window: Application.Current / MainWindow (no
  * application: null), WindowInteropHelper(window).Handle (zero) and MessageBox.Show(text) (shows
  * nothing). Mono compiles a method whole, so these names must resolve even where the code does not

@@ -1,7 +1,7 @@
 /*
  * Stand-in for WPF's PresentationFramework and PresentationCore under Mono, which has no WPF. A class
  * whose field is of a WPF type (AccountManager keeps the QR window's owner, a System.Windows.Window;
- * 007's AccountHelper a System.Windows.Media.ImageSource, 005's purchase page a BitmapImage) cannot
+ * TorlaVex.AccountPay's AccountHelper a System.Windows.Media.ImageSource, EasyPay's purchase page a BitmapImage) cannot
  * even load there, so its non-window jobs could not run. Install() answers Mono's request for
  * PresentationFramework or PresentationCore with an assembly that holds only the bare type names
  * such fields name; nothing of WPF runs, and any window path still fails. On .NET Framework it does

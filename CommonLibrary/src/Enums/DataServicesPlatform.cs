@@ -1,6 +1,6 @@
 /*
- * Distribution channels the host is built for. Its name is sent as the channel (001) and picks
- * channel codes and prices (002, 005). Values start at 1: 0 is the unnamed default, which 002's
+ * Distribution channels the host is built for. Its name is sent as the channel (NetPowAnalysis) and picks
+ * channel codes and prices (EasyPayPlug, EasyPay). Values start at 1: 0 is the unnamed default, which EasyPayPlug's
  * ChangedChannelName matches with case default(DataServicesPlatform).
  */
 namespace CommonLibrary.Enums

@@ -1,7 +1,7 @@
 /*
  * Builds every message TorlaVexHelp and PostClient send. The envelope is filled from what the host
- * gave NetPowAnalysisManager.Init (app name, channel, version), from 001's LocalInfoReader (device,
- * IP, locale) and from 001's UserConfig (install and update times), the same sources 001 uses for
+ * gave NetPowAnalysisManager.Init (app name, channel, version), from NetPowAnalysis's LocalInfoReader (device,
+ * IP, locale) and from NetPowAnalysis's UserConfig (install and update times), the same sources NetPowAnalysis uses for
  * its own envelope. Each builder then sets the payload ("ep") for its event. UserAngle holds extra
  * user fields that PostClient merges into "u" at send time.
  */
@@ -91,7 +91,7 @@ namespace NetPowAnalysisMain.Utils
         }
 
         /// <summary>
-        /// Sent as "Notification" with the purchase fields 001 sends for the same purchase.
+        /// Sent as "Notification" with the purchase fields NetPowAnalysis sends for the same purchase.
         /// </summary>
         public NetPowAnalysisParamModel GetModelByPurchase(PurchaseCategory category, int amount, string unit, string channel, string orderNo, bool suc, string purchaseSource, string purchaseContent)
         {
@@ -125,7 +125,7 @@ namespace NetPowAnalysisMain.Utils
             LocalInfoReader reader = ReadLocalInfo();
             return new NetPowAnalysisParamModel
             {
-                // As 001's "id": the low byte of each char of MAC and app name, in Base64.
+                // As NetPowAnalysis's "id": the low byte of each char of MAC and app name, in Base64.
                 UserID = Convert.ToBase64String((reader.MACAddress + appName).Select(v => (byte)v).ToArray()),
                 UserInfo = new NetPowAnalysisParamModel.UserInfoModel { UserIP = reader.IPAddress },
                 AppInfo = new NetPowAnalysisParamModel.AppInfoModel
@@ -136,7 +136,7 @@ namespace NetPowAnalysisMain.Utils
                     InstallSource = channelName,
                     FirstActiveChannelName = channelName,
                     IsGenuine = true,
-                    // As 001's "sm"; before Init there is no app name to hash.
+                    // As NetPowAnalysis's "sm"; before Init there is no app name to hash.
                     SignMd5 = appName == null ? null : AnalysisData.GetMD5WithString(appName),
                 },
                 ChannelName = channelName,

@@ -1,5 +1,5 @@
 /*
- * Conversion reports for search-engine campaigns (SEM), sent as custom events through 006's
+ * Conversion reports for search-engine campaigns (SEM), sent as custom events through NetPowAnalysisMain's
  * TorlaVexHelp. The purchase screens send them only when AccountConfig.IsActive is set.
  */
 using NetPowAnalysisMain.TorlaVexAnsay;

@@ -46,7 +46,7 @@ namespace TorlaVex.Common.Enums
 
         /// <summary>
         /// The server's buyCount of a plan length: week 7, month 1, quarter 3, year 12, forever 13,
-        /// anything else 0 (the 360 order's Vip 1, ToolAdvanced 12, ProHD4k 13). 006's purchase
+        /// anything else 0 (the 360 order's Vip 1, ToolAdvanced 12, ProHD4k 13). NetPowAnalysisMain's purchase
         /// categories carry the same numbers.
         /// </summary>
         public static int GetVipLength(PrivilegeCategory category)
