@@ -32,11 +32,11 @@ namespace NetPowAnalysis.Analysis
         /// <summary>
         /// Starts at 0, so the first event carries totalCount "1".
         /// </summary>
-        private static int TotalEvnetCount = 0;
+        private static int TotalEventCount = 0;
         /// <summary>
         /// Null until the first event that builds it whole, then kept for the life of the process.
         /// </summary>
-        private static Dictionary<string, object> StanderData;
+        private static Dictionary<string, object> StandardData;
 
         public static void Init(string packageName, string packageChannel, string packageVersion)
         {
@@ -175,24 +175,24 @@ namespace NetPowAnalysis.Analysis
         /// 获取标准数据
         /// </summary>
         /// <returns></returns>
-        private static Dictionary<string, object> GetStanderData()
+        private static Dictionary<string, object> GetStandardData()
         {
-            if (StanderData == null)
+            if (StandardData == null)
             {
                 // Kept only once every part is built, so an event before Init caches nothing.
-                var standerData = new Dictionary<string, object>();
-                standerData.Add("u", GetUserInfoData());
-                standerData.Add("a", GetAppInfoData());
-                standerData.Add("d", GetDeviceInfoData());
+                var standardData = new Dictionary<string, object>();
+                standardData.Add("u", GetUserInfoData());
+                standardData.Add("a", GetAppInfoData());
+                standardData.Add("d", GetDeviceInfoData());
                 // Each char is cast to byte, keeping only its low 8 bits, then the bytes are
                 // Base64-encoded. For example, "AB" gives bytes 65 and 66, which encode as "QUI=".
-                standerData.Add("id", Convert.ToBase64String((LocalInfoReader.Instance.MACAddress + _packageName).Select(v => (byte)v).ToArray()));
-                standerData.Add("c", _packageChannel);
-                standerData.Add("g", GetGeoInfoData());
-                StanderData = standerData;
+                standardData.Add("id", Convert.ToBase64String((LocalInfoReader.Instance.MACAddress + _packageName).Select(v => (byte)v).ToArray()));
+                standardData.Add("c", _packageChannel);
+                standardData.Add("g", GetGeoInfoData());
+                StandardData = standardData;
             }
 
-            return StanderData;
+            return StandardData;
         }
 
         /// <summary>
@@ -201,24 +201,24 @@ namespace NetPowAnalysis.Analysis
         /// </summary>
         public static Dictionary<string, object> GetAnalysisData(string eventName, Dictionary<string, object> eventParams)
         {
-            TotalEvnetCount += 1;
+            TotalEventCount += 1;
 
             eventParams["active_tag"] = "no";
-            eventParams["totalCount"] = TotalEvnetCount.ToString();
+            eventParams["totalCount"] = TotalEventCount.ToString();
 
             // A shallow copy, so per-event keys never enter the cache. Without it, the second
             // event's Add("s") would throw for a duplicate key. The nested dictionaries are still
             // shared.
-            var standerData = new Dictionary<string, object>(GetStanderData());
-            standerData.Add("s", SessionID);
-            standerData.Add("en", eventName);
+            var standardData = new Dictionary<string, object>(GetStandardData());
+            standardData.Add("s", SessionID);
+            standardData.Add("en", eventName);
             // Seconds here, while install_time and last_update_time in the parameters are
             // milliseconds.
             long curTime = new DateTimeOffset(DateTime.Now).ToUnixTimeSeconds();
-            standerData.Add("et", curTime);
-            standerData.Add("ep", eventParams);
+            standardData.Add("et", curTime);
+            standardData.Add("ep", eventParams);
 
-            return standerData;
+            return standardData;
         }
 
         public static string GetMD5WithString(string source)
