@@ -161,13 +161,13 @@ namespace NetPowAnalysis.Analysis
             uint screenHeight = ReadByWMI<UInt32>("root\\cimv2", "Win32_DesktopMonitor", "ScreenHeight", null);
             uint screenWidth = ReadByWMI<UInt32>("root\\cimv2", "Win32_DesktopMonitor", "ScreenWidth", null);
 
-            // tz holds the UI culture name, e.g. "en-US", which becomes Country. timezone holds
-            // the base UTC offset, e.g. "08:00:00", which ignores daylight saving time.
-            string tz = System.Globalization.CultureInfo.CurrentUICulture.Name;
+            // cultureName holds the UI culture name, e.g. "en-US", which becomes Country. timezone
+            // holds the base UTC offset, e.g. "08:00:00", which ignores daylight saving time.
+            string cultureName = System.Globalization.CultureInfo.CurrentUICulture.Name;
             string language = System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
             string timezone = System.TimeZoneInfo.Local.BaseUtcOffset.ToString();
-            string Version = ReadByWMI<string>("root\\cimv2", "Win32_OperatingSystem", "Version", null);
-            string operatingSystem = ReadByWMI<string>("root\\cimv2", "Win32_OperatingSystem", "OSArchitecture", null);
+            string version = ReadByWMI<string>("root\\cimv2", "Win32_OperatingSystem", "Version", null);
+            string osArchitecture = ReadByWMI<string>("root\\cimv2", "Win32_OperatingSystem", "OSArchitecture", null);
             ReadByWMI<string>("root\\cimv2", "Win32_NetworkAdapterConfiguration", "MacAddress", "IPEnabled  = true and MacAddress is not null");
             // IPAddress is an array per adapter. Only the first entry of the first matching
             // adapter is used later.
@@ -219,14 +219,14 @@ namespace NetPowAnalysis.Analysis
 
             // Stays null unless both parts were read. When both are present, the result looks like
             // "10.0.x-64-bit".
-            if (Version != null && operatingSystem != null)
+            if (version != null && osArchitecture != null)
             {
-                OSVersion = Version + "-" + operatingSystem;
+                OSVersion = version + "-" + osArchitecture;
             }
 
             TimeZone = timezone;
             Language = language;
-            Country = tz;
+            Country = cultureName;
             ScreenHeight = (int)screenHeight;
             ScreenWidth = (int)screenWidth;
             // Integer division to MiB first, then division by 1024.0 and rounding up. For example,
@@ -244,13 +244,12 @@ namespace NetPowAnalysis.Analysis
         {
             try
             {
-                var cimobject1 = new ManagementClass("Win32_Processor");
-                var moc1 = cimobject1.GetInstances();
+                var processorClass = new ManagementClass("Win32_Processor");
+                var processors = processorClass.GetInstances();
                 
-                foreach (var o in moc1)
+                foreach (ManagementObject processor in processors)
                 {
-                    var mo = (ManagementObject)o;
-                    return mo.Properties["ProcessorId"].Value.ToString();
+                    return processor.Properties["ProcessorId"].Value.ToString();
                 }
                 return "";
             }
@@ -274,8 +273,8 @@ namespace NetPowAnalysis.Analysis
                 RegistryKey localKey64 = localMachineRegistry64.OpenSubKey(@"SOFTWARE\Microsoft\Cryptography", RegistryKeyPermissionCheck.ReadSubTree);
                 RegistryKey localKey32 = localMachineRegistry32.OpenSubKey(@"SOFTWARE\Microsoft\Cryptography", RegistryKeyPermissionCheck.ReadSubTree);
 
-                object guid64Object = (object)localKey64.GetValue("MachineGuid", (object)"default");
-                object guid32Object = (object)localKey32.GetValue("MachineGuid", (object)"default");
+                object guid64Object = localKey64.GetValue("MachineGuid", "default");
+                object guid32Object = localKey32.GetValue("MachineGuid", "default");
 
                 localKey64.Close();
                 localKey32.Close();
@@ -336,9 +335,9 @@ namespace NetPowAnalysis.Analysis
 
                         if (!string.IsNullOrEmpty(mac))
                         {
-                            string macTemp = mac.Replace(":", "").Substring(0, 6);
+                            string macPrefix = mac.Replace(":", "").Substring(0, 6);
 
-                            if (!vmAddressMasks.Contains(macTemp))
+                            if (!vmAddressMasks.Contains(macPrefix))
                             {
                                 break;
                             }
