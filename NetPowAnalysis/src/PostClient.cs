@@ -74,28 +74,25 @@ namespace NetPowAnalysis
             var jsonResult = "";
             try
             {
-                using (var content = new MultipartFormDataContent($"{boundary}"))
+                using (var content = new MultipartFormDataContent(boundary))
                 {
                     // An empty json gives null from GZipCompressString, which ByteArrayContent
                     // rejects with an exception. SendEventToWM turns that exception into its
                     // returned text.
                     var gzipFileContent = new ByteArrayContent(GZipCompressString(json));
-                    content.Add(gzipFileContent, fileName, $"{fileName}");
+                    content.Add(gzipFileContent, fileName, fileName);
 
                     HttpClientHandler httpClientHandler = new HttpClientHandler();
-                    HttpRequestMessage client = new HttpRequestMessage(HttpMethod.Post, url);
+                    HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, url);
                     // Without this, the client would send an Expect: 100-continue header and wait
                     // for an interim reply before sending the body.
-                    client.Headers.ExpectContinue = false;
-                    client.Content = content;
-                    using HttpClient httpClientRes = new HttpClient(httpClientHandler);
-                    var taskWhoReturn = httpClientRes.SendAsync(client);
-                    using HttpResponseMessage wasReturn = await taskWhoReturn;
+                    request.Headers.ExpectContinue = false;
+                    request.Content = content;
+                    using HttpClient httpClient = new HttpClient(httpClientHandler);
+                    using HttpResponseMessage response = await httpClient.SendAsync(request);
                     // The body is read whatever the status code, so an error response is returned
                     // like any other text.
-                    string asToRes = await wasReturn.Content.ReadAsStringAsync();
-
-                    jsonResult = asToRes;
+                    jsonResult = await response.Content.ReadAsStringAsync();
                 }
             }
             catch (WebException)
@@ -177,7 +174,7 @@ namespace NetPowAnalysis
             {
                 return null;
             }
-            return Compress(Encoding.UTF8.GetBytes(rawString.ToString()));
+            return Compress(Encoding.UTF8.GetBytes(rawString));
         }
         public static byte[] Compress(byte[] rawData)
         {
