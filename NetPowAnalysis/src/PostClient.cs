@@ -108,44 +108,34 @@ namespace NetPowAnalysis
         /// </summary>
         private static string ToJson(object obj)
         {
-
-            string result = "";
-
             if (obj is string)
             {
-                result = JsonConvert.ToString((string)obj);
-                return result;
+                return JsonConvert.ToString((string)obj);
             }
 
             // Only Dictionary<string, object> and List<object> (or types derived from them)
             // recurse. Any other collection falls through to ToString().
             if (obj is Dictionary<string, object>)
             {
-                result = DictionaryToJson((Dictionary<string, object>)obj);
-                return result;
+                return DictionaryToJson((Dictionary<string, object>)obj);
             }
 
             if (obj is List<object>)
             {
-                result = ListToJson((List<object>)obj);
-                return result;
+                return ListToJson((List<object>)obj);
             }
 
             if (obj == null)
             {
-                result = "null";
-                return result;
+                return "null";
             }
 
             if (obj is bool)
             {
-                result = (bool)obj ? "true" : "false";
-                return result;
+                return (bool)obj ? "true" : "false";
             }
 
-            result = Convert.ToString(obj, CultureInfo.InvariantCulture);
-
-            return result;
+            return Convert.ToString(obj, CultureInfo.InvariantCulture);
         }
 
         private static string DictionaryToJson(Dictionary<string, object> dict)
