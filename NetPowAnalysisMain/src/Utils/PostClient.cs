@@ -96,9 +96,9 @@ namespace NetPowAnalysisMain.Utils
                 {
                     if (objMsg.Count > 0)
                     {
-                        var ab = objMsg.Dequeue(); 
-                        sendMsg = ab.Item2;
-                        msgKind = ab.Item1;
+                        var queued = objMsg.Dequeue(); 
+                        sendMsg = queued.Item2;
+                        msgKind = queued.Item1;
                     }
                 }
                 if (sendMsg != null)
@@ -211,19 +211,18 @@ namespace NetPowAnalysisMain.Utils
                 // UserInfo is round-tripped through JSON to get a Dictionary<string, object>.
                 // DataHandle.AddRange extends it with NetPowParamFactory.UserAngle, and it is
                 // stored back under the same key.
-                var dd=NetPowAnalysis.Utils.DataHandle.ObjectToMap(msg, false);
-                var dd1 = NetPowParamFactory.UserAngle;
-                dd.TryGetValue("UserInfo",out var ss);
-                var ss1=JsonConvert.DeserializeObject<Dictionary<string, object>>(JsonConvert.SerializeObject(ss));
+                var msgMap=NetPowAnalysis.Utils.DataHandle.ObjectToMap(msg, false);
+                msgMap.TryGetValue("UserInfo",out var userInfo);
+                var userInfoMap=JsonConvert.DeserializeObject<Dictionary<string, object>>(JsonConvert.SerializeObject(userInfo));
                
-                NetPowAnalysis.Utils.DataHandle.AddRange(ss1, dd1);
-                dd["UserInfo"] = ss1;
-                NetPowAnalysis.Utils.DataHandle.ChangeDicKey(dd);
+                NetPowAnalysis.Utils.DataHandle.AddRange(userInfoMap, NetPowParamFactory.UserAngle);
+                msgMap["UserInfo"] = userInfoMap;
+                NetPowAnalysis.Utils.DataHandle.ChangeDicKey(msgMap);
                 // The upload body is serialized here, before CoverOrSaveStringToFile replaces the
-                // "ep" and "en" entries of dd, so those cache edits never reach the server.
-                string msgJson = JsonConvert.SerializeObject(dd);
+                // "ep" and "en" entries of msgMap, so those cache edits never reach the server.
+                string msgJson = JsonConvert.SerializeObject(msgMap);
                 Trace.WriteLine("PDFConverter:\r\n" + msgJson);
-                CoverOrSaveStringToFile(dd);//缓存到指定目录
+                CoverOrSaveStringToFile(msgMap);//缓存到指定目录
                 // The gzipped UTF-8 JSON goes out as a multipart file part named "body" with an
                 // empty file name.
                 request.AddFileBytes("body", GZipCompressString(msgJson),"","multipart/form-data");
