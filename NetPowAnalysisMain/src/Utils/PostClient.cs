@@ -257,7 +257,7 @@ namespace NetPowAnalysisMain.Utils
                 return null;
             }
 
-            return Compress(Encoding.UTF8.GetBytes(rawString.ToString()));
+            return Compress(Encoding.UTF8.GetBytes(rawString));
         }
         /// <summary>
         /// leaveOpen is true, so the MemoryStream is still readable after the gzip stream closes.
@@ -405,9 +405,9 @@ namespace NetPowAnalysisMain.Utils
             {
                 // Hyphens separate the time parts as well as the date parts; 9:05:30 becomes
                 // 09-05-30.
-                string downLoadTime = DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss");
+                string lastUpdate = DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss");
                 Dictionary<string, string> dictionary = new Dictionary<string, string>();
-                dictionary.Add("last_update", downLoadTime);
+                dictionary.Add("last_update", lastUpdate);
                 // Remove comes before Add because Dictionary.Add throws on an existing key. The
                 // cached payload keeps only last_update, and the event name becomes "UnInstall".
                 dict.Remove("ep");
