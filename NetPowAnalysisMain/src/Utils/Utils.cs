@@ -48,18 +48,18 @@ namespace NetPowAnalysisMain.Utils
         /// <returns>返回可用的文件路径</returns>
         public static string CreateFileDirectoryIfNeed(string directoryName)
         {
-            string tempDonwloadPath = Utils.GetRootFolder();
+            string folderPath = Utils.GetRootFolder();
             if (!string.IsNullOrEmpty(directoryName))
             {
-                tempDonwloadPath = Path.Combine(tempDonwloadPath, directoryName);
+                folderPath = Path.Combine(folderPath, directoryName);
             }
             //添加的文件夹
 
-            if (!Directory.Exists(tempDonwloadPath))
+            if (!Directory.Exists(folderPath))
             {
-                Directory.CreateDirectory(tempDonwloadPath);
+                Directory.CreateDirectory(folderPath);
             }
-            return tempDonwloadPath;
+            return folderPath;
         }
 
         /// <summary>
@@ -99,14 +99,14 @@ namespace NetPowAnalysisMain.Utils
         {
             try
             {
-                DirectoryInfo fileInfo = new DirectoryInfo(dirPath);
-                DirectorySecurity dirSecurity = fileInfo.GetAccessControl(AccessControlSections.Access);
+                DirectoryInfo dirInfo = new DirectoryInfo(dirPath);
+                DirectorySecurity dirSecurity = dirInfo.GetAccessControl(AccessControlSections.Access);
                 InheritanceFlags inherits = InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit;//继承标志，这里的设置表示该规则由其子目录和文件继承
                 FileSystemAccessRule currentUserFileSystemAccessRule = new FileSystemAccessRule(WindowsIdentity.GetCurrent().User, FileSystemRights.FullControl, inherits, PropagationFlags.None, AccessControlType.Allow);//添加访问规则，该规则表示当前用户对指定文件夹完全控制的权限
-                bool addd;
-                dirSecurity.ModifyAccessRule(AccessControlModification.Add, currentUserFileSystemAccessRule, out addd);
-                fileInfo.SetAccessControl(dirSecurity);
-                return addd;
+                bool modified;
+                dirSecurity.ModifyAccessRule(AccessControlModification.Add, currentUserFileSystemAccessRule, out modified);
+                dirInfo.SetAccessControl(dirSecurity);
+                return modified;
             }
             catch (Exception e)
             {

@@ -18,15 +18,15 @@ namespace NetPowAnalysisMain.Utils
         /// <param name="condition">筛选条件</param>
         public T ReadByWMI<T>(string wmiScope, string wmiObjName, string wmiObjProperty, string condition = null)
         {
-            string sqlStr = string.IsNullOrWhiteSpace(condition) ?
+            string query = string.IsNullOrWhiteSpace(condition) ?
                 "Select " + wmiObjProperty + " FROM " + wmiObjName : "Select " + wmiObjProperty + " FROM " + wmiObjName + " where " + condition;
 
-            using (ManagementObjectSearcher sql = new ManagementObjectSearcher(wmiScope, sqlStr))
-            using (ManagementObjectCollection sqlCollection = sql.Get())
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(wmiScope, query))
+            using (ManagementObjectCollection results = searcher.Get())
             {
                 T result;
                 result = default(T);
-                foreach (ManagementObject mng in sqlCollection)
+                foreach (ManagementObject mng in results)
                 {
                     object obj = mng[wmiObjProperty];
                     if (obj != null)
