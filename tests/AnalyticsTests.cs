@@ -102,7 +102,7 @@ namespace Tests
             Assert.Equal(first, new UserConfig().GetFirstInstallTime());
         }
 
-        // Job 4: every TorlaVexHelp report reaches the receiver through PostClient's queue.
+        // Every TorlaVexHelp report reaches the receiver through PostClient's queue.
         [Fact]
         public void TorlaVexHelp_EveryReportReachesReceiver()
         {
@@ -140,7 +140,7 @@ namespace Tests
             }
         }
 
-        // Job 5: a first send that fails is stored; a later start on the same day resends it and deletes it.
+        // A first send that fails is stored; a later start on the same day resends it and deletes it.
         [Fact]
         public void PostClient_StoresFailedSendAndResendsAtNextStart()
         {
