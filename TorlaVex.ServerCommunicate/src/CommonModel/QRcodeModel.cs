@@ -66,11 +66,11 @@ namespace TorlaVex.ServerCommunicate.CommonModel
         /// <summary>
         /// 构造方法
         /// </summary>
-        /// <param name="accountModel">账户类型</param>
+        /// <param name="category">账户类型</param>
         /// <param name="payWithoutLogin">是否无需登录购买</param>
-        public QRcodeModel(AccountCategory accountModel, bool payWithoutLogin)
+        public QRcodeModel(AccountCategory category, bool payWithoutLogin)
         {
-            account = accountModel;
+            this.category = category;
             this.payWithoutLogin = payWithoutLogin;
             // One RestClient per instance with no base URL; every request carries an absolute URL.
             restClient = new RestClient();
@@ -79,7 +79,7 @@ namespace TorlaVex.ServerCommunicate.CommonModel
         /// Selects which query UpdateStatusAsync runs. Categories other than the three handled
         /// there leave TradeStatus unchanged.
         /// </summary>
-        AccountCategory account;
+        AccountCategory category;
         /// <summary>
         /// 更新订单状态
         /// </summary>
@@ -90,11 +90,11 @@ namespace TorlaVex.ServerCommunicate.CommonModel
             // here. Each call starts a new query, and overlapping calls all write TradeStatus.
             var task= Task.Run(() =>
             {
-                if (account == AccountCategory.WeChat)
+                if (category == AccountCategory.WeChat)
                     QueryWcTradeStatusAsync(CheckPass);
-                else if (account == AccountCategory.Ali)
+                else if (category == AccountCategory.ALI)
                     QueryAliTradeStatusAsync(CheckPass);
-                else if (account == AccountCategory.Evritra)
+                else if (category == AccountCategory.Evritra)
                 {
                     if(payWithoutLogin)
                     {
