@@ -91,14 +91,14 @@ namespace TorlaVex.ServerCommunicate.CommonModel
             var task= Task.Run(() =>
             {
                 if (category == AccountCategory.WeChat)
-                    QueryWcTradeStatusAsync(CheckPass);
+                    QueryWcTradeStatus(CheckPass);
                 else if (category == AccountCategory.ALI)
-                    QueryAliTradeStatusAsync(CheckPass);
+                    QueryAliTradeStatus(CheckPass);
                 else if (category == AccountCategory.Evritra)
                 {
                     if(payWithoutLogin)
                     {
-                        QueryEvritraTradeStatusAsync(TradeNo);
+                        QueryEvritraTradeStatus(TradeNo);
                     }
                     
                 }
@@ -110,13 +110,13 @@ namespace TorlaVex.ServerCommunicate.CommonModel
         /// <summary>
         /// 查询微信渠道订单状态
         /// </summary>
-        /// <param name="tradeNo">调查订单号</param>
-        private void QueryWcTradeStatusAsync(string tradeNo)
+        /// <param name="checkPass">查询检验密钥</param>
+        private void QueryWcTradeStatus(string checkPass)
         {
             RestRequest request = new RestRequest(WCQueryTradeUrl);
             // CheckPass is sent verbatim as the text/xml request body, so it must already be the
             // complete query document.
-            request.AddParameter("text/xml", tradeNo, ParameterType.RequestBody);
+            request.AddParameter("text/xml", checkPass, ParameterType.RequestBody);
             // RestSharp deserializes the reply into TradeMsg. Only trade_state is read, and a null
             // Data throws inside the task.
             var response = restClient.Post<TradeMsg>(request);
@@ -139,12 +139,12 @@ namespace TorlaVex.ServerCommunicate.CommonModel
         /// <summary>
         /// 查询支付宝订单状态
         /// </summary>
-        /// <param name="tradeNo">调查订单号</param>
-        private void QueryAliTradeStatusAsync(string tradeNo)
+        /// <param name="checkPass">查询检验密钥</param>
+        private void QueryAliTradeStatus(string checkPass)
         {
             // CheckPass is appended to the gateway URL as its query string, so it must already
             // hold the full parameter set.
-            RestRequest request = new RestRequest(AliQueryTradeUrl + tradeNo);
+            RestRequest request = new RestRequest(AliQueryTradeUrl + checkPass);
             var response =restClient.Post(request);
             // JObject.Parse throws on content that is not a JSON object, which faults the task.
             var json = JObject.Parse(response.Content);
@@ -175,7 +175,7 @@ namespace TorlaVex.ServerCommunicate.CommonModel
         /// 查询联想渠道订单状态
         /// </summary>
         /// <param name="tradeNo">调查订单号</param>
-        private void QueryEvritraTradeStatusAsync(string tradeNo)
+        private void QueryEvritraTradeStatus(string tradeNo)
         {
             RestRequest request = new RestRequest(EvritraQueryTradeUrl);
             // Supplies mchId, appId, nonce, timestamp, version and signType; its sign is still
@@ -184,13 +184,13 @@ namespace TorlaVex.ServerCommunicate.CommonModel
             // Round-tripping through JSON turns the object's properties into a key-sorted string
             // dictionary. That dictionary is what the signer receives, and it already holds a null
             // sign entry.
-            var sign = JsonConvert.DeserializeObject<System.Collections.Generic.SortedDictionary<string, string>>(JsonConvert.SerializeObject(login));
+            var paras = JsonConvert.DeserializeObject<System.Collections.Generic.SortedDictionary<string, string>>(JsonConvert.SerializeObject(login));
             // Add throws on a duplicate key; tradeNo is not a LoginBaseJsonModel property, so the
             // key is new.
-            sign.Add("tradeNo", tradeNo);
+            paras.Add("tradeNo", tradeNo);
             // The indexer overwrites the existing sign entry instead of adding a second one.
-            sign["sign"] = SignGen.CreateRequestMySign(sign);
-            request.AddJsonBody(sign);
+            paras["sign"] = SignGen.CreateRequestMySign(paras);
+            request.AddJsonBody(paras);
             var response = restClient.Post(request);
             var json = JObject.Parse(response.Content);
             // Any other message, or a missing one, leaves TradeStatus unchanged, so this path
