@@ -645,7 +645,7 @@ namespace TorlaVex.ServerCommunicate
                 // The discounted price is price times discount, so discount is a multiplier and
                 // not an amount off: a price of 30 with a discount of 0.8 gives a discounted
                 // amount of 24.
-                var jsu = from v in response.Data.data
+                var privileges = from v in response.Data.data
                           select new PrivilegeModel
                           {
                               // Unit is always CNY and both formatted prices carry a ￥ prefix;
@@ -664,7 +664,7 @@ namespace TorlaVex.ServerCommunicate
 
                 // ToArray runs the query here, once, so the returned array no longer depends on
                 // the response object.
-                return jsu.ToArray();
+                return privileges.ToArray();
 
             }
             else
@@ -684,9 +684,9 @@ namespace TorlaVex.ServerCommunicate
             // category is returned without contacting the server, so repeated calls reuse one
             // trade. The key holds only those three values, so the cached model is returned
             // whatever token, price or title is passed.
-            var passCheck = GetFromCache(accountId, functionId, AccountCategory.Evritra);
-            if (passCheck != null)
-                return passCheck;
+            var cachedModel = GetFromCache(accountId, functionId, AccountCategory.Evritra);
+            if (cachedModel != null)
+                return cachedModel;
             RestRequest restRequest = new RestRequest(CreatePaymentUrl);
 
             // partnerOrder is the local time as 17 digits of yyyyMMddHHmmssfff followed by a
@@ -742,11 +742,11 @@ namespace TorlaVex.ServerCommunicate
         public QRcodeModel PurchaseEvritraAccountWithLogin(string accountId, string functionId, double price, string prices, string title, int viptype, string time)
         {
             //查询当前缓存
-            var passCheck = GetFromCache(accountId, functionId, AccountCategory.Evritra);
+            var cachedModel = GetFromCache(accountId, functionId, AccountCategory.Evritra);
             // Uses the same cache key and request as PurchaseEvritraAccount, but sends a fixed
             // token string instead of a caller's token.
-            if (passCheck != null)
-                return passCheck;
+            if (cachedModel != null)
+                return cachedModel;
             RestRequest restRequest = new RestRequest(CreatePaymentUrl);
 
             var data = new PurchaseRequestJsonModel()
@@ -837,13 +837,13 @@ namespace TorlaVex.ServerCommunicate
         }
 
         // sale torlavex by function service purchase
-        public QRcodeModel PurchaseTimeTorlavexAccount(string functionId,string useId,double price, string title, int vipType, string time, AccountCategory category)
+        public QRcodeModel PurchaseTimeTorlavexAccount(string functionId,string userId,double price, string title, int vipType, string time, AccountCategory category)
         {
             // Follows the same flow as PurchaseTorlavexAccount, but the request model also names
-            // functionId, and the pass check is requested for useId.
+            // functionId, and the pass check is requested for userId.
             if (category == AccountCategory.WeChat || category == AccountCategory.ALI)
             {
-                var jsonmodel = CommonJsonModel.GetPayQRCodeModelFunction(functionId,useId,price.ToString(), title, vipType);
+                var jsonmodel = CommonJsonModel.GetPayQRCodeModelFunction(functionId,userId,price.ToString(), title, vipType);
                 var linkurl = category == AccountCategory.ALI ?
                     Lantanex_GetALIPayddLink_URL : Lantanex_GetWeChatPayLink_URL;
 
@@ -864,7 +864,7 @@ namespace TorlaVex.ServerCommunicate
                     // QR text and the trade number.
                     qrModel.QRcode = response.Data.data.code_url != null ? response.Data.data.code_url : response.Data.data.qr_code;
                     qrModel.TradeNo = response.Data.data.outTradeId != null ? response.Data.data.outTradeId : response.Data.data.out_trade_no;
-                    string passCheck = GetCheckPass(useId, qrModel.TradeNo, category);
+                    string passCheck = GetCheckPass(userId, qrModel.TradeNo, category);
                     qrModel.CheckPass = passCheck;
                     qrModel.Price = (int)((decimal)price * 100);
                     return qrModel;
@@ -931,14 +931,14 @@ namespace TorlaVex.ServerCommunicate
         {
             CommonJsonModel jsonModel = CommonJsonModel.GetUseCountModel(token);
             var restRequest = new RestRequest(Lantanex_ReduceUseCount_URL, DataFormat.Json);
-            var jWPurchase = JObject.FromObject(jsonModel);
-            jWPurchase.Add("token", token);
-            jWPurchase.Add("functionId", functionId);
-            jWPurchase.Add("purchasingType", "times");
+            var jsonBody = JObject.FromObject(jsonModel);
+            jsonBody.Add("token", token);
+            jsonBody.Add("functionId", functionId);
+            jsonBody.Add("purchasingType", "times");
 
             // The body goes in as ready-made JSON text through AddBody, and the request's
             // DataFormat.Json tells RestSharp how to send it.
-            restRequest.AddBody(jWPurchase.ToString());
+            restRequest.AddBody(jsonBody.ToString());
 
             var response = restClient.Post<AccountMsgJsonModel>(restRequest);
 
@@ -1022,9 +1022,9 @@ namespace TorlaVex.ServerCommunicate
                     // signParams is handled dynamically, so sign is set on whatever object the
                     // model holds there; DeserializeXNode then wraps the JSON under a root element
                     // named xml.
-                    dynamic signPrams = jsonModelResult["signParams"];
-                    signPrams.sign = response.Data.msg;
-                    string stringData = JsonConvert.SerializeObject(signPrams);
+                    dynamic signParams = jsonModelResult["signParams"];
+                    signParams.sign = response.Data.msg;
+                    string stringData = JsonConvert.SerializeObject(signParams);
                     //2.parse to xml
                     dynamic xmlData = JsonConvert.DeserializeXNode(stringData, "xml");
                     //3.finish
@@ -1043,14 +1043,14 @@ namespace TorlaVex.ServerCommunicate
                     // Here signParams must be an IDictionary<string, object>, and Add throws if it
                     // already holds a sign key. The sign and the JSON text of biz_content are
                     // URI-escaped, while the other values are joined unescaped.
-                    var signPrams = (IDictionary<string, object>)jsonModelResult["signParams"];
-                    signPrams.Add("sign", Uri.EscapeDataString(response.Data.msg));
-                    string bizcont = JsonConvert.SerializeObject(signPrams["biz_content"]);
+                    var signParams = (IDictionary<string, object>)jsonModelResult["signParams"];
+                    signParams.Add("sign", Uri.EscapeDataString(response.Data.msg));
+                    string bizContent = JsonConvert.SerializeObject(signParams["biz_content"]);
 
-                    signPrams["biz_content"] = Uri.EscapeDataString(bizcont);
+                    signParams["biz_content"] = Uri.EscapeDataString(bizContent);
                     // ConnectKeyValues skips null values and joins the rest in the dictionary's
                     // enumeration order.
-                    var qrcodestring = ConnectKeyValues(signPrams);
+                    var qrcodestring = ConnectKeyValues(signParams);
                     return qrcodestring;
                 }
             }
@@ -1448,10 +1448,10 @@ namespace TorlaVex.ServerCommunicate
             restRequest.AddJsonBody(signData);
             var response = restClient.Post(restRequest);
             Console.WriteLine(response.Content);
-            var response2 = restClient.Post<WxOfficialQrcodeStatusJsonModel>(restRequest);
-            if (IsResponseOK(response2))
+            var statusResponse = restClient.Post<WxOfficialQrcodeStatusJsonModel>(restRequest);
+            if (IsResponseOK(statusResponse))
             {
-                if (response2.Data.data == null)
+                if (statusResponse.Data.data == null)
                 {
                     return new WxOfficialQrcodeUserData()
                     {
@@ -1463,9 +1463,9 @@ namespace TorlaVex.ServerCommunicate
                     return new WxOfficialQrcodeUserData()
                     {
                         State = LoginQrcodeState.Scanned,
-                        AccessToken = response2.Data.data.accessToken,
-                        OpenId = response2.Data.data.openId,
-                        UserId = response2.Data.data.userId
+                        AccessToken = statusResponse.Data.data.accessToken,
+                        OpenId = statusResponse.Data.data.openId,
+                        UserId = statusResponse.Data.data.userId
                     };
                 }
             }
