@@ -1268,7 +1268,6 @@ namespace TorlaVex.ServerCommunicate
             if (ack)
             {
                 // invoke evritra pay sdk interface to pop up pay window.
-                IntPtr iptr = winHandle;
                 // payAmount is converted to decimal before scaling, so 19.9 becomes exactly 1990.
                 // The title is URL-encoded as UTF-8 for both goodsDes and goodsName, and AppId and
                 // MchId are parsed as long.
@@ -1290,7 +1289,7 @@ namespace TorlaVex.ServerCommunicate
                 // BRILEZO_PayByToken receives the key and the user token as StringBuilders, null for
                 // its output buffer with a size of 1024, and payCallback; its return value is
                 // passed straight back.
-                var payResult = EvritraSDK.BRILEZO_PayByToken(iptr, new StringBuilder(ServerCommunicateManager.EvritraKey), jsonUnencodeStr, new StringBuilder(token), null,1024, payCallback);
+                var payResult = EvritraSDK.BRILEZO_PayByToken(winHandle, new StringBuilder(ServerCommunicateManager.EvritraKey), jsonUnencodeStr, new StringBuilder(token), null,1024, payCallback);
                 return payResult;
             }
 
@@ -1310,7 +1309,6 @@ namespace TorlaVex.ServerCommunicate
             if (ack)
             {
                 // invoke evritra pay sdk interface to pop up pay window.
-                IntPtr iptr = winHandle;
                 var sendData = new Dictionary<string, object>()
                 {
                     { "appId", long.Parse(ServerCommunicateManager.AppId)},
@@ -1327,7 +1325,7 @@ namespace TorlaVex.ServerCommunicate
                 // The output buffer is sized to 10240 characters, and that capacity is passed to
                 // the SDK as the buffer size.
                 StringBuilder sbOut = new StringBuilder(10240);
-                var payResult = EvritraSDK.BRILEZO_Pay(iptr, ServerCommunicateManager.EvritraKey, jsonUnencodeStr, sbOut, sbOut.Capacity, payCallback);
+                var payResult = EvritraSDK.BRILEZO_Pay(winHandle, ServerCommunicateManager.EvritraKey, jsonUnencodeStr, sbOut, sbOut.Capacity, payCallback);
                 return payResult;
             }
 
@@ -1362,7 +1360,6 @@ namespace TorlaVex.ServerCommunicate
             if (ack)
             {
                 // invoke evritra pay sdk interface to pop up pay window.
-                IntPtr iptr = winHandle;
                 // Adds deviceId to the otherwise identical payload and calls BRILEZO_PayByDeviceID.
                 var sendData = new Dictionary<string, object>()
                 {
@@ -1380,7 +1377,7 @@ namespace TorlaVex.ServerCommunicate
                 StringBuilder sbOut = new StringBuilder(10240);
                 // The key and the JSON payload both go to BRILEZO_PayByDeviceID as StringBuilders,
                 // with a 10240-character output buffer.
-                var payResult = EvritraSDK.BRILEZO_PayByDeviceID(iptr, new StringBuilder(ServerCommunicateManager.EvritraKey), new StringBuilder(jsonUnencodeStr), sbOut, sbOut.Capacity, payCallback);
+                var payResult = EvritraSDK.BRILEZO_PayByDeviceID(winHandle, new StringBuilder(ServerCommunicateManager.EvritraKey), new StringBuilder(jsonUnencodeStr), sbOut, sbOut.Capacity, payCallback);
                 return payResult;
             }
 

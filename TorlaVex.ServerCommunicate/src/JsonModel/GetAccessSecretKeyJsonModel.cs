@@ -65,8 +65,7 @@ namespace TorlaVex.ServerCommunicate.JsonModel
        public string GetNoncestr() {
 
             // A GUID without hyphens is exactly 32 hex characters, so Substring keeps all of it.
-            string str= System.Guid.NewGuid().ToString().Replace("-","").Substring(0,32);
-            return str;
+            return System.Guid.NewGuid().ToString().Replace("-","").Substring(0,32);
         }
 
        /// <summary>
@@ -101,8 +100,7 @@ namespace TorlaVex.ServerCommunicate.JsonModel
 
             // Counts seconds since the Unix epoch from the UTC time in DateTime.UtcNow, and
             // Convert.ToInt64 rounds the fractional part.
-            string str = Convert.ToInt64((DateTime.UtcNow -new DateTime(1970,1,1,0,0,0,0)).TotalSeconds).ToString();
-            return str;
+            return Convert.ToInt64((DateTime.UtcNow -new DateTime(1970,1,1,0,0,0,0)).TotalSeconds).ToString();
         }
     }
 }

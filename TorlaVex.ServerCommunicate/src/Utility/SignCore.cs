@@ -60,8 +60,7 @@ namespace TorlaVex.ServerCommunicate.Utility
                 string sign = BitConverter.ToString(result);
                 // BitConverter gives hyphenated pairs such as "0A-1B"; removing the hyphens leaves
                 // the 32 hex characters of the 16-byte digest.
-                string a = sign.Replace("-", "");
-                return a.ToUpper();
+                return sign.Replace("-", "").ToUpper();
             }
         }
 
