@@ -99,17 +99,17 @@ namespace TorlaVex.ServerCommunicate.JsonModel
 
             byte[] bytes = Encoding.UTF8.GetBytes(source);
 
-            byte[] bytes2 = md5.ComputeHash(bytes, 0, bytes.Length);
+            byte[] hash = md5.ComputeHash(bytes, 0, bytes.Length);
 
             md5.Clear();
 
             string str = string.Empty;
 
-            for (int i = 0; i < bytes2.Length; i++)
+            for (int i = 0; i < hash.Length; i++)
             {
                 // Convert.ToString(b, 16) drops leading zeros, so padding keeps every byte two
                 // characters wide; for example, 0x0A becomes "0a".
-                str += Convert.ToString(bytes2[i], 16).PadLeft(2, '0');
+                str += Convert.ToString(hash[i], 16).PadLeft(2, '0');
             }
 
             str = str.PadLeft(32, '0');

@@ -56,15 +56,15 @@ namespace TorlaVex.ServerCommunicate.Utility
             long longResult = 0;
             // A Local or Unspecified time gets the machine's local offset and a Utc time gets
             // zero, so the instant depends on the value's Kind.
-            DateTimeOffset dtOffser = new DateTimeOffset(time);
+            DateTimeOffset dtOffset = new DateTimeOffset(time);
             if (len == 10)
             {
-                longResult = dtOffser.ToUnixTimeSeconds();
+                longResult = dtOffset.ToUnixTimeSeconds();
             }
             else
             {
                 // Any len other than 10, not only 13, gives milliseconds.
-                longResult = dtOffser.ToUnixTimeMilliseconds();
+                longResult = dtOffset.ToUnixTimeMilliseconds();
             }
             return longResult;
         }
