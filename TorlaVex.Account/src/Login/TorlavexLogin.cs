@@ -91,18 +91,18 @@ namespace TorlaVex.Account.Login
                 // WebView2Window and the WebView2Popup routine.
                 if (AccountManager.Instance.LoginUseNewWindow)
                 {
-                    url = OpenLoginWeb3(loginurl);
+                    url = OpenLoginWebView2Window(loginurl);
                 }
                 else
                 {
-                    url = OpenLoginWeb2(loginurl);
+                    url = OpenLoginWebView2Popup(loginurl);
                 }
             }
             else
             {
                 // Fallback for machines without the WebView2 runtime, using the WPF WebBrowser
                 // control.
-                url = OpenLoginWeb(loginurl);
+                url = OpenLoginWebBrowser(loginurl);
             }
 
             // An empty result means the window closed without reaching the redirect, and Login
@@ -120,7 +120,7 @@ namespace TorlaVex.Account.Login
         /// thread, and ShowDialog blocks until the window closes, so ret is read only after the
         /// dialog ends.
         /// </summary>
-        private string OpenLoginWeb3(string url)
+        private string OpenLoginWebView2Window(string url)
         {
             string ret = string.Empty;
             Application.Current.Dispatcher.Invoke(new Action(() =>
@@ -208,7 +208,7 @@ namespace TorlaVex.Account.Login
         /// Variant using WebView2Popup: it closes the popup itself on the redirect instead of
         /// setting a DialogResult.
         /// </summary>
-        private string OpenLoginWeb2(string url)
+        private string OpenLoginWebView2Popup(string url)
         {
             string ret = string.Empty;
             Application.Current.Dispatcher.Invoke(new Action(() =>
@@ -281,7 +281,7 @@ namespace TorlaVex.Account.Login
         /// <summary>
         /// Fallback on the WPF WebBrowser control, modal and centred over the main window.
         /// </summary>
-        private string OpenLoginWeb(string url)
+        private string OpenLoginWebBrowser(string url)
         {
             string ret = string.Empty;
             Application.Current.Dispatcher.Invoke(new Action(() =>
