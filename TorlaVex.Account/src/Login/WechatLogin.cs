@@ -32,21 +32,20 @@ namespace TorlaVex.Account.Login
 
         public override AccountInfo GetAccountByRedirectUrl(string url)
         {
-            // userId holds the value of the code query parameter, not a user id; it is null when
-            // the redirect carries none.
-            string userId = Get3rdUserPrimaryKeyValueByName(new Uri(url), "code");
+            // code is null when the redirect carries none.
+            string code = Get3rdUserPrimaryKeyValueByName(new Uri(url), "code");
 
-            if (userId != null)
+            if (code != null)
             {
-                var keyres = GetWeChatUserKeyByUserID(userId);
+                var keyres = GetWeChatUserKeyByCode(code);
                 // Both a null result and an empty openid count as a failed exchange.
                 if (keyres != null && !string.IsNullOrEmpty(keyres.openid))
                 {
-                    string Id = keyres.openid;
-                    var account = scm.GetTorlavexAccountById(Id, Common.Enums.AccountCategory.Wechat);
+                    string openId = keyres.openid;
+                    var account = scm.GetTorlavexAccountById(openId, Common.Enums.AccountCategory.Wechat);
                     // The profile is fetched before the account check, so this request is made
                     // even when the server has no account.
-                    var user=GetHeadImageByOpenId (keyres.access_token, Id);
+                    var user=GetUserInfoByOpenId (keyres.access_token, openId);
                     // No server account means no login, whatever WeChat returned.
                     if (account == null)
                     {
@@ -93,10 +92,10 @@ namespace TorlaVex.Account.Login
             return null;
         }
 
-        private WechatUserInfoResponseModel GetHeadImageByOpenId(string AccessToken,string OpenId)
+        private WechatUserInfoResponseModel GetUserInfoByOpenId(string accessToken,string openId)
         {
             var restclient = new RestClient();
-            string uri = StaticConfig.StaticConfig.WeChatApi_Host + "/sns/userinfo?access_token=" + AccessToken + "&openid=" + OpenId + "&lang=zh_CN";
+            string uri = StaticConfig.StaticConfig.WeChatApi_Host + "/sns/userinfo?access_token=" + accessToken + "&openid=" + openId + "&lang=zh_CN";
             var request = new RestRequest(uri, Method.GET);
             // Forces JSON handling so RestSharp deserializes the body whatever content type the
             // server reports.
@@ -146,12 +145,12 @@ namespace TorlaVex.Account.Login
         /// Exchanges the authorization code for an access token and openid at WeChat's oauth2
         /// access_token endpoint.
         /// </summary>
-        private WechatLoginResponseModel GetWeChatUserKeyByUserID(string userID)
+        private WechatLoginResponseModel GetWeChatUserKeyByCode(string code)
         {
             var restclient = new RestClient();
-            var url = $"{StaticConfig.StaticConfig.WeChatApi_Host}/sns/oauth2/access_token?grant_type=authorization_code&appid=YOUR_WECHAT_APP_ID&secret=YOUR_WECHAT_APP_SECRET&code="+userID;
+            var url = $"{StaticConfig.StaticConfig.WeChatApi_Host}/sns/oauth2/access_token?grant_type=authorization_code&appid=YOUR_WECHAT_APP_ID&secret=YOUR_WECHAT_APP_SECRET&code="+code;
             var request=new RestRequest(url,Method.GET);
-            // Same JSON override as in GetHeadImageByOpenId.
+            // Same JSON override as in GetUserInfoByOpenId.
             request.OnBeforeDeserialization = resp => { 
                 resp.ContentType = "application/json"; 
             };
