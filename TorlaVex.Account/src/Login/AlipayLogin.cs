@@ -109,16 +109,16 @@ namespace TorlaVex.Account.Login
         /// </summary>
         public override bool NavigationURLIsMatch(Uri url)
         {
-            var url_match = url.Host.Equals(RedirectHost);
-            if (url_match)
+            var isRedirectHost = url.Host.Equals(RedirectHost);
+            if (isRedirectHost)
             {
                 var queryStr = url.Query.Replace("?", "");
-                var querys = queryStr.Split('&');
-                foreach (var item in querys)
+                var pairs = queryStr.Split('&');
+                foreach (var pair in pairs)
                 {
-                    var names = item.Split('=');
-                    if (names.Count() == 2)
-                        if (names[0] == "userId")
+                    var parts = pair.Split('=');
+                    if (parts.Count() == 2)
+                        if (parts[0] == "userId")
                             return true;
                 }
             }
@@ -130,21 +130,21 @@ namespace TorlaVex.Account.Login
         /// such as those left by "&amp;&amp;" are skipped. Returns null when no matching pair
         /// exists.
         /// </summary>
-        protected string Get3rdUserPrimaryKeyValueByName(Uri URL,string PrimayKeyName)
+        protected string Get3rdUserPrimaryKeyValueByName(Uri url,string keyName)
         {
-            string queryStr = URL.Query.Replace("?", "");
-            string[] querys = queryStr.Split('&');
-            var filed = querys.FirstOrDefault(v => {
+            string queryStr = url.Query.Replace("?", "");
+            string[] pairs = queryStr.Split('&');
+            var pair = pairs.FirstOrDefault(v => {
                 if (!String.IsNullOrWhiteSpace(v))
                 {                    
-                    var item = v.Split('=');
-                    if (item.Length == 2 && item[0].Equals(PrimayKeyName, StringComparison.OrdinalIgnoreCase))                    
+                    var parts = v.Split('=');
+                    if (parts.Length == 2 && parts[0].Equals(keyName, StringComparison.OrdinalIgnoreCase))                    
                         return true;
                 }
                 return false;
             });
-            if (filed == null) return null;
-            return filed.Split('=')[1];
+            if (pair == null) return null;
+            return pair.Split('=')[1];
         }
     }
 }

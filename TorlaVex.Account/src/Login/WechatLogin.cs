@@ -176,20 +176,20 @@ namespace TorlaVex.Account.Login
         /// into "code=abc" and "state=1", and yields "abc". Pairs that do not split into exactly
         /// two parts, such as "code" or "code=a=b", are skipped. The value is not URL-decoded.
         /// </summary>
-        protected string Get3rdUserPrimaryKeyValueByName(Uri URL, string PrimayKeyName)
+        protected string Get3rdUserPrimaryKeyValueByName(Uri url, string keyName)
         {
             // Removing every '?' drops the leading one that Uri.Query includes.
-            var match = URL.Query.Replace("?", "");
+            var query = url.Query.Replace("?", "");
 
-            var sp = match.Split('&');
+            var pairs = query.Split('&');
 
             //找出关键参数 key
-            var keyString = sp.FirstOrDefault(v =>
+            var pair = pairs.FirstOrDefault(v =>
             {
                 if (!string.IsNullOrWhiteSpace(v))
                 {
-                    var vspint = v.Split('=');
-                    if (vspint.Length == 2 && vspint[0].Equals(PrimayKeyName, StringComparison.OrdinalIgnoreCase))
+                    var parts = v.Split('=');
+                    if (parts.Length == 2 && parts[0].Equals(keyName, StringComparison.OrdinalIgnoreCase))
                     {
                         return true;
                     }
@@ -197,11 +197,11 @@ namespace TorlaVex.Account.Login
                 return false;
             });
 
-            if (keyString == null)
+            if (pair == null)
             {
                 return null;
             }
-            return keyString.Split('=')[1];
+            return pair.Split('=')[1];
         }
 
         private string DownloadHeadImg(string url)
