@@ -54,7 +54,7 @@ namespace TorlaVex.Account.Login
         /// </summary>
         internal bool Init()
         {
-            int ret = EvritraSDK.BRILEZO_LidInit(new StringBuilder(string.Format(msg,ServerCommunicateManager.MchId, ServerCommunicateManager.AppId, ServerCommunicateManager.EvritraKey)), LOGIN_CALLBACK, LOGOUT_CALLBACK);
+            int ret = EvritraSDK.BRILEZO_LidInit(new StringBuilder(string.Format(appInfoFormat,ServerCommunicateManager.MchId, ServerCommunicateManager.AppId, ServerCommunicateManager.EvritraKey)), LOGIN_CALLBACK, LOGOUT_CALLBACK);
             isInit = 0 == ret;
             return isInit;
         }
@@ -62,15 +62,15 @@ namespace TorlaVex.Account.Login
         /// The doubled braces are escapes in string.Format, so the result is a JSON object with
         /// mchId, appid and key fields. The key order is fixed by this template.
         /// </summary>
-        static string msg = "{{\"mchId\":\"{0}\",\"appid\":\"{1}\",\"key\":\"{2}\"}}";
+        static string appInfoFormat = "{{\"mchId\":\"{0}\",\"appid\":\"{1}\",\"key\":\"{2}\"}}";
 
         /// <summary>
         /// Receives the token from the SDK. If it arrives blank, the token is read again from the
         /// login status, so evritraToken may still end up null.
         /// </summary>
-        public void LoginCallback(StringBuilder c)
+        public void LoginCallback(StringBuilder loginInfo)
         {            
-            evritraToken = c.ToString();
+            evritraToken = loginInfo.ToString();
             if (string.IsNullOrWhiteSpace(evritraToken))
             {
                 evritraToken = TryGetToken();
@@ -159,13 +159,13 @@ namespace TorlaVex.Account.Login
         {
             var sb = new StringBuilder(1024 * 10);
             var ret = EvritraSDK.BRILEZO_LidGetLoginStatus(sb, sb.Capacity);
-            string req = sb.ToString();
-            if (!string.IsNullOrEmpty(req))
+            string status = sb.ToString();
+            if (!string.IsNullOrEmpty(status))
             {
-                JToken js = JObject.Parse(sb.ToString())["loginInfo"];
-                if ((bool)js["loginstatus"])
+                JToken loginInfo = JObject.Parse(sb.ToString())["loginInfo"];
+                if ((bool)loginInfo["loginstatus"])
                 {
-                    return (string)js["token"];
+                    return (string)loginInfo["token"];
                 }
             }
             return null;
@@ -250,7 +250,7 @@ namespace TorlaVex.Account.Login
                 }
                 // Builds the same JSON app description as Init. Any exception, including a missing
                 // DLL, produces an empty string instead of an error.
-                StringBuilder appInfo = new StringBuilder(string.Format(msg, ServerCommunicateManager.MchId, ServerCommunicateManager.AppId, ServerCommunicateManager.EvritraKey));
+                StringBuilder appInfo = new StringBuilder(string.Format(appInfoFormat, ServerCommunicateManager.MchId, ServerCommunicateManager.AppId, ServerCommunicateManager.EvritraKey));
                 StringBuilder buf = new StringBuilder(1024 * 10);
                 EvritraSDK.BRILEZO_GetDeviceID(appInfo,buf,buf.Capacity);
                 return buf.ToString();
