@@ -42,8 +42,8 @@ namespace TorlaVex.Account
                 Console.WriteLine(item.GetType().ToString());
                 if (item is WebView2)
                 {
-                    var id = item as WebView2;
-                    id.Visibility = Visibility.Collapsed;
+                    var webView2 = item as WebView2;
+                    webView2.Visibility = Visibility.Collapsed;
                 }
             }
             Tips.Visibility = Visibility.Visible;
@@ -84,20 +84,20 @@ namespace TorlaVex.Account
                 }
             }
 
-            DispatcherFrame Frame = new DispatcherFrame();
-            ThreadPool.QueueUserWorkItem(delegate (Object State)
+            DispatcherFrame frame = new DispatcherFrame();
+            ThreadPool.QueueUserWorkItem(delegate (Object state)
             {
                 while (true)
                 {
                     Thread.Sleep(200);
                     if (is_done)
                     {
-                        Frame.Continue = false;
+                        frame.Continue = false;
                         break;
                     }
                 }
             });
-            Dispatcher.PushFrame(Frame);
+            Dispatcher.PushFrame(frame);
         }
 
         public static Window ActiveWindow()
@@ -116,8 +116,8 @@ namespace TorlaVex.Account
             {
                 if (item is WebView2)
                 {
-                    var id = item as WebView2;
-                    id.Dispose();
+                    var webView2 = item as WebView2;
+                    webView2.Dispose();
                 }
             }
 
@@ -135,7 +135,7 @@ namespace TorlaVex.Account
 
             for (int i = 0; i < VisualTreeHelper.GetChildrenCount(d); i++)
             {
-                DependencyObject child = VisualTreeHelper.GetChild(d, i) as DependencyObject;
+                DependencyObject child = VisualTreeHelper.GetChild(d, i);
 
                 T childT = GetChild<T>(child);
                 if (childT != null)

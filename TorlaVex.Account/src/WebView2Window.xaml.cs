@@ -28,8 +28,8 @@ namespace TorlaVex.Account
                 Console.WriteLine(item.GetType().ToString());
                 if (item is WebView2)
                 {
-                    var id = item as WebView2;
-                    id.Visibility = Visibility.Collapsed;
+                    var webView2 = item as WebView2;
+                    webView2.Visibility = Visibility.Collapsed;
                 }
             }
             Tips.Visibility = Visibility.Visible;
