@@ -52,7 +52,7 @@ namespace TorlaVex.Account.Login
                 if (user == null)
                     return;
 
-                var userinfo = (string)await user.GetPropertyAsync(KnownUserProperties.DisplayName);
+                var displayName = (string)await user.GetPropertyAsync(KnownUserProperties.DisplayName);
 
                 MicrosoftStoreContext = StoreContext.GetForUser(MicrosoftUser);
 
@@ -60,19 +60,19 @@ namespace TorlaVex.Account.Login
 
                 if (user != null)
                 {
-                    if (!string.IsNullOrWhiteSpace(userinfo))
-                        currentAccount.UserName = userinfo;
+                    if (!string.IsNullOrWhiteSpace(displayName))
+                        currentAccount.UserName = displayName;
                     else
                     {
                         // Used when DisplayName is blank. For a user interface culture of "zh" the
                         // last name comes first with no space, so "A" and "B" become "BA"; in
                         // other cultures they become "A B".
                         var format = "{0} {1}";
-                        string FirstName = (string)await user.GetPropertyAsync(KnownUserProperties.FirstName);
-                        string LastName = (string)await user.GetPropertyAsync(KnownUserProperties.LastName);
+                        string firstName = (string)await user.GetPropertyAsync(KnownUserProperties.FirstName);
+                        string lastName = (string)await user.GetPropertyAsync(KnownUserProperties.LastName);
                         if (System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName == "zh")
                             format = "{1}{0}";
-                        currentAccount.UserName = string.Format(format, FirstName, LastName);
+                        currentAccount.UserName = string.Format(format, firstName, lastName);
                     }
                     currentAccount.LoginType = AccountCategory.Microsoft;
                     // Add-ons with a null value are dropped, and the rest are sorted so that the
