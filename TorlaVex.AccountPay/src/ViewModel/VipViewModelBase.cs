@@ -432,7 +432,7 @@ namespace TorlaVex.AccountPay.ViewModel
             {
                 // Opens the popup for the chosen plan, and any exception raised while converting
                 // or opening it is swallowed.
-                SetPayQRCodeEvritra(ConvertGoogitemToPrivilegeItem());
+                SetPayQRCodeEvritra(ConvertPurchaseItemToPrivilegeItem());
             }
             catch (Exception)
             {
@@ -475,7 +475,7 @@ namespace TorlaVex.AccountPay.ViewModel
         /// 将前端PurchaseItem转换PrivilegeItem
         /// </summary>
         /// <returns></returns>
-        public PrivilegeItem ConvertGoogitemToPrivilegeItem()
+        public PrivilegeItem ConvertPurchaseItemToPrivilegeItem()
         {
             // Works on the PrivilegeItem instance held by the selected PurchaseItem itself, so the
             // parsed price and the shortened description stay on that item after the call.
@@ -553,7 +553,7 @@ namespace TorlaVex.AccountPay.ViewModel
                     ProductId = SelectedPurchaseItem.StoreID,
                     ProductDescription = desc
                 });
-                QRcodeModel = Convert60OrderToQRcode(response);
+                QRcodeModel = Convert360OrderToQRcode(response);
                 // Both fields take the local order id, so the duplicate check in the pay-status
                 // handler matches this order.
                 QRcodeModel.TradeNo = orderid;
@@ -561,7 +561,7 @@ namespace TorlaVex.AccountPay.ViewModel
             }
         }
 
-        public QRcodeModel Convert60OrderToQRcode(Sdk360OrderResponse sdk360Order)
+        public QRcodeModel Convert360OrderToQRcode(Sdk360OrderResponse sdk360Order)
         {
             // Amount is already in cents and is copied into Price unchanged. The SDK's QR text
             // becomes the code that SetPayQRCode renders.
