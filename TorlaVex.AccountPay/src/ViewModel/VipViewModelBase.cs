@@ -89,7 +89,7 @@ namespace TorlaVex.AccountPay.ViewModel
 
         public bool IsShowCustomService { get => _isShowCustomService; set { _isShowCustomService = value; RaisePropertyChanged(nameof(IsShowCustomService)); } }
 
-        private string vipDescribe = "还没有购买会员哦～";
+        private string vipDescribe = _noVipDescribe;
         public string VipDescribe
         {
             get
@@ -350,11 +350,11 @@ namespace TorlaVex.AccountPay.ViewModel
         /// </summary>
         protected async void MicrosoftStore_BuyPrivileges()
         {
-            var _yearPrice = SelectedPurchaseItem.OriginalPrivilegeItem;
+            var privilegeItem = SelectedPurchaseItem.OriginalPrivilegeItem;
             if (await PaymentManager.Instance.BuyPrivileges(SelectedPurchaseItem.OriginalPrivilegeItem))
             {
-                AnalysisReportHelper.Report_VipBuy(_yearPrice.Category, (int)((decimal)_yearPrice.DiscountPrice * 100),
-                       _yearPrice.Unit, AccountConfig.PackageChannel.ToString(), "");
+                AnalysisReportHelper.Report_VipBuy(privilegeItem.Category, (int)((decimal)privilegeItem.DiscountPrice * 100),
+                       privilegeItem.Unit, AccountConfig.PackageChannel.ToString(), "");
                 await AccountManager.Instance.RefreshCurrentAccount();
                 Close(true);
             }
