@@ -51,7 +51,7 @@ namespace TorlaVex.AccountPay.ViewModel
 
         public PopUpPromptViewModel()
         {
-            CloseCommand = new RelayCommand(CloseCommandMethodAsync);
+            CloseCommand = new RelayCommand(CloseCommandMethod);
             OpenCommand = new RelayCommand(OpenCommandMethod);
         }
 
@@ -59,7 +59,7 @@ namespace TorlaVex.AccountPay.ViewModel
         /// Invoke runs on the UI dispatcher and waits, so Result is already false when CloseAction
         /// closes the dialog.
         /// </summary>
-        private void CloseCommandMethodAsync()
+        private void CloseCommandMethod()
         {
             Application.Current.Dispatcher.Invoke(() =>
             {
