@@ -55,7 +55,7 @@ namespace Tests
             }
         }
 
-        // Job 1: the start the host makes brings up AccountManager for the config's channel.
+        // The start the host makes brings up AccountManager for the config's channel.
         [Fact]
         public void Start_InstanceStartsTheAccountManagerForTheChannel()
         {
@@ -66,7 +66,7 @@ namespace Tests
             Assert.False(helper.IsMicrosoft || helper.IsEvritraIntermodalPack || helper.Is360IntermodalPack);
         }
 
-        // Job 2: auto sign-in from the cache, sign-in, refresh and sign-out, with their state and reports.
+        // Auto sign-in from the cache, sign-in, refresh and sign-out, with their state and reports.
         [Fact]
         public void SignInRefreshAndSignOut_ChangeStateAndReport()
         {
