@@ -89,7 +89,7 @@ namespace TorlaVex.AccountPay.ViewModel
 
         public bool IsShowCustomService { get => _isShowCustomService; set { _isShowCustomService = value; RaisePropertyChanged(nameof(IsShowCustomService)); } }
 
-        private string vipDescribe = "还没有购买会员哦～";
+        private string vipDescribe = _noVipDescribe;
         public string VipDescribe
         {
             get
@@ -350,11 +350,11 @@ namespace TorlaVex.AccountPay.ViewModel
         /// </summary>
         protected async void MicrosoftStore_BuyPrivileges()
         {
-            var _yearPrice = SelectedPurchaseItem.OriginalPrivilegeItem;
+            var privilegeItem = SelectedPurchaseItem.OriginalPrivilegeItem;
             if (await PaymentManager.Instance.BuyPrivileges(SelectedPurchaseItem.OriginalPrivilegeItem))
             {
-                AnalysisReportHelper.Report_VipBuy(_yearPrice.Category, (int)((decimal)_yearPrice.DiscountPrice * 100),
-                       _yearPrice.Unit, AccountConfig.PackageChannel.ToString(), "");
+                AnalysisReportHelper.Report_VipBuy(privilegeItem.Category, (int)((decimal)privilegeItem.DiscountPrice * 100),
+                       privilegeItem.Unit, AccountConfig.PackageChannel.ToString(), "");
                 await AccountManager.Instance.RefreshCurrentAccount();
                 Close(true);
             }
@@ -432,7 +432,7 @@ namespace TorlaVex.AccountPay.ViewModel
             {
                 // Opens the popup for the chosen plan, and any exception raised while converting
                 // or opening it is swallowed.
-                SetPayQRCodeEvritra(ConvertGoogitemToPrivilegeItem());
+                SetPayQRCodeEvritra(ConvertPurchaseItemToPrivilegeItem());
             }
             catch (Exception)
             {
@@ -475,7 +475,7 @@ namespace TorlaVex.AccountPay.ViewModel
         /// 将前端PurchaseItem转换PrivilegeItem
         /// </summary>
         /// <returns></returns>
-        public PrivilegeItem ConvertGoogitemToPrivilegeItem()
+        public PrivilegeItem ConvertPurchaseItemToPrivilegeItem()
         {
             // Works on the PrivilegeItem instance held by the selected PurchaseItem itself, so the
             // parsed price and the shortened description stay on that item after the call.
@@ -553,7 +553,7 @@ namespace TorlaVex.AccountPay.ViewModel
                     ProductId = SelectedPurchaseItem.StoreID,
                     ProductDescription = desc
                 });
-                QRcodeModel = Convert60OrderToQRcode(response);
+                QRcodeModel = Convert360OrderToQRcode(response);
                 // Both fields take the local order id, so the duplicate check in the pay-status
                 // handler matches this order.
                 QRcodeModel.TradeNo = orderid;
@@ -561,7 +561,7 @@ namespace TorlaVex.AccountPay.ViewModel
             }
         }
 
-        public QRcodeModel Convert60OrderToQRcode(Sdk360OrderResponse sdk360Order)
+        public QRcodeModel Convert360OrderToQRcode(Sdk360OrderResponse sdk360Order)
         {
             // Amount is already in cents and is copied into Price unchanged. The SDK's QR text
             // becomes the code that SetPayQRCode renders.
