@@ -1,6 +1,6 @@
 /*
  * The view model of the retention popup UserBuyVipViewModel.OnClose opens: the first plan and the
- * payment already requested for it (MaxPrirePayResult), whose QR code the popup shows.
+ * payment already requested for it (SelectedItemPayResult), whose QR code the popup shows.
  */
 using EasyPay.Model;
 using EasyPay.Utils;
@@ -11,20 +11,20 @@ namespace EasyPay.ViewModel
 {
     public class KeepPopupViewModel : VipBaseViewModel
     {
-        private PayResult maxPrirePayResult;
-        public PayResult MaxPrirePayResult
+        private PayResult selectedItemPayResult;
+        public PayResult SelectedItemPayResult
         {
-            get { return maxPrirePayResult; }
+            get { return selectedItemPayResult; }
             set
             {
-                Set(ref maxPrirePayResult, value);
+                Set(ref selectedItemPayResult, value);
                 RaisePropertyChanged("QRCode");
             }
         }
 
         public BitmapImage QRCode
         {
-            get { return MaxPrirePayResult != null && MaxPrirePayResult.IsSuccess ? QRCodeHelper.Code(MaxPrirePayResult.SuccessMessage, 5, 8) : null; }
+            get { return SelectedItemPayResult != null && SelectedItemPayResult.IsSuccess ? QRCodeHelper.Code(SelectedItemPayResult.SuccessMessage, 5, 8) : null; }
         }
 
         public RelayCommand CloseCommand { get; set; }

@@ -353,28 +353,28 @@ namespace EasyPay.ViewModel
             }
         }
 
-        public bool IsShowEnporePrivilege
+        public bool IsShowEnterprisePrivilege
         {
             get
             {
-                // Always true, so IsNoShowEnporePrivilege is always false.
+                // Always true, so IsNoShowEnterprisePrivilege is always false.
                 return true;
             }
         }
 
-        public bool IsNoShowEnporePrivilege
+        public bool IsNoShowEnterprisePrivilege
         {
-            get { return !IsShowEnporePrivilege; }
+            get { return !IsShowEnterprisePrivilege; }
         }
         string bDSEMHeaderStr;
         public string BDSEMHeaderStr
         {
             get
             {
-                // The header is recomputed from IsShowEnporePrivilege on every read. Because that
+                // The header is recomputed from IsShowEnterprisePrivilege on every read. Because that
                 // flag is always true, the getter always returns the first of the two texts, and a
                 // value stored through the setter is replaced at the next read.
-                if (this.IsShowEnporePrivilege)
+                if (this.IsShowEnterprisePrivilege)
                 {
                     bDSEMHeaderStr = "会员中心";
                 }
@@ -938,13 +938,13 @@ namespace EasyPay.ViewModel
                     await HandyControl.Tools.Extension.DialogExtension.GetResultAsync<bool>(HandyControl.Tools.Extension.DialogExtension.Initialize<KeepPopupViewModel>(HandyControl.Controls.Dialog.Show((object)new KeepPopupWindow(), curAcount.WindowKey), (vm) =>
                     {
                         // The popup gets the first personal item in list order, which need not be
-                        // the recommended one. MaxPrirePayResult stays unset when that item never
+                        // the recommended one. SelectedItemPayResult stays unset when that item never
                         // got a successful result.
                         vm.SelectedPurchaseItem = ProductsPurchaseItems.First();
                         var purchaseItem = ProductsPurchaseItems.First();
                         if (PayItemInfos.TryGetValue(purchaseItem.StoreID, out PayResult result))
                         {
-                            vm.MaxPrirePayResult = result;
+                            vm.SelectedItemPayResult = result;
                             // The popup's QR code pays this order: it is watched while the popup is open.
                             keepPopup = vm;
                             WatchPurchaseOrder(purchaseItem, PurchaseOrder = result.PurchaseOrder);
