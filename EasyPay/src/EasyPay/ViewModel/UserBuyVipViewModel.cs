@@ -157,13 +157,13 @@ namespace EasyPay.ViewModel
         /// Set by ProcessResult from a successful result whose amount matches the selected price,
         /// and set to null after a failed request.
         /// </summary>
-        BitmapImage qRCode;
+        BitmapImage qrCode;
         public BitmapImage QRCode
         {
-            get { return qRCode; }
+            get { return qrCode; }
             set
             {
-                Set(ref qRCode, value);
+                Set(ref qrCode, value);
             }
         }
 
@@ -725,58 +725,58 @@ namespace EasyPay.ViewModel
                         // VIPType or any other value is skipped. Price shows "¥" plus
                         // OriginalPrice, while RealPrice and DisplayPrice take the repriced Price.
                         // Names come from resource keys and are null when a key is absent.
-                        string Name = item.Title;
+                        string name = item.Title;
                         if (item.VIPType != null)
                         {
                             switch (item.VIPType.Value)
                             {
                                 case 1:
-                                    Name = GetI18NString("VIP_Month");
+                                    name = GetI18NString("VIP_Month");
                                     ProductsPurchaseItems.Add(new PurchaseItem
                                     {
                                         Price = "¥" + item.OriginalPrice,
                                         RealPrice = item.Price,
                                         DisplayPrice = item.Price,
-                                        Name = Name,
+                                        Name = name,
                                         StoreID = item.Key,
                                         VIPType = item.VIPType,
                                         Key = item.Key
                                     });
                                     break;
                                 case 3:
-                                    Name = GetI18NString("VIP_Quarter");
+                                    name = GetI18NString("VIP_Quarter");
                                     ProductsPurchaseItems.Add(new PurchaseItem
                                     {
                                         Price = "¥" + item.OriginalPrice,
                                         RealPrice = item.Price,
                                         DisplayPrice = item.Price,
-                                        Name = Name,
+                                        Name = name,
                                         StoreID = item.Key,
                                         VIPType = item.VIPType,
                                         Key = item.Key
                                     });
                                     break;
                                 case 13:
-                                    Name = GetI18NString("VIP_Fever");
+                                    name = GetI18NString("VIP_Fever");
                                     ProductsPurchaseItems.Add(new PurchaseItem
                                     {
                                         Price = "¥" + item.OriginalPrice,
                                         RealPrice = item.Price,
                                         DisplayPrice = item.Price,
-                                        Name = Name,
+                                        Name = name,
                                         StoreID = item.Key,
                                         VIPType = item.VIPType,
                                         Key = item.Key
                                     });
                                     break;
                                 case 12:
-                                    Name = GetI18NString("VIP_Year");
+                                    name = GetI18NString("VIP_Year");
                                     ProductsPurchaseItems.Add(new PurchaseItem
                                     {
                                         Price = "¥" + item.OriginalPrice,
                                         RealPrice = item.Price,
                                         DisplayPrice = item.Price,
-                                        Name = Name,
+                                        Name = name,
                                         StoreID = item.Key,
                                         VIPType = item.VIPType,
                                         Key = item.Key
@@ -788,13 +788,13 @@ namespace EasyPay.ViewModel
                                         // and every other key as an enterprise plan.
                                         if (item.Key == "0406")
                                         {
-                                            Name = GetI18NString("VIP_Triennium");
+                                            name = GetI18NString("VIP_Triennium");
                                             ProductsPurchaseItems.Add(new PurchaseItem
                                             {
                                                 Price = "¥" + item.OriginalPrice,
                                                 RealPrice = item.Price,
                                                 DisplayPrice = item.Price,
-                                                Name = Name,
+                                                Name = name,
                                                 StoreID = item.Key,
                                                 VIPType = item.VIPType,
                                                 Key = item.Key
@@ -803,7 +803,7 @@ namespace EasyPay.ViewModel
                                         }
                                         else
                                         {
-                                            Name = GetI18NString("EnterpriseVip");
+                                            name = GetI18NString("EnterpriseVip");
                                             // LimitedNumber comes from the key: "0363" gives 100,
                                             // "0364" gives 50 and "0365" gives 30. Any other
                                             // type-36 key keeps 0.
@@ -826,7 +826,7 @@ namespace EasyPay.ViewModel
                                                 LimitedNumber = limited,
                                                 RealPrice = item.Price,
                                                 DisplayPrice = item.Price,
-                                                Name = Name,
+                                                Name = name,
                                                 StoreID = item.Key,
                                                 VIPType = item.VIPType,
                                                 Key = item.Key
@@ -835,13 +835,13 @@ namespace EasyPay.ViewModel
                                         }
                                     }
                                 case 7:
-                                    Name = GetI18NString("VIP_Week");
+                                    name = GetI18NString("VIP_Week");
                                     ProductsPurchaseItems.Add(new PurchaseItem
                                     {
                                         Price = "¥" + item.OriginalPrice,
                                         RealPrice = item.Price,
                                         DisplayPrice = item.Price,
-                                        Name = Name,
+                                        Name = name,
                                         StoreID = item.Key,
                                         VIPType = item.VIPType,
                                         Key = item.Key
@@ -913,10 +913,10 @@ namespace EasyPay.ViewModel
         /// </summary>
         public async void OnClose()
         {
-            var curAcount = (UserAccountHelper.DefaultAccount as BaseUserAccount);
+            var account = (UserAccountHelper.DefaultAccount as BaseUserAccount);
 
-            curAcount.CurrentLoginStatusChanged -= DefaultAccount_CurrentLoginStatusChanged;
-            curAcount.CurrentPrivilegeStatusChanged -= DefaultAccount_CurrentPrivilegeStatusChanged;
+            account.CurrentLoginStatusChanged -= DefaultAccount_CurrentLoginStatusChanged;
+            account.CurrentPrivilegeStatusChanged -= DefaultAccount_CurrentPrivilegeStatusChanged;
             UserAccountHelper.DefaultAccount.VipPurchased -= DefaultAccount_VipPurchased;
             // A closed page no longer watches its order (a page opened later has its own).
             purchaseWatch++;
@@ -926,16 +926,16 @@ namespace EasyPay.ViewModel
                 )
             {
                 this.Result = true;
-                curAcount.IsHasShowVip = false;
+                account.IsHasShowVip = false;
                 this.CloseAction?.Invoke();
             }
             else
             {
-                curAcount.IsHasShowVip = false;
+                account.IsHasShowVip = false;
                 this.CloseAction?.Invoke();
                 if (ProductsPurchaseItems.Count > 0)
                 {
-                    await HandyControl.Tools.Extension.DialogExtension.GetResultAsync<bool>(HandyControl.Tools.Extension.DialogExtension.Initialize<KeepPopupViewModel>(HandyControl.Controls.Dialog.Show((object)new KeepPopupWindow(), curAcount.WindowKey), (vm) =>
+                    await HandyControl.Tools.Extension.DialogExtension.GetResultAsync<bool>(HandyControl.Tools.Extension.DialogExtension.Initialize<KeepPopupViewModel>(HandyControl.Controls.Dialog.Show(new KeepPopupWindow(), account.WindowKey), (vm) =>
                     {
                         // The popup gets the first personal item in list order, which need not be
                         // the recommended one. SelectedItemPayResult stays unset when that item never

@@ -117,17 +117,17 @@ namespace EasyPay.ViewModel
         {
             double discountPrice = price;
 
-            List<CouponsBaseModel> coupon = coupons.Where(c => c.IsStackable && c.ThresholdAmount <= price && c.IsPickedUp && !c.IsExpired).ToList();
+            List<CouponsBaseModel> stackableCoupons = coupons.Where(c => c.IsStackable && c.ThresholdAmount <= price && c.IsPickedUp && !c.IsExpired).ToList();
 
             //全减
-            List<CouponsBaseModel> casherCoupons = coupon.Where(c => c.CouponsType == CouponsType.FullReduction).ToList();
+            List<CouponsBaseModel> fullReductionCoupons = stackableCoupons.Where(c => c.CouponsType == CouponsType.FullReduction).ToList();
 
-            coupon.Where(c => c.CouponsType == CouponsType.Discount).ToList().ForEach(c =>
+            stackableCoupons.Where(c => c.CouponsType == CouponsType.Discount).ToList().ForEach(c =>
             {
                 discountPrice = c.CaculateDiscount(discountPrice);
             });
 
-            casherCoupons.ForEach(c =>
+            fullReductionCoupons.ForEach(c =>
             {
                 discountPrice = c.CaculateDiscount(discountPrice);
             });
@@ -147,20 +147,20 @@ namespace EasyPay.ViewModel
         /// <summary>
         /// 领取
         /// </summary>
-        /// <param name="coupons"></param>
-        public bool CanPickupCoupons(CouponsBaseModel coupons)
+        /// <param name="coupon"></param>
+        public bool CanPickupCoupons(CouponsBaseModel coupon)
         {
-            if (coupons == null)
+            if (coupon == null)
             {
                 return true;
             }
 
-            return coupons.CanBePickup;
+            return coupon.CanBePickup;
         }
 
-        public void PickupCoupons(CouponsBaseModel coupons)
+        public void PickupCoupons(CouponsBaseModel coupon)
         {
-            coupons?.PickUp();
+            coupon?.PickUp();
             CouponsPickupCmd.RaiseCanExecuteChanged();
 
         }
@@ -215,8 +215,8 @@ namespace EasyPay.ViewModel
                     break;
             }
 
-            var price1 = new List<string> { "0365", "0364", "0363" };
-            extraKeys.AddRange(price1);
+            var enterpriseKeys = new List<string> { "0365", "0364", "0363" };
+            extraKeys.AddRange(enterpriseKeys);
 
             await UserAccountHelper.DefaultAccount.GetAllPrivilegeItem(extraKeys.ToArray());
 
@@ -273,12 +273,12 @@ namespace EasyPay.ViewModel
                 case CommonLibrary.Enums.DataServicesPlatform.EvritraNewland:
 
 
-                    GetPriceConfigHelper db = GetPriceConfigHelper.Instance;
-                    var String1 = UserAccountHelper.CurrentPlatform.ToString();
-                    var String2 = "Vip";
-                    int s = 0;
+                    GetPriceConfigHelper priceConfig = GetPriceConfigHelper.Instance;
+                    var platformName = UserAccountHelper.CurrentPlatform.ToString();
+                    var controlName = "Vip";
+                    int configuredPrice = 0;
                     if (item.VIPType != null)
-                        int.TryParse(db.GetPriceByVipType(String1, String2, item.VIPType.Value.ToString()), out s);
+                        int.TryParse(priceConfig.GetPriceByVipType(platformName, controlName, item.VIPType.Value.ToString()), out configuredPrice);
 
                     if (item.VIPType != null)
                         switch (item.VIPType.Value)
@@ -288,15 +288,15 @@ namespace EasyPay.ViewModel
                                 break;
 
                             case 3:
-                                item.Price = s.ToString();
+                                item.Price = configuredPrice.ToString();
                                 break;
 
                             case 12:
-                                item.Price = s.ToString();
+                                item.Price = configuredPrice.ToString();
                                 break;
 
                             case 13:
-                                item.Price = s.ToString();
+                                item.Price = configuredPrice.ToString();
                                 break;
                         }
 
