@@ -171,24 +171,24 @@ c.ThresholdAmount <= price && c.CanBeShown
             {
                 try
                 {
-                    string decrypetText = string.Empty;
-                    string oldText = File.ReadAllText(ConfigFilePath, Encoding.UTF8);
-                    if (oldText.Contains("CouponsBaseModel"))
+                    string xmlText = string.Empty;
+                    string fileText = File.ReadAllText(ConfigFilePath, Encoding.UTF8);
+                    if (fileText.Contains("CouponsBaseModel"))
                     {
-                        decrypetText = oldText;
+                        xmlText = fileText;
                     }
                     else
                     {
-                        decrypetText = MD5EncryptEx.Decrypt(oldText);
+                        xmlText = MD5EncryptEx.Decrypt(fileText);
 
                     }
-                    using (MemoryStream fs = new MemoryStream(Encoding.UTF8.GetBytes(decrypetText)))
+                    using (MemoryStream fs = new MemoryStream(Encoding.UTF8.GetBytes(xmlText)))
                     {
-                        XmlSerializer xdes = new XmlSerializer(typeof(CouponsConfig));
-                        CouponsConfig stu = (CouponsConfig)xdes.Deserialize(fs);
-                        stu.VerityData();
+                        XmlSerializer serializer = new XmlSerializer(typeof(CouponsConfig));
+                        CouponsConfig config = (CouponsConfig)serializer.Deserialize(fs);
+                        config.VerityData();
 
-                        return stu;
+                        return config;
                     }
                 }
                 catch (Exception)
@@ -226,10 +226,10 @@ c.ThresholdAmount <= price && c.CanBeShown
                         try
                         {
                             Directory.CreateDirectory(CurrentPah);
-                            XmlSerializer xdes = new XmlSerializer(typeof(CouponsConfig));
+                            XmlSerializer serializer = new XmlSerializer(typeof(CouponsConfig));
                             using (Stream sw = System.IO.File.Create(ConfigFilePath))
                             {
-                                xdes.Serialize(sw, this);
+                                serializer.Serialize(sw, this);
                             }
                             string encrypteText = MD5EncryptEx.Encrypt(File.ReadAllText(ConfigFilePath, Encoding.UTF8));
                             File.WriteAllText(ConfigFilePath, encrypteText);
@@ -283,8 +283,7 @@ c.ThresholdAmount <= price && c.CanBeShown
                     result = GetHtmlStr(QiNiuYun_Coupon_Other);
                 }
                 GetCouponInfo(result);
-                string result1 = GetHtmlStr(QiNiuYun_EnterpriseVip_Coupon);
-                GetCouponInfo(result1);
+                GetCouponInfo(GetHtmlStr(QiNiuYun_EnterpriseVip_Coupon));
             }
 
             catch (Exception)
@@ -299,9 +298,9 @@ c.ThresholdAmount <= price && c.CanBeShown
             {
                 using (MemoryStream fs = new MemoryStream(Encoding.UTF8.GetBytes(result)))
                 {
-                    XmlSerializer xdes = new XmlSerializer(typeof(CouponsConfig));
-                    CouponsConfig stu = (CouponsConfig)xdes.Deserialize(fs);
-                    List<CouponsBaseModel> coupons = stu.CouponsModels.ToList();
+                    XmlSerializer serializer = new XmlSerializer(typeof(CouponsConfig));
+                    CouponsConfig campaign = (CouponsConfig)serializer.Deserialize(fs);
+                    List<CouponsBaseModel> coupons = campaign.CouponsModels.ToList();
                     coupons.RemoveAll(x => x.ActivityType == ActivityEnum.AnniversaryCelebration);
                     foreach (var item in coupons)
                     {
@@ -327,9 +326,8 @@ c.ThresholdAmount <= price && c.CanBeShown
                     request.Timeout = 10000;
                     System.Net.WebResponse myResponse = request.GetResponse();
                     System.IO.Stream respStream = myResponse.GetResponseStream();
-                    System.Text.Encoding respEncoding = System.Text.Encoding.UTF8;
 
-                    System.IO.StreamReader reader = new System.IO.StreamReader(respStream, respEncoding);
+                    System.IO.StreamReader reader = new System.IO.StreamReader(respStream, System.Text.Encoding.UTF8);
                     ret = reader.ReadToEnd();
                     reader.Close();
                     respStream.Close();

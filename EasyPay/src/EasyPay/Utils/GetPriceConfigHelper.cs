@@ -40,8 +40,7 @@ namespace EasyPay.Utils
 
             try
             {
-                var Data = HttpHelp.GetHtmlContent(Url);
-                PriceConfigContent = Data;
+                PriceConfigContent = HttpHelp.GetHtmlContent(Url);
                 if (string.IsNullOrEmpty(PriceConfigContent))
                 {
                     GetPriceErrorThenBaceConfig();
@@ -54,14 +53,14 @@ namespace EasyPay.Utils
 
         }
 
-        public string GetPriceByVipType(string Platform, string ControlName, string VipType)
+        public string GetPriceByVipType(string platform, string controlName, string vipType)
         {
-            Newtonsoft.Json.Linq.JObject PriceInfo = Newtonsoft.Json.Linq.JObject.Parse(PriceConfigContent);
-            if (PriceInfo.TryGetValue(Platform, out var config0))
-                if (config0 is Newtonsoft.Json.Linq.JObject config1)
-                    if (config1.TryGetValue(ControlName, out var config2))
-                        if (config2 is Newtonsoft.Json.Linq.JObject config3)
-                            if (config3.TryGetValue(VipType, out var result))
+            Newtonsoft.Json.Linq.JObject priceInfo = Newtonsoft.Json.Linq.JObject.Parse(PriceConfigContent);
+            if (priceInfo.TryGetValue(platform, out var platformToken))
+                if (platformToken is Newtonsoft.Json.Linq.JObject platformConfig)
+                    if (platformConfig.TryGetValue(controlName, out var controlToken))
+                        if (controlToken is Newtonsoft.Json.Linq.JObject controlConfig)
+                            if (controlConfig.TryGetValue(vipType, out var result))
                             {
                                 return result.ToString();
                             }
@@ -73,7 +72,7 @@ namespace EasyPay.Utils
 
         public void GetPriceErrorThenBaceConfig()
         {
-            var xc = @"{
+            PriceConfigContent = @"{
 	""EvritraIntermodal"": {
 		""Vip"": {
 			""13"": ""78"",
@@ -166,7 +165,6 @@ namespace EasyPay.Utils
 
 }";
 
-            PriceConfigContent = xc;
 
 
         }

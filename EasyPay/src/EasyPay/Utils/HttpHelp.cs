@@ -19,8 +19,7 @@ namespace EasyPay.Utils
                     using (WebResponse response = request.GetResponse())
                     using (Stream stream = response.GetResponseStream())
                     {
-                        Encoding utf8 = Encoding.UTF8;
-                        using (StreamReader reader = new StreamReader(stream, utf8))
+                        using (StreamReader reader = new StreamReader(stream, Encoding.UTF8))
                         {
                             result = reader.ReadToEnd();
                             reader.Close();

@@ -7,7 +7,6 @@
  */
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading;
 using System.Windows;
 using System.Windows.Markup;
@@ -60,10 +59,10 @@ namespace EasyPay.View
         public override object ProvideValue(IServiceProvider serviceProvider)
         {
             var cur = Thread.CurrentThread;
-            var szie = cur.CurrentCulture;
-            if (szie != null)
+            var culture = cur.CurrentCulture;
+            if (culture != null)
             {
-                var name = szie.Name;
+                var name = culture.Name;
                 // Example: "pt-BR" becomes "pt", and a neutral name like "ja" is used as is.
                 var region = name.Contains("-") ? name.Split('-')[0] : name;
                 if (dict.TryGetValue(region, out var regionDict)  && regionDict.TryGetValue(Key, out var value))
@@ -78,10 +77,10 @@ namespace EasyPay.View
         public string ProvideValue()
         {
             var cur = Thread.CurrentThread;
-            var szie = cur.CurrentCulture;
-            if (szie != null)
+            var culture = cur.CurrentCulture;
+            if (culture != null)
             {
-                var name = szie.Name;
+                var name = culture.Name;
                 var region = name.Contains("-") ? name.Split('-')[0] : name;
                 if (dict.TryGetValue(region, out var regionDict) && regionDict.TryGetValue(Key, out var value))
                 {
@@ -103,15 +102,15 @@ namespace EasyPay.View
                 {
                     while (!reader.EndOfStream)
                     {
-                        var items = reader.ReadLine();
-                        if (!string.IsNullOrEmpty(items) && items.Contains(","))
+                        var line = reader.ReadLine();
+                        if (!string.IsNullOrEmpty(line) && line.Contains(","))
                         {
-                            var item = items.Split(',').ToArray();
+                            var fields = line.Split(',');
                             // Example: "k,v,x" stores key k with value v; a repeated key keeps its
                             // first value, and loading goes on with the next line.
-                            if (!regionDict.ContainsKey(item[0]))
+                            if (!regionDict.ContainsKey(fields[0]))
                             {
-                                regionDict.Add(item[0], item[1]);
+                                regionDict.Add(fields[0], fields[1]);
                             }
                         }
                     }

@@ -29,11 +29,11 @@ namespace EasyPay.View
         /// </summary>
         private void TimerTick(object sender, EventArgs e)
         {
-            DispatcherTimer s = (DispatcherTimer)sender;
+            DispatcherTimer timer = (DispatcherTimer)sender;
             // Stopping and detaching makes the one-second wait fire once, so the fade starts only
             // once.
-            s.Stop();
-            s.Tick -= TimerTick;
+            timer.Stop();
+            timer.Tick -= TimerTick;
 
             DoubleAnimation doubleAnimation = new DoubleAnimation(
                 1, 0, new Duration(TimeSpan.FromSeconds(0.2)));
