@@ -53,7 +53,7 @@ namespace EasyPay
 
         private WebBrowser webBrowser;
 
-        private Uri redirectUlr;
+        private Uri redirectUrl;
 
         private string OrderNo
         {
@@ -79,12 +79,12 @@ namespace EasyPay
             LOGOUT_CALLBACK = new LyHelper.BRILEZO_LOGOUT_CALLBACK(LogoutCallBack);
         }
 
-        private bool GetWeChatUserKeyByUserID(string userID)
+        private bool GetWeChatUserKeyByUserID(string code)
         {
-            KeyValuePair<string, string> param = new KeyValuePair<string, string>("appid", AccountConfig.WeChatLogin_WebURL_Arg_APPID)
-                , param2 = new KeyValuePair<string, string>("secret", AccountConfig.WeChatLogin_AUTHURL_Arg_Secret)
-                , param3 = new KeyValuePair<string, string>("code", userID);
-            var request = new RestRequest(AddParamToURL(AccountConfig.WeChatApiUrl + "sns/oauth2/access_token?grant_type=authorization_code", param, param2, param3), Method.GET);
+            KeyValuePair<string, string> appIdParam = new KeyValuePair<string, string>("appid", AccountConfig.WeChatLogin_WebURL_Arg_APPID)
+                , secretParam = new KeyValuePair<string, string>("secret", AccountConfig.WeChatLogin_AUTHURL_Arg_Secret)
+                , codeParam = new KeyValuePair<string, string>("code", code);
+            var request = new RestRequest(AddParamToURL(AccountConfig.WeChatApiUrl + "sns/oauth2/access_token?grant_type=authorization_code", appIdParam, secretParam, codeParam), Method.GET);
             request.OnBeforeDeserialization = resp => { resp.ContentType = "application/json"; };
             var response = restClient.Get<WechatLoginJsonModel>(request);
             // A failed exchange, or WeChat's error body, has no openid.
@@ -100,14 +100,14 @@ namespace EasyPay
             OpenLoginWeb(LoginURL);
             return Task.Run(new Func<bool>(delegate
             {
-                if (redirectUlr == null)
+                if (redirectUrl == null)
                 {
                     CurrentLoginStatus = LoginStatus.Fail;
                     return false;
                 }
 
-                var result = GetUserInfoByRedirectURL(redirectUlr);
-                redirectUlr = null;
+                var result = GetUserInfoByRedirectURL(redirectUrl);
+                redirectUrl = null;
                 if (result)
                 {
                     CurrentLoginStatus = LoginStatus.Suc;
@@ -249,7 +249,7 @@ namespace EasyPay
         {
             if (NavigationURLIsMatch(e.Uri))
             {
-                redirectUlr = e.Uri;
+                redirectUrl = e.Uri;
                 if (window.DialogResult==null)
                 {
                     window.DialogResult = true;
@@ -468,7 +468,7 @@ namespace EasyPay
         #endregion
 
         #region URL模块
-        protected string GetPurchaseQRCode(PrivilegeItem privilegeItem, LoginType userAccountType)
+        protected string GetPurchaseQRCode(PrivilegeItem privilegeItem, LoginType payType)
         {
             var directoryInfo = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             var traker = UserAccountHelper.FirstLaunchTime + "-" + directoryInfo.LastWriteTime.ToString("yyyy-MM-dd HH:mm:ss");
@@ -519,7 +519,7 @@ namespace EasyPay
             {
                 var requestJsonModel = LantanexJsonModel.GetPayQRCodeModel(User.UserName, privilegeItem.DigitalPrice.ToString(), privilegeItem.Title + "-" + AccountConfig.Lantanex_ChannelName, privilegeItem.VIPType.Value);
                 var url = string.Empty;
-                if (userAccountType == LoginType.Wechat)
+                if (payType == LoginType.Wechat)
                 {
                     requestJsonModel.attach = traker;
                     url = AccountConfig.PayServerUrl + "weixin/order/getQrCode";
@@ -535,7 +535,7 @@ namespace EasyPay
                 var response = restClient.Post<LantanexWrapPurchaseJsonModel>(request);
                 if (IsResultOK(response))
                 {
-                    if (userAccountType == LoginType.Wechat)
+                    if (payType == LoginType.Wechat)
                     {
                         OrderNo = response.Data.data.outTradeId;
                     }
@@ -559,7 +559,7 @@ namespace EasyPay
 
         }
 
-        public string GetProudctFunctionCode(PrivilegeItem privilegeItem, LoginType userAccountType)
+        public string GetProudctFunctionCode(PrivilegeItem privilegeItem, LoginType payType)
         {
             try
             {
@@ -568,7 +568,7 @@ namespace EasyPay
                 var param = LantanexJsonModel.GetPayQRCodeModel(User.UserName, privilegeItem.DigitalPrice.ToString(), privilegeItem.Title + "-" + AccountConfig.Lantanex_ChannelName, 1);
 
                 var url = string.Empty;
-                if (userAccountType == LoginType.Wechat)
+                if (payType == LoginType.Wechat)
                 {
                     param.attach = traker;
                     url = AccountConfig.PayServerUrl + "weixin/order/getQrCode";
@@ -596,7 +596,7 @@ namespace EasyPay
 
                 if (IsResultOK(response))
                 {
-                    if (userAccountType == LoginType.Wechat)
+                    if (payType == LoginType.Wechat)
                     {
                         OrderNo = response.Data.data.outTradeId;
                     }
@@ -680,16 +680,16 @@ namespace EasyPay
 
         }
 
-        protected string Get3rdUserPrimaryKeyValueByName(Uri URL, string PrimayKeyName)
+        protected string Get3rdUserPrimaryKeyValueByName(Uri URL, string keyName)
         {
-            string wechatUserKeyValue = URL.Query.Replace("?", "").Split('&').FirstOrDefault(v =>
+            string pair = URL.Query.Replace("?", "").Split('&').FirstOrDefault(v =>
             {
                 if (!string.IsNullOrWhiteSpace(v))
                 {
                     var kv = v.Split('=');
                     if (kv.Length == 2)
                     {
-                        if (kv[0].Equals(PrimayKeyName, StringComparison.OrdinalIgnoreCase))
+                        if (kv[0].Equals(keyName, StringComparison.OrdinalIgnoreCase))
                         {
                             //get微信用户ID
                             return true;
@@ -698,12 +698,11 @@ namespace EasyPay
                 }
                 return false;
             });
-            if (wechatUserKeyValue == null)
+            if (pair == null)
             {
                 return null;
             }
-            var wechatUserKey = wechatUserKeyValue.Split('=')[1];
-            return wechatUserKey;
+            return pair.Split('=')[1];
         }
         #endregion
 
@@ -794,8 +793,8 @@ namespace EasyPay
                         {
                             if (isAutoLogin == false)
                             {
-                                var Handle = new System.Windows.Interop.WindowInteropHelper(Application.Current?.MainWindow).Handle;
-                                LyHelper.BRILEZO_LidLogin(Handle);
+                                var handle = new System.Windows.Interop.WindowInteropHelper(Application.Current?.MainWindow).Handle;
+                                LyHelper.BRILEZO_LidLogin(handle);
                             }
 
                         }
@@ -807,8 +806,8 @@ namespace EasyPay
                             restRequest.AddHeader("token", LyUserInfo.Instance.Token);
                             restRequest.AddHeader("realm", LyHelper.EvritraRealm);
                             var baseModel = new BaseModel();
-                            var shortedParameters = JsonConvert.DeserializeObject<SortedDictionary<string, string>>(JsonConvert.SerializeObject(baseModel));
-                            baseModel.sign = SignGenereate.CreateRequestMySign(shortedParameters);
+                            var sortedParameters = JsonConvert.DeserializeObject<SortedDictionary<string, string>>(JsonConvert.SerializeObject(baseModel));
+                            baseModel.sign = SignGenereate.CreateRequestMySign(sortedParameters);
                             restRequest.AddJsonBody(baseModel);
                             var response = restClient.Post<HttpMessageModel>(restRequest);
                             if (response.IsSuccessful)

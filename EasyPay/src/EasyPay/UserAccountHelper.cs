@@ -142,16 +142,16 @@ namespace EasyPay
                     request.AddJsonBody(json);
 
                     var client = new RestSharp.RestClient() { Timeout = 30000 };
-                    var respond = client.Post<JsonModel.LantanexWrapPrivilegeJsonModel>(request);
+                    var response = client.Post<JsonModel.LantanexWrapPrivilegeJsonModel>(request);
 
                     // On a failed reply, OnceDaysPrices keeps its previous value.
-                    if (Utils.QRCodeHelper.IsNetResultOK(respond))
+                    if (Utils.QRCodeHelper.IsNetResultOK(response))
                     {
                         // The mapped items are sorted with PrivilegeItem's default comparer, so
                         // that type's ordering decides the array order.
-                        OnceDaysPrices = respond.Data.data.Select(v =>
+                        OnceDaysPrices = response.Data.data.Select(v =>
                         {
-                            var result = new Model.PrivilegeItem()
+                            return new Model.PrivilegeItem()
                             {
                                 Key = v.functionId,
                                 Price = v.price.ToString(),
@@ -159,7 +159,6 @@ namespace EasyPay
                                 Title = v.subject,
                                 VIPType = v.buyCount
                             };
-                            return result;
                         })
                         .OrderBy(v => v)
                         .ToArray();
