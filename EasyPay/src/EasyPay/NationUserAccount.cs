@@ -79,7 +79,7 @@ namespace EasyPay
             LOGOUT_CALLBACK = new LyHelper.BRILEZO_LOGOUT_CALLBACK(LogoutCallBack);
         }
 
-        private bool GetWeChatUserKeyByUserID(string code)
+        private bool GetWeChatUserKeyByCode(string code)
         {
             KeyValuePair<string, string> appIdParam = new KeyValuePair<string, string>("appid", AccountConfig.WeChatLogin_WebURL_Arg_APPID)
                 , secretParam = new KeyValuePair<string, string>("secret", AccountConfig.WeChatLogin_AUTHURL_Arg_Secret)
@@ -658,7 +658,7 @@ namespace EasyPay
                 {
                     return false;
                 }
-                if (GetWeChatUserKeyByUserID(code))
+                if (GetWeChatUserKeyByCode(code))
                 {
                     var json = LantanexJsonModel.GetWechatUserInfoModel(UserKey);
                     return GetUserInfo(json);
