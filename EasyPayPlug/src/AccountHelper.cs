@@ -21,9 +21,7 @@ using NetPowAnalysisMain.TorlaVexAnsay;
 using System;
 using System.Reflection;
 using System.Windows;
-using NetPowAnalysis;
 using NetPowAnalysisMain.Utils;
-using NetPowAnalysisMain.TorlaVexAnsay;
 
 namespace EasyPayPlug
 {
