@@ -60,14 +60,13 @@ namespace EasyPayPlug
             string wechat_appid = "YOUR_WECHAT_APPID";
             string wechat_secret = "YOUR_WECHAT_SECRET";
             string alipay_opid = "YOUR_ALIPAY_APPID";
-            string packagename = package_name;
             string key = LoginPaymentRelated.GetKEY(platform);
             string channel = LoginPaymentRelated.ChangedChannelName(platform);
             string appVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
             UserAccountHelper.Initialize(wechat_appid,
                                          wechat_secret,
                                          alipay_opid,
-                                         packagename,
+                                         package_name,
                                          key,
                                          channel,
                                          appVersion,
