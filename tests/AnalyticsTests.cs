@@ -29,7 +29,7 @@ namespace Tests
         private static string WaitText(string marker) =>
             Stub.WaitFor(() => Stub.Server.AnalyticsSnapshot().FirstOrDefault(e => e.Contains(marker)), "an event with " + marker);
 
-        // Job 1: Init, then a purchase report reaches the receiver as "Notification" with its envelope,
+        // Init, then a purchase report reaches the receiver as "Notification" with its envelope,
         // as strict JSON whatever its text holds; the device part carries the stored install times.
         [Fact]
         public void VipPurchaseReport_SendsNotificationWithEnvelope()
@@ -60,7 +60,7 @@ namespace Tests
             Assert.Equal((long)second["ep"]["last_update_time"], (long)second["d"]["lu"]);
         }
 
-        // Job 2: a load/error report is a "WindowsEventLog" event; backslashes become "-".
+        // A load/error report is a "WindowsEventLog" event; backslashes become "-".
         [Fact]
         public void LoadedReport_SendsWindowsEventLog()
         {
@@ -74,7 +74,7 @@ namespace Tests
             Assert.Contains("\"Error\": \"C:-err-" + marker + "\"", text);
         }
 
-        // Job 3: launches and launch days are counted and saved; the install time is fixed once and kept.
+        // Launches and launch days are counted and saved; the install time is fixed once and kept.
         [Fact]
         public void UserConfig_CountsLaunchesAndKeepsInstallTime()
         {

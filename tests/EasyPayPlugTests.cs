@@ -62,7 +62,7 @@ namespace Tests
             Stub.WaitFor(() => { lock (logins) { return logins.Contains(true); } }, "LoginStatusChanged(true) for " + user);
         }
 
-        // Job 1: the key (sign salt) and channel follow the platform, EasyPay is started, the handlers are attached.
+        // The key (sign salt) and channel follow the platform, EasyPay is started, the handlers are attached.
         [Fact]
         public void Init_KeyAndChannelPerPlatform_StartsEasyPayWithHandlers()
         {
@@ -94,7 +94,7 @@ namespace Tests
             }
         }
 
-        // Job 2: auto sign-in through the saved token; the plug-in's events, user and state follow EasyPay.
+        // Auto sign-in through the saved token; the plug-in's events, user and state follow EasyPay.
         // A free user is signed in but not a member, also for the tracker (it was fed "signed in").
         [Fact]
         public void AutoLogin_SignsInAndRaisesLoginAndVipStatus()
@@ -139,7 +139,7 @@ namespace Tests
             }
         }
 
-        // Job 7: "about us" reaches the account's AboutUs event, which the host handles.
+        // "about us" reaches the account's AboutUs event, which the host handles.
         [Fact]
         public void JumpToAboutUs_RaisesTheAccountsAboutUs()
         {
@@ -157,7 +157,7 @@ namespace Tests
             }
         }
 
-        // Job 6: the purchase page watches its order; once the user is paid (set in the stand-in),
+        // The purchase page watches its order; once the user is paid (set in the stand-in),
         // it reports the order: EasyPayPlug reports it to NetPowAnalysis and NetPowAnalysisMain as its plan length and amount in cents,
         // raises VipStatusChanged(true), then shows the toast (needs WPF, so it throws here).
         [Fact]
